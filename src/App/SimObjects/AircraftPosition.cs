@@ -1,0 +1,188 @@
+using IxveRia;
+using Phrases;
+using Microsoft.FlightSimulator.SimConnect;
+
+namespace App.SimObjects
+{
+    /// <summary>
+    /// Id 0 in ObjectId means no simulator object is attached.
+    /// </summary>
+    public class AircraftPosition : Core.PositionBase
+    {
+        public uint ObjectId;
+
+        public uint Sequence;
+
+        public uint Mode;
+
+        public string Label;
+
+        public Form1 Owner;
+
+        public bool OnGround = true;
+
+        public bool IsInitialized = false;
+
+        public bool JustInitialized = false;
+
+        public AircraftPosition(string label, Core.GeoPoint position, bool onGround, Form1 owner)
+        {
+            this.Label = label;
+            // A null position keeps the GeoPoint created by the base class.
+            if (position != null)
+            {
+                this.Position = position;
+            }
+            this.OnGround = onGround;
+            this.Owner = owner;
+        }
+
+        public virtual void ApplyReceivedData(Core.RequestBase data)
+        {
+            // Old id and mode are saved before being overwritten, because the old object is
+            // removed with them after the new one is positioned.
+            uint oldId = this.ObjectId;
+            uint originOldId = this.Mode;
+            if (oldId != 0)
+            {
+                this.Owner.Log(string.Format(Strings.Hd(), oldId, data.ReceivedId), Strings.a());
+            }
+            this.ObjectId = data.ReceivedId;
+            this.Sequence = data.ReplyId;
+            this.Mode = data.FailureId;
+            // The new object is placed before the old one is removed.
+            this.Reposition();
+            if (oldId != 0)
+            {
+                this.Owner.RemoveAiObject(oldId, (Form1.RequestId) originOldId);
+            }
+        }
+
+        public bool HasObject()
+        {
+            return this.ObjectId != 0;
+        }
+
+        /// <summary>
+        /// With an object attached this only removes it and returns; otherwise it updates the state
+        /// of the request found for this instance.
+        /// </summary>
+        public virtual void Spawn()
+        {
+            if (this.HasObject())
+            {
+                this.Owner.RemoveAiObject(this.ObjectId, (Form1.RequestId) this.Mode);
+                return;
+            }
+            else
+            {
+                Core.RequestBase data = this.Owner.FindTaskByHandle(this);
+                if (data != null)
+                {
+                    data.State = Core.LetterSet.LowerB;
+                }
+            }
+        }
+
+        public virtual void OnDataReceived(SIMCONNECT_RECV_SIMOBJECT_DATA data)
+        {
+            // JustInitialized is true only for the first data callback and is cleared on the next
+            // one.
+            if (!this.IsInitialized)
+            {
+                this.IsInitialized = true;
+                this.JustInitialized = true;
+                this.Owner.Log(string.Format(Strings.HE(), this.ObjectId), Strings.a());
+            } 
+            else
+            {
+                this.JustInitialized = false;
+            }
+        }
+
+        public virtual string Describe()
+        {
+            return string.Format(Strings.He(), this.GetType().Name, this.ObjectId);
+        }
+
+        public virtual string DescribeSelf()
+        {
+            return this.Describe();
+        }
+
+        public void SetAltitude(double altitude)
+        {
+            // Ignored for grounded objects and when no id is attached.
+            if (this.HasObject() && !this.OnGround)
+            {
+                this.ApplyAltitude(altitude);
+                // Altitude is taken in meters and converted to feet before it is sent.
+                this.Owner.Log(string.Format(Strings.HF(), this.Describe(), altitude, this.Position.DistanceTo(((Core.PositionBase)this.Owner.OwnAircraft).Position)), Strings.a());
+            }
+        }
+
+        private void ApplyAltitude(double altitude)
+        {
+            if (!this.OnGround)
+            {
+                // OnGround is always 0 here, unlike BuildInitPosition, which copies the OnGround
+                // field.
+                SIMCONNECT_DATA_INITPOSITION position = new SIMCONNECT_DATA_INITPOSITION()
+                {
+                    Latitude = this.Position.GetLatitude(),
+                    Longitude = this.Position.GetLongitude(),
+                    Altitude = Core.GeoMath.MetersToFeet(altitude),
+                    Pitch = 0,
+                    Bank = 0,
+                    Heading = this.Position.GetHeading(),
+                    OnGround = 0,
+                    Airspeed = 0
+                };
+
+                this.Owner.Connection.SetDataOnSimObject(Form1.DataDefinition.TitleDefinition, this.ObjectId, 0, position);
+                // After the position, a heading value of 0 is written through the heading
+                // definition, in the same order as SendInitPosition.
+                Form1.HeadingValue freezeData = new Form1.HeadingValue()
+                {
+                    Heading = 0
+                };
+
+                this.Owner.Connection.SetDataOnSimObject(Form1.DataDefinition.HeadingDefinition, this.ObjectId, 0, freezeData);
+            }
+        }
+
+        public void Reposition()
+        {
+            this.SendInitPosition(this.BuildInitPosition());
+        }
+
+        public virtual SIMCONNECT_DATA_INITPOSITION BuildInitPosition()
+        {
+            return new SIMCONNECT_DATA_INITPOSITION()
+            {
+                Latitude = this.Position.GetLatitude(),
+                Longitude = this.Position.GetLongitude(),
+                Altitude = Core.GeoMath.MetersToFeet(this.Position.GetAltitude()),
+                Pitch = 0,
+                Bank = 0,
+                Heading = this.Position.GetHeading(),
+                OnGround = this.OnGround ? 1 : 0u,
+                Airspeed = 0
+            };
+        }
+
+        protected void SendInitPosition(SIMCONNECT_DATA_INITPOSITION position)
+        {
+            // Does nothing while ObjectId is 0.
+            if (this.HasObject())
+            {
+                this.Owner.Connection.SetDataOnSimObject(Form1.DataDefinition.TitleDefinition, this.ObjectId, 0, position);
+                Form1.HeadingValue freezeData = new Form1.HeadingValue()
+                {
+                    Heading = 0
+                };
+                this.Owner.Connection.SetDataOnSimObject(Form1.DataDefinition.HeadingDefinition, this.ObjectId, 0, freezeData);
+            }
+        }
+    }
+}

@@ -1,0 +1,96 @@
+using IxveRia;
+using Microsoft.FlightSimulator.SimConnect;
+
+namespace Core
+{
+  /// <summary>
+  /// Marshaller placement peser when a request is generated.
+  /// </summary>
+  public class PositionRequest : D
+  {
+    /// <summary>
+    /// Object placed next to the aircraft.
+    /// </summary>
+    private global::Maneuvers.SimObject placedObject; public PositionRequest(string m, global::Maneuvers.AircraftSession n) : base(m, n)
+    {
+      // The object is created without a position; a() fills it in before the placement request
+      // below is built.
+      this.placedObject = new global::Maneuvers.SimObject(StringCatalog.Strings.DC(), null, n.isOnGround, n.owner);
+      this.a();
+
+      // The constructor registers the new request with the form, so this result needs no
+      // reference.
+      new RequestBase(this.placedObject);
+    }
+
+    /// <summary>
+    /// Initialize SimConnect user object and place it on the map.
+    /// </summary>
+    public override void A()
+    {
+      this.placedObject.Resync();
+    }
+
+    /// <summary>
+    /// Updates the position of the placed object.
+    /// </summary>
+    /// <param name="m">Update value</param>
+    public override void A(double m)
+    {
+      this.placedObject.UpdatePosition(m);
+    }
+
+    #region Private Methods
+
+    /// <summary>
+    /// Returns the azimuth rotated by 180 degrees.
+    /// </summary>
+    /// <returns>Azimuth rotated by 180 degrees.</returns>
+    private double ReverseHeading()
+    {
+      // Units.B is expected to wrap the heading back into range, so 350 + 180 becomes 170.
+      return Units.B(ll.mm + 180);
+    }
+
+    /// <summary>
+    /// Marshal Signal Angle
+    /// </summary>
+    /// <returns>Signal Angle</returns>
+    private double SignalAngle()
+    {
+      return Units.B(Units.D(Units.C(this.ReverseHeading())));
+    }
+
+    /// <summary>
+    /// Distance in meters from the reference position.
+    /// </summary>
+    private double MoveDistance()
+    {
+      // The marshaller always stands a fixed 4 meters from the reference position.
+      return 4;
+    }
+    #endregion
+
+    /// <summary>
+    /// Marshal move
+    /// </summary>
+    public override void a()
+    {
+      // Latitude gains distance times sin(angle) converted to degrees, and longitude below uses
+      // cos(angle) with its own degrees-per-meter factor, which depends on latitude.
+      this.placedObject.Position.NorthOffset(((LocatedObject)ll.lt).Position.NorthOffset() + MoveDistance() * ((LocatedObject)ll).Position.DegreesPerMeter() * System.Math.Sin(Units.A(SignalAngle())));
+      this.placedObject.Position.EastOffset(((LocatedObject)ll.lt).Position.EastOffset() + MoveDistance() * ((LocatedObject)ll).Position.DegreesPerLongitudeMeter() * System.Math.Cos(Units.A(SignalAngle())));
+      // The height is taken from the aircraft, not from the reference object, and the figure faces
+      // opposite to the aircraft's heading.
+      this.placedObject.Position.Altitude(((LocatedObject)ll).Position.Altitude());
+      this.placedObject.Position.Heading(ReverseHeading());
+
+      // The object is re-sent only if it already exists in the sim; otherwise the new position is
+      // simply used by the pending placement.
+      if (this.placedObject.IsSpawned())
+      {
+        this.placedObject.Spawn(true);
+      }
+    }
+  }
+}

@@ -1,0 +1,211 @@
+using IxveRia;
+using Microsoft.FlightSimulator.SimConnect;
+using System;
+
+namespace Core
+{
+  /// <summary>
+  /// SimConnect user object placement manager.
+  /// </summary>
+  public class RequestBase
+  {
+    /// <summary>
+    /// SimConnect ObjectID Publish Start Number
+    /// </summary>
+    private const uint FirstObjectId = 1000000;
+
+    /// <summary>
+    /// SimConnect ObjectID Publish End Number
+    /// </summary>
+    private const uint LastObjectId = 1999999;
+
+    /// <summary>
+    /// Last issued ObjectID
+    /// </summary>
+    private static uint lastIssuedId = 0;
+
+    /// <summary>
+    /// Total number of SimConnect user objects (including failures)
+    /// </summary>
+    public static uint CreatedCount = 0;
+
+    /// <summary>
+    /// Number of successful SimConnect user objects
+    /// </summary>
+    public static uint TotalCount = 0;
+
+    /// <summary>
+    /// Request Class
+    /// </summary>
+    public global::Maneuvers.SimObject owner;
+
+    /// <summary>
+    /// Main process of SIM link automation tool.
+    /// </summary>
+    protected Form1 form;
+
+    /// <summary>
+    /// Status Notification
+    /// </summary>
+    public LaneCode state;
+
+    /// <summary>
+    /// Placement Failure Occurrence Time (Placement Request Time)
+    /// </summary>
+    public DateTime createdAt;
+
+    /// <summary>
+    /// Request ID used when placing the object
+    /// </summary>
+    public uint requestId;
+
+    public uint periodicId;
+
+    /// <summary>
+    /// Packet ID of the last placement request sent to SimConnect
+    /// </summary>
+    public uint lastPacketId;
+
+    /// <summary>
+    /// SimConnect user object id successfully placed
+    /// </summary>
+    public uint receivedValue;
+
+    /// <summary>
+    /// Request ID used when removing the placed object
+    /// </summary>
+    public uint altRequestId;
+
+    /// <summary>
+    /// Peser when SimConnect user object is placed
+    /// </summary>
+    /// <param name="m">Request Class</param>
+    public RequestBase(global::Maneuvers.SimObject m)
+    {
+      this.owner = m;
+      this.form = m.owner;
+      // Ids run from 1000000 to 1999999 and then wrap; the matching periodic id is one million
+      // higher and the removal id is two million higher, so the three ranges never overlap. For
+      // example, request 1000005 gets periodic 2000005 and removal 3000005.
+      this.requestId = NextObjectId();
+      this.periodicId = this.requestId + FirstObjectId;
+      this.altRequestId = this.requestId + (LastObjectId + 1);
+      this.state = LaneCode.Primary;
+      this.createdAt = DateTime.Now;
+      // Registers the request with the form before any send, so replies can be routed to it.
+      this.form.AddSimObject(this);
+      // Counter wraps to 1, not 0, on overflow; the same applies to TotalCount.
+      RequestBase.CreatedCount = RequestBase.CreatedCount < uint.MaxValue ? CreatedCount + 1 : 1;
+    }
+
+    /// <summary>
+    /// Initialize SimConnect user object and place it on the map.
+    /// </summary>
+    public virtual void Send()
+    {
+      var Title = this.owner.label;
+      var InitData = this.owner.BuildInitPosition();
+
+      form.CreateAiObject(Title, InitData, (Form1.RequestId)this.requestId);
+
+      // Stores the packet id so a later SimConnect exception, which names the failing packet, can
+      // be traced back to this request.
+      this.lastPacketId = form.Connection.GetLastSentPacketID();
+      this.state = LaneCode.Requested;
+    }
+
+    /// <summary>
+    /// SimConnect Path successful.
+    /// </summary>
+    /// <param name="m">SimConnect user object id successfully placed</param>
+    public virtual void Complete(uint m)
+    {
+      this.form.Log(string.Format(StringCatalog.Strings.A(), m, this.requestId), StringCatalog.Strings.a(), false);
+      this.receivedValue = m;
+
+      // Tertiary marks a cancelled request: an object that arrives late is removed right away
+      // instead of being handed to its owner.
+      if (this.state == LaneCode.Tertiary) {
+        this.form.RemoveAiObject(m,
+        (Form1.RequestId)this.altRequestId);
+      } else {
+        this.owner.Apply(this);
+      }
+
+      // This counts every placement the sim confirms, including cancelled ones that are removed at
+      // once.
+      RequestBase.TotalCount = RequestBase.TotalCount < uint.MaxValue ? TotalCount + 1 : 1;
+      // The request is unregistered after completion, so each request handles at most one result.
+      form.RemoveSimObject(this);
+    }
+
+    /// <summary>
+    /// Generate High-precision Load SimConnect User Object ID
+    /// </summary>
+    /// <returns>SimConnect User Object ID</returns>
+    private static uint NextObjectId()
+    {
+      // Zero means no id has been issued yet. After LastObjectId the sequence starts again at
+      // FirstObjectId, so ids are reused after one million requests.
+      var ObjectId = (lastIssuedId == 0 || LastObjectId == lastIssuedId) ? FirstObjectId : lastIssuedId + 1;
+      lastIssuedId = ObjectId;
+
+      return ObjectId;
+    }
+
+    /// <summary>
+    /// SimConnect Peser when pass fails.
+    /// </summary>
+    /// <param name="m">SimConnect Handle</param>
+    /// <param name="n">SimConnect Exception Information</param>
+    public virtual void HandleException(SimConnect m, SIMCONNECT_RECV_EXCEPTION n)
+    {
+      // A cancelled request fails silently, but it is still unregistered.
+      if (LaneCode.Tertiary != state)
+      {
+        this.ReportError(n);
+      }
+      form.RemoveSimObject(this);
+    }
+
+    /// <summary>
+    /// Generate SimConnect Temporary Message Description Text.
+    /// </summary>
+    /// <param name="m">SimConnect exception information.</param>
+    /// <returns>SimConnect Temporary Message Description Text</returns>
+    protected string BuildErrorText(SIMCONNECT_RECV_EXCEPTION m)
+    {
+      return StringCatalog.Strings.B() + owner.label + StringCatalog.Strings.b() + Units.A(m) + StringCatalog.Strings.C();
+    }
+
+    /// <summary>
+    /// SimConnect Deporation temporary message output to main screen.
+    /// </summary>
+    /// <param name="m">SimConnect exception information.</param>
+    protected void ShowErrorStatus(SIMCONNECT_RECV_EXCEPTION m)
+    {
+      this.form.Log(this.BuildErrorText(m), StringCatalog.Strings.c(), false);
+    }
+
+    /// <summary>
+    /// Activate the SimConnect temporary message window.
+    /// </summary>
+    /// <param name="m">SimConnect exception information.</param>
+    protected void ShowErrorDialog(SIMCONNECT_RECV_EXCEPTION m)
+    {
+      // Shows the dialog without blocking, owned by the main form.
+      new e(this.BuildErrorText(m) + StringCatalog.Strings.D()).Show(form);
+    }
+
+    /// <summary>
+    /// Displays the SimConnect temporary message window, while outputting the SimConnect temporary message to the main screen.
+    /// </summary>
+    /// <param name="m">SimConnect exception information.</param>
+    protected void ReportError(SIMCONNECT_RECV_EXCEPTION m)
+    {
+      // The error is written to the status log first and then shown in a dialog.
+      this.ShowErrorStatus(m);
+      this.ShowErrorDialog(m);
+    }
+  }
+}

@@ -1,0 +1,116 @@
+using App.SimObjects;
+using IxveRia;
+using Microsoft.FlightSimulator.SimConnect;
+using System;
+
+namespace Core
+{
+    public class RequestBase
+    {
+        /// <summary>
+        /// Request ids cycle through 1000000–1999999. Reply ids add 1000000 and failure ids add
+        /// 2000000, so the three ranges never overlap. Example: 1000005 gives 2000005 and 3000005.
+        /// </summary>
+        private const uint FirstRequestId = 1000000;
+        private const uint LastRequestId = 1999999;
+        private static uint lastIssuedId;
+        public static uint CreatedCount;
+        public static uint CompletedCount;
+
+        public AircraftPosition Host;
+        protected Form1 Owner;
+        public LetterSet State;
+        public DateTime StartedAt;
+        public uint RequestId;
+        public uint ReplyId;
+        public uint SentPacketId;
+        public uint ReceivedId;
+        public uint FailureId;
+
+        public RequestBase(AircraftPosition host)
+        {
+            Host = host;
+            Owner = host.Owner;
+
+            RequestId = NextRequestId();
+            ReplyId = RequestId + 1000000;
+            FailureId = RequestId + 2000000;
+            State = LetterSet.UpperA;
+            StartedAt = DateTime.Now;
+
+            Owner.RegisterTask(this);
+
+            // Wraps to 1, not 0, at UInt32.MaxValue.
+            CreatedCount = (uint)(CreatedCount < UInt32.MaxValue ? CreatedCount + 1 : 1);
+        }
+
+        public virtual void SendInitPosition()
+        {
+            string label = Host.Label;
+            SIMCONNECT_DATA_INITPOSITION initPosition = Host.BuildInitPosition();
+            Owner.CreateAiObject(label, initPosition, (Form1.RequestId)RequestId);
+            // Read right after the create call so it holds that call's packet id; SimConnect
+            // exceptions name the failing call by send id.
+            SentPacketId = Owner.Connection.GetLastSentPacketID();
+            State = LetterSet.LowerA;
+        }
+
+        public virtual void OnReplyReceived(uint objectId)
+        {
+            Owner.Log(string.Format(Phrases.Strings.A(), objectId, RequestId), Phrases.Strings.a());
+
+            ReceivedId = objectId;
+            // In state LowerB the created object is removed with FailureId instead of being
+            // applied to the host.
+            if (State == LetterSet.LowerB)
+            {
+                Owner.RemoveAiObject(objectId, (Form1.RequestId)FailureId);
+            }
+            else
+            {
+                Host.ApplyReceivedData(this);
+            }
+
+            CompletedCount = (uint)(CompletedCount < UInt32.MaxValue ? CompletedCount + 1 : 1);
+            Owner.UnregisterTask(this);
+        }
+
+        private static uint NextRequestId()
+        {
+            // Restarts at FirstRequestId on the first call and after 1999999 is issued.
+            uint next = lastIssuedId == 0 || LastRequestId == lastIssuedId ? FirstRequestId : lastIssuedId + 1;
+            return lastIssuedId = next;
+        }
+
+        public virtual void OnError(SimConnect connection, SIMCONNECT_RECV_EXCEPTION exception)
+        {
+            // Reported only outside state LowerB; unregistered either way.
+            if (LetterSet.LowerB != State)
+            {
+                HandleError(exception);
+            }
+            Owner.UnregisterTask(this);
+        }
+
+        protected string BuildErrorMessage(SIMCONNECT_RECV_EXCEPTION exception)
+        {
+            return Phrases.Strings.B() + Host.Label + Phrases.Strings.b() + GeoMath.GetExceptionName(exception) + Phrases.Strings.C();
+        }
+
+        protected void ReportError(SIMCONNECT_RECV_EXCEPTION exception)
+        {
+            Owner.Log(BuildErrorMessage(exception), Phrases.Strings.c());
+        }
+
+        protected void ShowError(SIMCONNECT_RECV_EXCEPTION exception)
+        {
+            new BriefingForm(BuildErrorMessage(exception) + Phrases.Strings.D()).Show(Owner);
+        }
+
+        protected void HandleError(SIMCONNECT_RECV_EXCEPTION exception)
+        {
+            ReportError(exception);
+            ShowError(exception);
+        }
+    }
+}

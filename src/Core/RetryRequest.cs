@@ -1,0 +1,55 @@
+using App.SimObjects;
+using Microsoft.FlightSimulator.SimConnect;
+using System;
+
+namespace Core
+{
+    public class RetryRequest : RequestBase
+    {
+        public bool AllowRetry;
+        public DateTime? LastRetryTime;
+        public uint RetryCount;
+
+        public RetryRequest(AircraftPosition host, bool allowRetry) : base(host)
+        {
+            this.AllowRetry = allowRetry;
+        }
+
+        public override void SendInitPosition()
+        {
+            LastRetryTime = null;
+
+            base.SendInitPosition();
+        }
+
+        public override void OnReplyReceived(uint objectId)
+        {
+            LastRetryTime = null;
+
+            base.OnReplyReceived(objectId);
+        }
+
+        public override void OnError(SimConnect connection, SIMCONNECT_RECV_EXCEPTION exception)
+        {
+            // With AllowRetry false and state not LowerB, the first 60 errors are logged and
+            // marked UpperB for retry, and the task stays registered.
+            if (!AllowRetry && LetterSet.LowerB != State && RetryCount < 60)
+            {
+                Owner.Log(string.Format(Phrases.Strings.Gg(), BuildErrorMessage(exception), RetryCount + 1), Phrases.Strings.c());
+                // The dialog appears once, on the 31st error; the log counts from 1.
+                if (30 == RetryCount)
+                {
+                    ShowError(exception);
+                }
+
+                RetryCount++;
+                LastRetryTime = DateTime.Now;
+                State = LetterSet.UpperB;
+            }
+            else
+            {
+                base.OnError(connection, exception);
+            }
+        }
+    }
+}

@@ -1,0 +1,88 @@
+using IxveRia;
+using Microsoft.FlightSimulator.SimConnect;
+using System;
+
+namespace Core
+{
+  /// <summary>
+  /// SimConnect user object placement manager.
+  /// </summary>
+  public class RetryingRequest : RequestBase
+  {
+    /// <summary>
+    /// Do not retry a failed placement?
+    /// </summary>
+    public bool suppressRetry;
+
+    /// <summary>
+    /// Time of the last failed placement attempt.
+    /// </summary>
+    public DateTime? lastRetryTime;
+
+    /// <summary>
+    /// Number of attempts to retry when SimConnect user object placement fails
+    /// </summary>
+    public uint retryCount;
+
+    /// <summary>
+    /// SimConnect user object placement manager.
+    /// </summary>
+    /// <param name="m">Request source class.</param>
+    /// <param name="n">Do not retry when placement fails.</param>
+    public RetryingRequest(global::Maneuvers.SimObject m, bool n) : base(m)
+    {
+      this.suppressRetry = n;
+    }
+
+    /// <summary>
+    /// Initialize SimConnect user object and place it on the map.
+    /// </summary>
+    public override void Send()
+    {
+      // Clearing the failure time marks the request as in flight again, not waiting for a retry.
+      this.lastRetryTime = null;
+      base.Send();
+    }
+
+    /// <summary>
+    /// SimConnect Path successful.
+    /// </summary>
+    /// <param name="m">SimConnect user object id successfully placed</param>
+    public override void Complete(uint m)
+    {
+      this.lastRetryTime = null;
+      base.Complete(m);
+    }
+
+    /// <summary>
+    /// SimConnect pass failed. Do nothing for a certain period of time before the next attempt.
+    /// </summary>
+    /// <param name="m">SimConnect Handle</param>
+    /// <param name="n">SimConnect Exception Information</param>
+    public override void HandleException(SimConnect m, SIMCONNECT_RECV_EXCEPTION n)
+    {
+      // Do not retry if retries are suppressed or the request was cancelled.
+      if (!this.suppressRetry && LaneCode.Tertiary != state && 60 > this.retryCount)
+      {
+        // The attempt number is shown starting from 1.
+        this.form.Log(String.Format(StringCatalog.Strings.Db(), this.BuildErrorText(n), (this.retryCount + 1)), StringCatalog.Strings.c(), false);
+
+        // The dialog appears once, on the 31st failure; other failures are only logged.
+        if (30 == this.retryCount)
+        {
+          this.ShowErrorDialog(n);
+        }
+
+        // After 60 failures the base handler reports the error and unregisters the request.
+        this.retryCount++;
+        this.lastRetryTime = DateTime.Now;
+        // Secondary together with lastRetryTime marks the request as waiting for the next attempt.
+        this.state = LaneCode.Secondary;
+      }
+      else
+      {
+        base.HandleException(m, n);
+      }
+    }
+  }
+}

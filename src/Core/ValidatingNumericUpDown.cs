@@ -1,0 +1,65 @@
+using System;
+using System.Windows.Forms;
+
+namespace Core
+{
+    /// <summary>
+    /// Typed text is parsed only when focus leaves or Enter is pressed, and the result is clamped
+    /// to Minimum..Maximum.
+    /// </summary>
+    public class ValidatingNumericUpDown : NumericUpDown
+    {
+        /// <summary>
+        /// Left empty so the base class does not validate the text by itself.
+        /// </summary>
+        protected override void ValidateEditText()
+        {
+        }
+
+        protected override void OnLeave(EventArgs t)
+        {
+            this.ApplyEditText();
+            base.OnLeave(t);
+        }
+
+        protected override void OnKeyDown(KeyEventArgs t)
+        {
+            if (t.KeyCode == Keys.Return)
+            {
+                // Enter is consumed here and never reaches base key handling.
+                t.SuppressKeyPress = true;
+
+                this.UserEdit = false;
+
+                this.ApplyEditText();
+            }
+            else
+            {
+                base.OnKeyDown(t);
+            }
+        }
+
+        private void ApplyEditText()
+        {
+            decimal parsed;
+
+            // Invariant culture, so '.' is the decimal point. Text that does not parse leaves
+            // Value unchanged. With Maximum 100, "250" becomes 100.
+            if (decimal.TryParse(this.Text, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out parsed))
+            {
+                if (parsed < this.Minimum)
+                {
+                    this.Value = this.Minimum;
+                }
+                else if (parsed > this.Maximum)
+                {
+                    this.Value = this.Maximum;
+                }
+                else
+                {
+                    this.Value = parsed;
+                }
+            }
+        }
+    }
+}
