@@ -58,7 +58,9 @@ namespace IxveRia
     {
         HospitalHeliport = 0,
         RescueSite = 1,
-        Location = 2
+        Location = 2,
+        Normal = 3,
+        LegPoint = 4
     }
 
     // to enumerate different phases

@@ -36,7 +36,7 @@ namespace Core
             // Rescans only when forced, or when no mission is running, the aircraft check passes,
             // and the aircraft has moved more than 10 since the last scan. A mission is nearby
             // when its start lies within 50.
-            if (ForceReload || (!form.FlightController.IsActive() && form.OwnAircraft.A(1) && (lastPosition == null || lastPosition.DistanceTo(((PositionBase)(form.OwnAircraft)).Position) > 10)))
+            if (ForceReload || (!form.FlightController.IsActive() && form.OwnAircraft.HoldsFor(1) && (lastPosition == null || lastPosition.DistanceTo(((PositionBase)(form.OwnAircraft)).Position) > 10)))
             {
 
                 nearbyMissions = new List<MissionDefJ>();
@@ -57,7 +57,7 @@ namespace Core
         /// While the panel is visible every mission is offered, otherwise only nearby ones. Start
         /// indexes into this same list.
         /// </summary>
-        public List<MissionDefJ> GetActiveMissions() { return form.IsPanelVisible() ? allMissions : nearbyMissions; }
+        public List<MissionDefJ> GetActiveMissions() { return form.IsPanelVisible ? allMissions : nearbyMissions; }
 
         public void Load()
         {
@@ -176,7 +176,7 @@ namespace Core
 
                             Mission.InitMissionDefStatic(form, Developer, AllMissionWaypoints);
 
-                            if (form.IsPanelVisible())
+                            if (form.IsPanelVisible)
                             {
                                 Mission.WriteToLog();
                             }

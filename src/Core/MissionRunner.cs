@@ -30,7 +30,7 @@ namespace Core
         {
             // The index refers to the list from GetActiveMissions, which depends on panel
             // visibility, so it must match the list the combo was filled from.
-            mission = form.MissionSource.GetActiveMissions()[form.SelectedMissionIndex()];
+            mission = form.MissionSource.GetActiveMissions()[form.SelectedMissionIndex];
             mission.WriteToLog();            // write to logfile when activated
             mission.InitMissionDefDynamic();  // initialize dynamic fields
 
@@ -54,7 +54,7 @@ namespace Core
         public void Stop()
         {
             mission = null;
-            form.GetRecordingSession().a();
+            form.GetRecordingSession.ClearQueue();
             ActiveDialog = null;
         }
 
@@ -101,12 +101,12 @@ namespace Core
             }
         }
 
-        public bool CanStart() { return form.LicenseValid && !this.IsActive() && !(-1 == form.SelectedMissionIndex()); }
+        public bool CanStart() { return form.LicenseValid && !this.IsActive() && !(-1 == form.SelectedMissionIndex); }
         public bool IsRunning() { return form.LicenseValid && this.IsActive(); }
         public bool IsIdle() { return form.LicenseValid && !this.IsActive(); }
 
         public void AdvanceTask() {
-            if(taskIndex < mission.Tasks.Count * form.OwnAircraft.a()-1)
+            if(taskIndex < mission.Tasks.Count * form.OwnAircraft.GetCounter()-1)
             {
                 taskIndex++;
                 GetCurrentTask().InitTaskDynamic();
@@ -140,7 +140,7 @@ namespace Core
 
         public void ShowDialog(string Text)
         {
-            form.GetRecordingSession().A(Phrases.Strings.FJ());
+            form.GetRecordingSession.PlaySound(Phrases.Strings.FJ());
             ActiveDialog = new DialogState(Text);
         }
 

@@ -37,7 +37,7 @@ namespace Core
 
         public void RegisterWith()
         {
-            form.GetRecordingSession().A(this);
+            form.GetRecordingSession.Enqueue(this);
         }
 
         public bool IsPhrase()
@@ -161,32 +161,32 @@ namespace Core
                 return Phrases.Strings.e();
             }
 
-            // The w() and X() prefixes switch FlightController.ua on and off and insert e().
+            // The w() and X() prefixes switch FlightController.IsSuspended on and off and insert e().
             if (name.StartsWith(Phrases.Strings.w()))
             {
-                form.FlightController.ua = true;
+                form.FlightController.IsSuspended = true;
                 return Phrases.Strings.e();
             }
 
             if (name.StartsWith(Phrases.Strings.X()))
             {
-                form.FlightController.ua = false;
+                form.FlightController.IsSuspended = false;
                 return Phrases.Strings.e();
             }
 
             if (Phrases.Strings.x() == name)
             {
-                return TextFormatter.FormatAngle(form.OwnAircraft.b());
+                return TextFormatter.FormatAngle(form.OwnAircraft.DurationMinutes());
             }
 
             if (Phrases.Strings.Y() == name)
             {
-                return TextFormatter.FormatAngle(form.FlightController.uc);
+                return TextFormatter.FormatAngle(form.FlightController.Distance);
             }
 
             if (Phrases.Strings.y() == name)
             {
-                return TextFormatter.FormatAngle(form.FlightController.ud);
+                return TextFormatter.FormatAngle(form.FlightController.Duration);
             }
 
             if (null == task)
@@ -379,11 +379,11 @@ namespace Core
 
             if (Phrases.Strings.aN() == kind)
             {
-                form.FlightController.A(argument);
+                form.FlightController.ShowDialog(argument);
             }
             else if (Phrases.Strings.aO() == kind)
             {
-                form.FlightController.a(argument);
+                form.FlightController.HideDialog(argument);
             }
         }
     }

@@ -45,10 +45,10 @@ namespace Core
 
         public override void Refresh()
         {
-            trailer.Position.A(Context.host.Position.A() + this.OffsetDistance() * Context.Position.d() * Math.Sin(GeoMath.ToRadians(this.OffsetAngle())));
-            trailer.Position.a(Context.host.Position.a() + this.OffsetDistance() * Context.Position.e() * Math.Cos(GeoMath.ToRadians(this.OffsetAngle())));
-            trailer.Position.B(Context.Position.B());
-            trailer.Position.b(this.TrailHeading());
+            trailer.Position.SetLatitude(Context.host.Position.GetLatitude() + this.OffsetDistance() * Context.Position.DegreesPerMeterLat() * Math.Sin(GeoMath.ToRadians(this.OffsetAngle())));
+            trailer.Position.SetLongitude(Context.host.Position.GetLongitude() + this.OffsetDistance() * Context.Position.DegreesPerMeterLon() * Math.Cos(GeoMath.ToRadians(this.OffsetAngle())));
+            trailer.Position.SetAltitude(Context.Position.GetAltitude());
+            trailer.Position.SetHeading(this.TrailHeading());
 
             // Repositions only once a simulator object exists; before that, only the stored
             // position changes.

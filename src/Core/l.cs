@@ -25,7 +25,7 @@ namespace Core
         public  Form1                  Owner;
         public  uint                   Id;
         public  Switch                 Airport;
-        public  AircraftGuidance       Guidance;
+        public  WaypointList           Guidance;
         private string              designation;
         private double              radius;
         private double              approachAngle;
@@ -50,7 +50,7 @@ namespace Core
         /// Position is written through its setters here. That works because its field initializer
         /// runs before this body. Route and Guidance start empty.
         /// </summary>
-        public AircraftTrack(Switch airport, string designation, double latitude, double longitude, double altitude, bool altitudeUnknown, double radius, double approachAngle, bool headingLocked, double lockedHeading, string marker, string light, string signal, string callsign, string type, Form1 owner, AircraftGuidance guidance)
+        public AircraftTrack(Switch airport, string designation, double latitude, double longitude, double altitude, bool altitudeUnknown, double radius, double approachAngle, bool headingLocked, double lockedHeading, string marker, string light, string signal, string callsign, string type, Form1 owner, WaypointList guidance)
         {
             Id              = nextId;
             Airport         = airport;
@@ -282,7 +282,7 @@ namespace Core
         /// </summary>
         public void ShowDetails()
         {
-            if (Owner.IsPanelVisible())
+            if (Owner.IsPanelVisible)
             {
                 Owner.Log((Phrases.Strings.fw() + Id).ToString(), Phrases.Strings.a());
                 Owner.Log(Phrases.Strings.fX() + Owner.GetModelNameById(Designation) + Phrases.Strings.CW() + Designation + Phrases.Strings.r(), Phrases.Strings.a());
@@ -334,13 +334,13 @@ namespace Core
             }
             // Only the track hosting the current flight gets the marshaller. Its signal then comes
             // from the UI selection.
-            AircraftMarshaller marshaller = Owner.CurrentFlight?.host.ik == this
+            AircraftMarshaller marshaller = Owner.CurrentFlight?.host.Aircraft == this
                         ? Owner.CurrentFlight
                         : null;
             // Without a marshaller, a running maneuver wants its own name, so it is kept as is.
             // Only an idle track falls back to the placement's Signal.
             string wantedSignal = marshaller != null
-                             ? Owner.SelectedSignalId()
+                             ? Owner.SelectedSignalId
                              : CurrentManeuver != null
                                  ? CurrentManeuver.Name
                                  : Signal;

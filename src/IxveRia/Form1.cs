@@ -1608,8 +1608,8 @@ namespace IxveRia
         {
             this.SetBusy(true);
 
-            this.SetStatusText(text.Replace(Phrases.Strings.cE(), placement.Label()));
-            this.Log(text.Replace(Phrases.Strings.cE(), placement.Title()), Phrases.Strings.a());
+            this.SetStatusText(text.Replace(Phrases.Strings.cE(), placement.Label));
+            this.Log(text.Replace(Phrases.Strings.cE(), placement.Title), Phrases.Strings.a());
 
             // Only user-started spawns save the current UI into StartPlacement. Automatic
             // activations pass false, so the user's last manual settings are what is restored
@@ -1823,7 +1823,7 @@ namespace IxveRia
             if (this.FlightController.ActiveDialog != null)
             {
                 this.dialogButton.Enabled = true;
-                this.dialogButton.Text = this.FlightController.ActiveDialog.A;
+                this.dialogButton.Text = this.FlightController.ActiveDialog.Text;
             }
             else
             {
@@ -2184,7 +2184,7 @@ namespace IxveRia
         private void RemovePlacement(AircraftTrack placement, string reason)
         {
             this.Log(
-                Phrases.Strings.cy() + placement.Title() + Phrases.Strings.CW() + reason + Phrases.Strings.C(),
+                Phrases.Strings.cy() + placement.Title + Phrases.Strings.CW() + reason + Phrases.Strings.C(),
                 Phrases.Strings.a());
             this.Placements.Remove(placement);
         }
@@ -2245,7 +2245,7 @@ namespace IxveRia
 
         private void LoadPlacementSettings(AircraftTrack placement)
         {
-            this.Log(Phrases.Strings.DB() + placement.Title() + Phrases.Strings.Db(), Phrases.Strings.a());
+            this.Log(Phrases.Strings.DB() + placement.Title + Phrases.Strings.Db(), Phrases.Strings.a());
             this.modelComboBox.SelectedValue = placement.Designation;
             this.radiusUpDown.Value = (decimal) placement.Radius;
             this.approachAngleUpDown.Value = (decimal) placement.ApproachAngle;
@@ -2262,7 +2262,7 @@ namespace IxveRia
 
         public void SavePlacementSettings(AircraftTrack placement)
         {
-            this.Log(Phrases.Strings.DC() + placement.Title() + Phrases.Strings.aT(), Phrases.Strings.a());
+            this.Log(Phrases.Strings.DC() + placement.Title + Phrases.Strings.aT(), Phrases.Strings.a());
             placement.Designation = this.modelComboBox.SelectedValue.ToString();
             placement.Radius = (double) this.radiusUpDown.Value;
             placement.ApproachAngle = (double) this.approachAngleUpDown.Value;

@@ -82,17 +82,17 @@ namespace IxveRia
 
         public bool Fires()
         {
-            double distanceNm = Core.GeoMath.MetersToNauticalMiles(Waypoint.POS.A(m_Dialog.Form.OwnAircraft.Position));
+            double distanceNm = Core.GeoMath.MetersToNauticalMiles(Waypoint.POS.DistanceTo(m_Dialog.Form.OwnAircraft.Position));
             bool fires = false;
 
             if (CompletedTask.IsCompleted)
             {
                 switch (this.Reference)
                 {
-                    // Fires only on crossings: ToThreshold when moving from at or inside Value to
+                    // Fires only on crossings: FromWaypoint when moving from at or inside Value to
                     // beyond it, ToWaypoint the reverse. Example: with Value 2, previous 2.1 and
                     // now 1.9, ToWaypoint fires.
-                    case TriggerReference.ToThreshold:
+                    case TriggerReference.FromWaypoint:
                         fires = m_PrevDist_NM.HasValue && m_PrevDist_NM.Value <= Value && distanceNm > Value;
                         break;
                     case TriggerReference.ToWaypoint:

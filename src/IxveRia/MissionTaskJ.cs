@@ -152,7 +152,7 @@ namespace IxveRia
             {
                 // Recomputed from the live position on each read, unlike the distance stored by
                 // Update.
-                return GeoMath.MetersToNauticalMiles(Waypoint.POS.A(Form.OwnAircraft.Position));
+                return GeoMath.MetersToNauticalMiles(Waypoint.POS.DistanceTo(Form.OwnAircraft.Position));
             }
         }
 
@@ -228,19 +228,19 @@ namespace IxveRia
 
         public double HeliDistToWaypoint_NM
         {
-            get { return GeoMath.MetersToNauticalMiles(Waypoint.POS.A(Form.OwnAircraft.Position)); }
+            get { return GeoMath.MetersToNauticalMiles(Waypoint.POS.DistanceTo(Form.OwnAircraft.Position)); }
         }
 
         protected double DistToNextWaypoint_NM
         {
             // -1 when there is no next task.
-            get { return NextTask != null ? GeoMath.MetersToNauticalMiles(Waypoint.POS.A(NextTask.Waypoint.POS)) : -1; }
+            get { return NextTask != null ? GeoMath.MetersToNauticalMiles(Waypoint.POS.DistanceTo(NextTask.Waypoint.POS)) : -1; }
         }
 
         protected double DistToPrevWaypoint_NM
         {
             // -1 for the first task.
-            get { return PrevTask != null ? GeoMath.MetersToNauticalMiles(Waypoint.POS.A(PrevTask.Waypoint.POS)) : -1; }
+            get { return PrevTask != null ? GeoMath.MetersToNauticalMiles(Waypoint.POS.DistanceTo(PrevTask.Waypoint.POS)) : -1; }
         }
 
         public virtual void WriteToLog()
@@ -249,7 +249,7 @@ namespace IxveRia
             Form.Log(Phrases.Strings.Ft() + ID, Phrases.Strings.a());
             Form.Log(Phrases.Strings.FU() + TaskClassID, Phrases.Strings.a());
             Form.Log(Phrases.Strings.Fu() + Waypoint.ID + Phrases.Strings.Fr(), Phrases.Strings.a());
-            Form.Log(string.Format(Phrases.Strings.FV(), Form.FlightController.ua), Phrases.Strings.a());
+            Form.Log(string.Format(Phrases.Strings.FV(), Form.FlightController.IsSuspended), Phrases.Strings.a());
             if (NextTask != null)
             {
                 Form.Log(string.Format(Phrases.Strings.Fv(), DistToNextWaypoint_NM), Phrases.Strings.a());
@@ -299,14 +299,14 @@ namespace IxveRia
             // Shifted before measuring, so WaypointToDistPassed compares this update with the
             // previous one.
             m_PrevWaypointDist_NM = m_WaypointDist_NM;
-            m_WaypointDist_NM = GeoMath.MetersToNauticalMiles(Waypoint.POS.A(Form.OwnAircraft.Position));
+            m_WaypointDist_NM = GeoMath.MetersToNauticalMiles(Waypoint.POS.DistanceTo(Form.OwnAircraft.Position));
         }
 
         public string ShortDescription
         {
             get
             {
-                string NativeUnitsFlag = Form.FlightController.ua ? Phrases.Strings.cC() : Phrases.Strings.e();
+                string NativeUnitsFlag = Form.FlightController.IsSuspended ? Phrases.Strings.cC() : Phrases.Strings.e();
                 string WaypointDistStr = Waypoint.IsVisible ? Waypoint.BearingDistance + Phrases.Strings.Fl() : Phrases.Strings.e();
                 string FSUserWaypointIDStr = Waypoint.FSUserWaypointID != null ? Phrases.Strings.CW() + Waypoint.FSUserWaypointID + Phrases.Strings.r() : Phrases.Strings.e();
                 return WaypointDistStr + NativeUnitsFlag + Phrases.Strings.BM() + TaskClassID + Phrases.Strings.FX() + Waypoint.ID + FSUserWaypointIDStr;
@@ -326,7 +326,7 @@ namespace IxveRia
             // the last line that actually played, not the last request.
             if (PrevPlayTime == null || (TimeNow - PrevPlayTime.Value).TotalSeconds >= MinIntervalInSec)
             {
-                if (!Form.GetRecordingSession().b() || 0 == MinIntervalInSec)
+                if (!Form.GetRecordingSession.IsBusy || 0 == MinIntervalInSec)
                 {
                     PlayLine(Line);
                     PrevPlayTime = TimeNow;

@@ -64,7 +64,7 @@ namespace IxveRia
             if (HasPatientDropoff)
             {
                 GetDialogByID(Phrases.Strings.Gr()).LogDialog();
-                Form.FlightController.ua = false;
+                Form.FlightController.IsSuspended = false;
             }
         }
 
@@ -124,7 +124,7 @@ namespace IxveRia
             }
             else if (Phrases.Strings.fC() == State)
             {
-                if (HeliDistToWaypoint_NM < GetEnvNumber(Phrases.Strings.GT()) || Form.FlightController.B(Phrases.Strings.Gt()))
+                if (HeliDistToWaypoint_NM < GetEnvNumber(Phrases.Strings.GT()) || Form.FlightController.IsDialogDismissed(Phrases.Strings.Gt()))
                 {
                     PlayLine(Phrases.Strings.GU());
                     GetDialogByID(Phrases.Strings.GQ()).Show();
@@ -135,7 +135,7 @@ namespace IxveRia
             {
                 // Also requires the difference between D(Waypoint.POS) and C(), after
                 // Normalize180, to be under 10 in magnitude.
-                if (HeliDistToWaypoint_NM < GetEnvNumber(Phrases.Strings.Gu()) && Math.Abs(GeoMath.Normalize180(Heli.Position.D(Waypoint.POS) - Heli.Position.C())) < 10)
+                if (HeliDistToWaypoint_NM < GetEnvNumber(Phrases.Strings.Gu()) && Math.Abs(GeoMath.Normalize180(Heli.Position.CompassBearingTo(Waypoint.POS) - Heli.Position.GetHeading())) < 10)
                 {
                     GetDialogByID(Phrases.Strings.Gq()).Show();
                     State = Phrases.Strings.GV();
@@ -146,7 +146,7 @@ namespace IxveRia
                 if (Heli.HoldsFor(1) && HeliDistToWaypoint_NM < 20)
                 {
                     // Stored before the dialogs show, so the value is set when they run.
-                    Form.FlightController.uc = Form.OwnAircraft.DurationMinutes();
+                    Form.FlightController.Distance = Form.OwnAircraft.DurationMinutes();
                     GetDialogByID(Phrases.Strings.GR()).Show();
                     if (HasPatientDropoff)
                     {

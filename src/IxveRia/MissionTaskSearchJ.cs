@@ -53,7 +53,7 @@ namespace IxveRia
             else if (Phrases.Strings.GY() == State)
             {
                 // Tested before the outer-radius check, so completion wins when both could hold.
-                if (HeliDistToWaypoint_NM < GetEnvNumber(Phrases.Strings.Gy()) || Form.FlightController.B(Phrases.Strings.Gt()))
+                if (HeliDistToWaypoint_NM < GetEnvNumber(Phrases.Strings.Gy()) || Form.FlightController.IsDialogDismissed(Phrases.Strings.Gt()))
                 {
                     PlayLine(Phrases.Strings.GU());
                     GetDialogByID(Phrases.Strings.GW()).Show();

@@ -33,7 +33,7 @@ namespace IxveRia
             if(HasPatientPickup)
             {
                 GetDialogByID(Strings.gA()).LogDialog();
-                Form.FlightController.ua = true;
+                Form.FlightController.IsSuspended = true;
             }
 
             if(IsFirstTask)
@@ -84,14 +84,14 @@ namespace IxveRia
                 if(!Form.OwnAircraft.IsEnabled())
                 {
                     PlayLine(Strings.gE());
-                    Form.FlightController.ud = Form.OwnAircraft.DurationMinutes();
+                    Form.FlightController.Duration = Form.OwnAircraft.DurationMinutes();
 
                     GetDialogByID(Strings.gb()).Show();
 
                     IsCompleted = true;
                     State = Strings.Fz();
                 }
-                else if(Form.FlightController.B(Strings.ge()))
+                else if(Form.FlightController.IsDialogDismissed(Strings.ge()))
                 {
                     PlayLine(Strings.gE());
                     GetDialogByID(Strings.gB()).Show();

@@ -60,12 +60,12 @@ namespace IxveRia
             // If specified distance is too big
             if (PlaysBeginArrival && !HasArrival &&
                 SpecifiedDist > MinimumDist &&
-                !Environment.a(Strings.Gn()))
+                !Environment.IsEnabled(Strings.Gn()))
             {
                 Form.Log(string.Format(Strings.GO(), new object[] { ID, SpecifiedDist, DistToPrevWaypoint_NM, MinimumDist }), Strings.a());
                 // Written with the invariant culture so the decimal separator is '.' whatever the
                 // system locale.
-                Environment.A(Strings.Gn(), MinimumDist.ToString(System.Globalization.CultureInfo.InvariantCulture), false);
+                Environment.Set(Strings.Gn(), MinimumDist.ToString(System.Globalization.CultureInfo.InvariantCulture), false);
             }
         }
 
@@ -128,7 +128,7 @@ namespace IxveRia
             }
             else if(Strings.fC() == State)          // Arrival called out?
             {
-                if(HeliDistToWaypoint_NM < GetEnvNumber(Strings.GT()) || Form.FlightController.B(Strings.Gt()))
+                if(HeliDistToWaypoint_NM < GetEnvNumber(Strings.GT()) || Form.FlightController.IsDialogDismissed(Strings.Gt()))
                 {
                     PlayLine(Strings.GU());
 
@@ -370,8 +370,8 @@ namespace IxveRia
         {
             get
             {
-                double GuidanceDist = Environment.b(Strings.gV());
-                double SuspendDist = Environment.b(Strings.gv());
+                double GuidanceDist = Environment.GetDouble(Strings.gV());
+                double SuspendDist = Environment.GetDouble(Strings.gv());
 
 
                 double HeliAlt = Form.OwnAircraft.TrueHeading;
@@ -398,7 +398,7 @@ namespace IxveRia
             get
             {
                 // Max comfort distance in meters
-                double MaxCommfortDistMeter = Environment.b(Strings.gW());
+                double MaxCommfortDistMeter = Environment.GetDouble(Strings.gW());
 
                 double HeliDistFromRescueSite_M = Waypoint.POS.DistanceTo(Form.OwnAircraft.Position);
 

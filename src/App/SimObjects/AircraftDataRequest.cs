@@ -8,7 +8,7 @@ namespace App.SimObjects
     {
         public AircraftTrack Aircraft;
 
-        public AircraftDataRequest(AircraftTrack track, bool allowRetry, Form1 form) : base(Phrases.Strings.Hf(), track.Position.b(), track.AltitudeUnknown(), form)
+        public AircraftDataRequest(AircraftTrack track, bool allowRetry, Form1 form) : base(Phrases.Strings.Hf(), track.Position.Clone(), track.AltitudeUnknown, form)
         {
             Aircraft = track;
             // The request registers itself with the form in its base constructor, so this
@@ -29,10 +29,10 @@ namespace App.SimObjects
             base.OnDataReceived(data);
 
             Form1.GroundPosition position = (Form1.GroundPosition)data.dwData[0];
-            Position.A(position.Latitude);
-            Position.a(position.Longitude);
-            Position.B(position.Altitude);
-            Position.b(position.Heading);
+            Position.SetLatitude(position.Latitude);
+            Position.SetLongitude(position.Longitude);
+            Position.SetAltitude(position.Altitude);
+            Position.SetHeading(position.Heading);
 
             // Position is filled first, so a new marshaller sees the received values.
             if (JustInitialized)

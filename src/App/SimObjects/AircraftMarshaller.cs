@@ -101,12 +101,12 @@ namespace App.SimObjects
 
         private double? clampedApproachAngleCache;
 
-        public AircraftMarshaller(AircraftDataRequest request, IxveRia.Form1 owner) : base(request.Aircraft.GetModelId(), request.Aircraft.Location.Clone(), request.Aircraft.IsOnGround(), owner)
+        public AircraftMarshaller(AircraftDataRequest request, IxveRia.Form1 owner) : base(request.Aircraft.Designation, request.Aircraft.Position.Clone(), request.Aircraft.AltitudeUnknown, owner)
         {
             host = request;
-            request.Aircraft.HasMarshaller = true;
+            request.Aircraft.IsActive = true;
 
-            if (owner.HeadingEnabled) { Heading = owner.GetHeadingValue(); }
+            if (owner.HeadingEnabled) { Heading = owner.GetHeadingValue; }
             SetPhase(IxveRia.Phase.OnGND);
 
             new InitialRequest(this);
@@ -114,7 +114,7 @@ namespace App.SimObjects
 
         public double HasObject()
         {
-            return host.Aircraft.Location.GetAltitude();
+            return host.Aircraft.Position.GetAltitude();
         }
 
         public override void ApplyReceivedData(RequestBase request)
@@ -124,9 +124,9 @@ namespace App.SimObjects
             RequestAircraftData();
         }
 
-        public string Reposition()
+        public void Reposition()
         {
-            return host.Aircraft.GetInfo();
+            host.Aircraft.ShowDetails();
         }
 
         private void UpdateMarker()
@@ -145,7 +145,7 @@ namespace App.SimObjects
                 }
             }
 
-            string text = Owner.SelectedMarkerId();
+            string text = Owner.SelectedMarkerId;
             bool canStart = PatternBase.CanStart(text, Owner);
             // A running pattern is stopped when the selection changes or can no longer start. A
             // new one is created only when the selection differs from bL() and can start.
@@ -190,7 +190,7 @@ namespace App.SimObjects
                 }
             }
 
-            string lightId = Owner.SelectedLightId();
+            string lightId = Owner.SelectedLightId;
             bool canStart = SimplePattern.CanStart(lightId, Owner);
             if ((lightPattern != null && (lightPattern.Kind != lightId || !canStart)) || (lightPattern == null && Phrases.Strings.bL() != lightId && canStart))
             {
@@ -233,12 +233,12 @@ namespace App.SimObjects
                 StopLight();
             }
 
-            // The link is released only when the linked object is on the ground.
-            if (host.Aircraft.LinkedObject != null)
+            // A maneuver that needs the marshaller (kind Off) goes with it.
+            if (host.Aircraft.CurrentManeuver != null)
             {
-                if (host.Aircraft.LinkedObject.CurrentPhase == IxveRia.Phase.OnGND)
+                if (host.Aircraft.CurrentManeuver.Kind == Toggle.Off)
                 {
-                    host.Aircraft.ReleaseLink();
+                    host.Aircraft.ClearManeuver();
                 }
             }
             base.Spawn();
@@ -260,7 +260,7 @@ namespace App.SimObjects
             Position.SetHeading(record.Speed);
             // The marshaller is repositioned only when an input recorded by UpdatePosition has
             // changed, not on every visual frame.
-            if (Owner.GetAltitudeValue() != lastAltitudeValue || Heading != lastHeading || host.Position.GetHeading() != lastHostHeading || ObjectId != lastObjectId)
+            if (Owner.GetAltitudeValue != lastAltitudeValue || Heading != lastHeading || host.Position.GetHeading() != lastHostHeading || ObjectId != lastObjectId)
             {
                 UpdatePosition();
                 if (markerPattern != null)
@@ -272,9 +272,9 @@ namespace App.SimObjects
                     lightPattern.Refresh();
                 }
 
-                if (host.Aircraft.LinkedObject != null)
+                if (host.Aircraft.CurrentManeuver != null)
                 {
-                    host.Aircraft.LinkedObject.Refresh();
+                    host.Aircraft.CurrentManeuver.Refresh();
                 }
             }
         }
@@ -283,7 +283,7 @@ namespace App.SimObjects
         {
             // The inputs are recorded first so that OnDataReceived compares against the values
             // actually used.
-            lastAltitudeValue = Owner.GetAltitudeValue();
+            lastAltitudeValue = Owner.GetAltitudeValue;
             lastHeading = Heading;
             lastHostHeading = host.Position.GetHeading();
             lastObjectId = ObjectId;
@@ -291,8 +291,8 @@ namespace App.SimObjects
             // The marshaller stands GetAltitudeValue() metres from the host along the reciprocal
             // heading. At a reciprocal of 90 degrees, sin is 1 and cos is 0, so the whole offset
             // goes into latitude.
-            Position.SetLatitude(HostPosition().GetLatitude() + Owner.GetAltitudeValue() * HostPosition().DegreesPerMeterLat() * Math.Sin(GeoMath.ToRadians(ReciprocalHeading())));
-            Position.SetLongitude(HostPosition().GetLongitude() + Owner.GetAltitudeValue() * HostPosition().DegreesPerMeterLon() * Math.Cos(GeoMath.ToRadians(ReciprocalHeading())));
+            Position.SetLatitude(HostPosition().GetLatitude() + Owner.GetAltitudeValue * HostPosition().DegreesPerMeterLat() * Math.Sin(GeoMath.ToRadians(ReciprocalHeading())));
+            Position.SetLongitude(HostPosition().GetLongitude() + Owner.GetAltitudeValue * HostPosition().DegreesPerMeterLon() * Math.Cos(GeoMath.ToRadians(ReciprocalHeading())));
 
             base.Reposition();
         }
@@ -343,7 +343,7 @@ namespace App.SimObjects
                 }
             }
 
-            string text = Owner.SelectedModelId();
+            string text = Owner.SelectedModelId;
             if (Label != text)
             {
                 ApplyModel(text);
@@ -492,7 +492,7 @@ namespace App.SimObjects
 
         private void UpdateHeading()
         {
-            if (Owner.HeadingEnabled) { Heading = Owner.GetHeadingValue(); return; } // If enabled, uses sim heading for synchrony
+            if (Owner.HeadingEnabled) { Heading = Owner.GetHeadingValue; return; } // If enabled, uses sim heading for synchrony
             TrackedAircraft eRagdoll = Owner.OwnAircraft;
 
             // On the ground the target only changes while HoldsFor(0.0) holds. Otherwise the last
@@ -518,7 +518,7 @@ namespace App.SimObjects
                 headingInitialized = true;
                 return;
             }
-            if ((Phase() == IxveRia.Phase.OnGND && Owner.OwnAircraft.HoldsFor(15.0)) || (IxveRia.Phase.Enroute == Phase() && (!Owner.IsAnnouncerEnabled() || GroundDistance() > 3000.0)))
+            if ((Phase() == IxveRia.Phase.OnGND && Owner.OwnAircraft.HoldsFor(15.0)) || (IxveRia.Phase.Enroute == Phase() && (!Owner.IsAnnouncerEnabled || GroundDistance() > 3000.0)))
             {
                 // The first eased tick only stamps the time, because there is no elapsed interval
                 // to scale by yet.
@@ -560,7 +560,7 @@ namespace App.SimObjects
         {
             // A wave-off needs Landing phase, more than 5 m of ground distance, and a warning held
             // continuously for longer than waveOffDelay (2 s).
-            if (!waveOffActive && Owner.IsValidated() && IsLanding(Phase()) && GroundDistance() > 5.0 && warningActive && warningStart.HasValue && (DateTime.Now - warningStart.Value).TotalSeconds > waveOffDelay)
+            if (!waveOffActive && Owner.IsValidated && IsLanding(Phase()) && GroundDistance() > 5.0 && warningActive && warningStart.HasValue && (DateTime.Now - warningStart.Value).TotalSeconds > waveOffDelay)
             {
                 waveOffActive = true;
                 Owner.SetStatusText(Phrases.Strings.Hj() + warningText);
@@ -568,7 +568,7 @@ namespace App.SimObjects
             }
             // Once set, a wave-off survives the warning clearing. It ends only when validation is
             // lost or the phase leaves Landing.
-            if (waveOffActive && (!Owner.IsValidated() || !IsLanding(Phase())))
+            if (waveOffActive && (!Owner.IsValidated || !IsLanding(Phase())))
             {
                 waveOffActive = false;
                 Owner.SetStatusText(Phrases.Strings.e());
@@ -746,7 +746,7 @@ namespace App.SimObjects
                     this.AddReason(DescribeBearing());
                     // MoveBack applies while the aircraft is over 1.5 m from the host but closer
                     // to the marshaller than the GetAltitudeValue() offset.
-                    if (GroundDistance() > LandingDistance && this.DistanceToAircraft() < Owner.GetAltitudeValue())
+                    if (GroundDistance() > LandingDistance && this.DistanceToAircraft() < Owner.GetAltitudeValue)
                     {
                         CurrentAnimation = IxveRia.Animation.MoveBack;
                     }
@@ -860,7 +860,7 @@ namespace App.SimObjects
                 return;
             }
             Owner.SavePlacementSettings(host.Aircraft);
-            if (host.Aircraft.PlacementMode == Switch.On)
+            if (host.Aircraft.Airport == Switch.On)
             {
                 Owner.SavePlacementSettings(Owner.StartPlacement);
             }
@@ -891,9 +891,9 @@ namespace App.SimObjects
                         {
                             this.lightPattern.Advance(this.HasObject());
                         }
-                        if (this.host.Aircraft.LinkedObject != null)
+                        if (this.host.Aircraft.CurrentManeuver != null)
                         {
-                            this.host.Aircraft.LinkedObject.SetAltitude(this.HasObject());
+                            this.host.Aircraft.CurrentManeuver.SetRate(this.HasObject());
                         }
                     }
                     if (this.host.Position.GetAltitude() < this.HasObject() - 0.1)
@@ -953,7 +953,7 @@ namespace App.SimObjects
             }
             UpdateLight();
             UpdateMarker();
-            host.Aircraft.SetUpdated(true);
+            host.Aircraft.UpdateManeuver(true);
             UpdateStatus();
             // This is set last so the first-tick log and the skipped steps apply exactly once.
             if (!hasTicked)
@@ -978,8 +978,8 @@ namespace App.SimObjects
             state.Longitude = 0.0;
             state.Altitude = (uint)CurrentAnimation;
             state.Heading = GetAnimationOffset();
-            state.Bank = Owner.GetStepSize();
-            state.Speed = (Owner.IsPanelVisible() ? 1u : 0u);
+            state.Bank = Owner.GetStepSize;
+            state.Speed = (Owner.IsPanelVisible ? 1u : 0u);
             state.VerticalSpeed = RollOffset;
             Owner.Connection.SetDataOnSimObject(IxveRia.Form1.DataDefinition.SecondaryState, SimConnect.SIMCONNECT_OBJECT_ID_USER, SIMCONNECT_DATA_SET_FLAG.DEFAULT, state);
         }
@@ -1021,7 +1021,7 @@ namespace App.SimObjects
             {
                 // This is the cotangent of GetSpeedValue() degrees: 3 gives about 19.08. A value
                 // of 0 gives positive infinity.
-                focalFactorCache = 1.0 / Math.Tan(GeoMath.ToRadians(Owner.GetSpeedValue()));
+                focalFactorCache = 1.0 / Math.Tan(GeoMath.ToRadians(Owner.GetSpeedValue));
             }
             return focalFactorCache.Value;
         }
@@ -1088,7 +1088,7 @@ namespace App.SimObjects
                 // about 2.86 degrees, so with 3 the error is about -0.14.
                 double num = Owner.OwnAircraft.Position.DistanceTo(this.ProjectedPosition());
                 double num2 = GeoMath.ToDegrees(Math.Atan2(this.HeightAboveGround(), num));
-                approachAngleErrorCache = num2 - Owner.GetSpeedValue();
+                approachAngleErrorCache = num2 - Owner.GetSpeedValue;
             }
             return approachAngleErrorCache.Value;
         }
@@ -1103,9 +1103,9 @@ namespace App.SimObjects
                 // that value. As an elevation (error plus GetSpeedValue()) the target is the
                 // larger of GetSpeedValue() - 5 and 5 degrees. So 3 gives a target error of 2, and
                 // 12 gives -5.
-                if (this.Owner.GetSpeedValue() - -targetApproachAngleCache.Value < num)
+                if (this.Owner.GetSpeedValue - -targetApproachAngleCache.Value < num)
                 {
-                    targetApproachAngleCache = -(this.Owner.GetSpeedValue() - num);
+                    targetApproachAngleCache = -(this.Owner.GetSpeedValue - num);
                 }
             }
             return targetApproachAngleCache.Value;
@@ -1119,9 +1119,9 @@ namespace App.SimObjects
                 // This floor keeps the minimum elevation at 4 degrees or more. With
                 // GetSpeedValue() 3, the target 2 first gives -3, which is raised to 1. With 12,
                 // the target -5 first gives -10, which is raised to -8.
-                if (this.Owner.GetSpeedValue() - -minApproachAngleCache.Value < 4.0)
+                if (this.Owner.GetSpeedValue - -minApproachAngleCache.Value < 4.0)
                 {
-                    minApproachAngleCache = -(this.Owner.GetSpeedValue() - 4.0);
+                    minApproachAngleCache = -(this.Owner.GetSpeedValue - 4.0);
                 }
             }
             return minApproachAngleCache.Value;

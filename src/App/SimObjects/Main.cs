@@ -292,7 +292,7 @@ public class PatternManager
 				// The loop ends once the height offset d·tan(angle) passes 500 ft (152.4 m), so
 				// GetSpeedValue() must give an angle with a positive tangent for it to stop. At 3°
 				// no target lies beyond about 2,908 m.
-				while (global::App.SimObjects.OrbitTarget.TangentOffset(distance, this.GetHost().GetSpeedValue()) <= GeoMath.FeetToMeters(500.0))
+				while (global::App.SimObjects.OrbitTarget.TangentOffset(distance, this.GetHost().GetSpeedValue) <= GeoMath.FeetToMeters(500.0))
 				{
 					this.targets.Add(new global::App.SimObjects.OrbitTarget(distance, this, this.GetHost()));
 					// Spacing grows with the square root of distance but never drops below 60 m.
@@ -366,11 +366,11 @@ namespace App.SimObjects
 			// ToBearingFromMath turns the compass heading into a math angle, so sin drives
 			// latitude and cos drives longitude. Heading 0 moves the point only north, and heading
 			// 90 moves it only east.
-			this.Position.SetLatitude(marshaller.ProjectedPosition().GetLatitude() + this.distance * marshaller.Position.DegreesLatitudePerMeter() * Math.Sin(Core.GeoMath.ToRadians(Core.GeoMath.ToBearingFromMath(marshaller.Heading))));
-			this.Position.SetLongitude(marshaller.ProjectedPosition().GetLongitude() + this.distance * marshaller.Position.DegreesLongitudePerMeter() * Math.Cos(Core.GeoMath.ToRadians(Core.GeoMath.ToBearingFromMath(marshaller.Heading))));
+			this.Position.SetLatitude(marshaller.ProjectedPosition().GetLatitude() + this.distance * marshaller.Position.DegreesPerMeterLat() * Math.Sin(Core.GeoMath.ToRadians(Core.GeoMath.ToBearingFromMath(marshaller.Heading))));
+			this.Position.SetLongitude(marshaller.ProjectedPosition().GetLongitude() + this.distance * marshaller.Position.DegreesPerMeterLon() * Math.Cos(Core.GeoMath.ToRadians(Core.GeoMath.ToBearingFromMath(marshaller.Heading))));
 			// Height rises by distance·tan(angle), so a target 300 m out at 3° sits about 15.7 m
 			// above the projected position.
-			this.Position.SetAltitude((marshaller.ProjectedPosition().GetAltitude() + this.HeightOffset()) * AppSettings.OwnAircraft.GetCounter());
+			this.Position.SetAltitude((marshaller.ProjectedPosition().GetAltitude() + this.HeightOffset()) * this.Owner.OwnAircraft.GetCounter());
 			this.Position.SetHeading(this.manager.GetHost().CurrentFlight.Heading);
 		}
 		public static double TangentOffset(double distance, double angle)
@@ -382,7 +382,7 @@ namespace App.SimObjects
 		[global::System.Runtime.CompilerServices.SpecialName]
 		double HeightOffset()
 		{
-			return TangentOffset(this.distance, this.manager.GetHost().GetSpeedValue());
+			return TangentOffset(this.distance, this.manager.GetHost().GetSpeedValue);
 		}
 	}
 }
@@ -493,7 +493,7 @@ namespace Core
 		{
 			if (kind == Phrases.Strings.bP())
 			{
-				return new StandardPattern(kind, context);
+				return new Core.TrailingPattern(kind, context);
 			}
 			return default(SimplePattern);
 		}
@@ -501,7 +501,7 @@ namespace Core
 		public static bool CanStart(string kind, global::IxveRia.Form1 host)
 		{
 			// The kind is not consulted here.
-			return !host.IsOwnAircraftReady();
+			return !host.IsOwnAircraftReady;
 		}
 	}
 }
@@ -604,7 +604,7 @@ namespace Core
 		{
 			// Only the bM() kind depends on the own-aircraft state; every other kind may always
 			// start.
-			return !(Phrases.Strings.bM() == kind) || !host.IsOwnAircraftReady();
+			return !(Phrases.Strings.bM() == kind) || !host.IsOwnAircraftReady;
 		}
 	}
 
@@ -701,14 +701,14 @@ namespace App.SimObjects
 		[global::System.Runtime.CompilerServices.SpecialName]
 		double Spacing()
 		{
-			return this.Context.Owner.GetAltitudeFactor();
+			return this.Context.Owner.GetAltitudeFactor;
 		}
 
 		void PlaceMarker(int index)
 		{
 			AircraftPosition marker = this.markers[index];
-			marker.Position.SetLatitude(this.Context.host.Position.GetLatitude() + this.Spacing() * this.Context.Position.DegreesLatitudePerMeter() * Math.Sin(global::Core.GeoMath.ToRadians(this.GetBearing(index))));
-			marker.Position.SetLongitude(this.Context.host.Position.GetLongitude() + this.Spacing() * this.Context.Position.DegreesLongitudePerMeter() * Math.Cos(global::Core.GeoMath.ToRadians(this.GetBearing(index))));
+			marker.Position.SetLatitude(this.Context.host.Position.GetLatitude() + this.Spacing() * this.Context.Position.DegreesPerMeterLat() * Math.Sin(global::Core.GeoMath.ToRadians(this.GetBearing(index))));
+			marker.Position.SetLongitude(this.Context.host.Position.GetLongitude() + this.Spacing() * this.Context.Position.DegreesPerMeterLon() * Math.Cos(global::Core.GeoMath.ToRadians(this.GetBearing(index))));
 			marker.Position.SetAltitude(this.Context.Position.GetAltitude());
 			marker.Position.SetHeading(this.GetHeading(index));
 			if (marker.HasObject())

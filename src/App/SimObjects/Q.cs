@@ -117,7 +117,7 @@ namespace App.SimObjects
         /// </summary>
         private double OffsetDistance
         {
-            get => vessel.Owner.GetAltitudeFactor() + 3;
+            get => vessel.Owner.GetAltitudeFactor + 3;
         }
 
         /// <summary>
