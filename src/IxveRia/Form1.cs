@@ -247,8 +247,8 @@ namespace IxveRia
                 new ComboItemMarshaller(Phrases.Strings.bh(), Phrases.Strings.bI()),
                 new ComboItemMarshaller(Phrases.Strings.bi(), Phrases.Strings.bJ())
             };
-            this.modelComboBox.DisplayMember = Phrases.Strings.bj();
-            this.modelComboBox.ValueMember = Phrases.Strings.bK();
+            this.modelComboBox.DisplayMember = nameof(ComboItemMarshaller.Text);
+            this.modelComboBox.ValueMember = nameof(ComboItemMarshaller.ModelID);
             this.modelComboBox.DataSource = comboBoxDataSource;
             this.modelComboBox.SelectedValue = Phrases.Strings.bA();
             this.modelComboBox.DropDownStyle = ComboBoxStyle.DropDownList;
@@ -266,8 +266,8 @@ namespace IxveRia
                 new ComboItemMarker(Phrases.Strings.bn(), Phrases.Strings.bn()),
                 new ComboItemMarker(Phrases.Strings.bO(), Phrases.Strings.bO())
             };
-            this.markerComboBox.DisplayMember = Phrases.Strings.bj();
-            this.markerComboBox.ValueMember = Phrases.Strings.bo();
+            this.markerComboBox.DisplayMember = nameof(ComboItemMarker.Text);
+            this.markerComboBox.ValueMember = nameof(ComboItemMarker.MarkerID);
             this.markerComboBox.DataSource = comboBoxDataSource;
             this.markerComboBox.SelectedValue = Phrases.Strings.bL();
             this.markerComboBox.DropDownStyle = ComboBoxStyle.DropDownList;
@@ -280,8 +280,8 @@ namespace IxveRia
                 new ComboItemLight(Phrases.Strings.bk(), Phrases.Strings.bL()),
                 new ComboItemLight(Phrases.Strings.bP(), Phrases.Strings.bP())
             };
-            this.lightComboBox.DisplayMember = Phrases.Strings.bj();
-            this.lightComboBox.ValueMember = Phrases.Strings.bp();
+            this.lightComboBox.DisplayMember = nameof(ComboItemLight.Text);
+            this.lightComboBox.ValueMember = nameof(ComboItemLight.LightID);
             this.lightComboBox.DataSource = comboBoxDataSource;
             this.lightComboBox.SelectedValue = Phrases.Strings.bL();
             this.lightComboBox.DropDownStyle = ComboBoxStyle.DropDownList;
@@ -295,8 +295,8 @@ namespace IxveRia
                 new ComboItemSignal(Phrases.Strings.bQ(), Phrases.Strings.bQ()),
                 new ComboItemSignal(Phrases.Strings.bq(), Phrases.Strings.bq())
             };
-            this.signalComboBox.DisplayMember = Phrases.Strings.bj();
-            this.signalComboBox.ValueMember = Phrases.Strings.bR();
+            this.signalComboBox.DisplayMember = nameof(ComboItemSignal.Text);
+            this.signalComboBox.ValueMember = nameof(ComboItemSignal.SignalID);
             this.signalComboBox.DataSource = comboBoxDataSource;
             this.signalComboBox.SelectedValue = Phrases.Strings.bL();
             this.signalComboBox.DropDownStyle = ComboBoxStyle.DropDownList;
@@ -317,8 +317,8 @@ namespace IxveRia
                 comboBoxDataSource.Add(new ComboItemMissionDef(missionDef.Name, index));
             }
 
-            this.missionComboBox.DisplayMember = Phrases.Strings.bj();
-            this.missionComboBox.ValueMember = Phrases.Strings.br();
+            this.missionComboBox.DisplayMember = nameof(ComboItemMissionDef.Text);
+            this.missionComboBox.ValueMember = nameof(ComboItemMissionDef.Index);
             this.missionComboBox.DataSource = comboBoxDataSource;
             this.missionComboBox.SelectedValue = -1;
             this.missionComboBox.DropDownStyle = ComboBoxStyle.DropDownList;
@@ -372,6 +372,14 @@ namespace IxveRia
                 textViewerForm.ShowDialog();
             }
 
+            this.StartBehindChecks();
+        }
+
+        /// <summary>
+        /// The rest of the start, run with the outcome of the executable and licence checks.
+        /// </summary>
+        public void StartBehindChecks()
+        {
             if (this.LicenseValid)
             {
                 this.validatedCheckBox.Checked = true;
@@ -1854,8 +1862,8 @@ namespace IxveRia
                     comboBoxDataSource.Add(new ComboItemPhase(phase.ToString()));
                 }
 
-                this.phaseComboBox.DisplayMember = Phrases.Strings.bj();
-                this.phaseComboBox.ValueMember = Phrases.Strings.cj();
+                this.phaseComboBox.DisplayMember = nameof(ComboItemPhase.Text);
+                this.phaseComboBox.ValueMember = nameof(ComboItemPhase.ID);
                 this.phaseComboBox.DataSource = comboBoxDataSource;
                 this.phaseComboBox.SelectedValue = this.CurrentFlight.Phase().ToString();
                 this.CurrentPhase = this.CurrentFlight.Phase();
