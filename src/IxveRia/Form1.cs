@@ -356,6 +356,7 @@ namespace IxveRia
             {
                 MessageBox.Show(Phrases.Strings.bS() + exc.Message);
                 Application.Exit();
+                return;
             }
 
             try
