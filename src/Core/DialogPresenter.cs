@@ -70,7 +70,7 @@ namespace Core
                 MissionBaseDialogDefinitionJ DefaultDialog = Task?.TaskClass?.GetBaseDialogDefinitionByID(GetTitle());
                 MissionModifyDialogDefinitionJ ModifiedDialog = Task?.GetModifyDialogDefinitionByID(GetTitle());
 
-                string[] Lines = DefaultDialog.GetBaseDialogLinesForTask(Task);
+                string[] Lines = DefaultDialog?.GetBaseDialogLinesForTask(Task) ?? new string[0];
                 if (ModifiedDialog == null)
                 {
                     SetLines(Lines);
