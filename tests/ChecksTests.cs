@@ -61,7 +61,7 @@ namespace Tests
         {
             using (Harness h = new Harness())
             {
-                StatusTests.ShowBehindChecks(h);
+                h.Show();
                 h.Frame(Harness.State(47.5, 8.5, 400));
                 Simulator.FailNextCreates = 1;
                 h.Get<Button>("spawnButton").PerformClick();

@@ -160,7 +160,7 @@ namespace Tests
                 string[] licensed = { "cycleButton", "onGroundRadioButton", "currentAltitudeRadioButton", "validatedCheckBox", "lockedHeadingUpDown", "headingLockButton", "announcerCheckBox", "stepSizeUpDown", "radiusUpDown", "approachAngleUpDown", "phaseComboBox", "markerComboBox", "lightComboBox" };
                 Assert.All(licensed, name => Assert.False(h.Get<Control>(name).Enabled, name));
                 Assert.All(new[] { "spawnButton", "modelComboBox", "signalComboBox" }, name => Assert.True(h.Get<Control>(name).Enabled, name));
-                Crew.Click(h, "headingLockButton");
+                h.Click("headingLockButton");
                 Assert.False(h.Form.HeadingEnabled);
                 string status = h.Form.StatusMessage;
                 Assert.Equal(new List<Animation> { Animation.Idle, Animation.FaceMe, Animation.Generic }, Fly(h, ref s, (600, 50), (400, 30), (200, 10)));

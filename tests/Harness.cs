@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
@@ -63,6 +64,43 @@ namespace Tests
         public static Form1.FullState State(double latitude, double longitude, double altitude = 0, int ready = 1)
         {
             return new Form1.FullState { Latitude = latitude, Longitude = longitude, Altitude = altitude, Year = 1, Month = 1, Day = ready, Title = "", ModelName = "" };
+        }
+
+        /// <summary>
+        /// Each AI object reports the position it was placed at (as the simulator would: the stand-in knows no
+        /// variable meanings), then one frame runs.
+        /// </summary>
+        public void Step(Form1.FullState state)
+        {
+            foreach (SimObject o in Simulator.Objects.Where(o => o.Id != SimConnect.SIMCONNECT_OBJECT_ID_USER))
+            {
+                Simulator.SetData(o.Id, Form1.DataDefinition.PositionState, new Form1.GroundPosition { Latitude = o.Position.Latitude,
+                    Longitude = o.Position.Longitude, Altitude = Core.GeoMath.FeetToMeters(o.Position.Altitude), Heading = o.Position.Heading });
+            }
+            Frame(state);
+        }
+
+        /// <summary>
+        /// Shows the window as Application.Run does, behind the checks: the rest of Form1_Load has run already,
+        /// so its handler (the checks) is taken off before the first Show.
+        /// </summary>
+        public void Show()
+        {
+            Form.Load -= (EventHandler)Delegate.CreateDelegate(typeof(EventHandler), Form, "Form1_Load");
+            Form.Show();
+            Pump(50);
+        }
+
+        /// <summary>A click on a button, as PerformClick does it: a disabled button does nothing. True if it clicked.</summary>
+        public bool Click(string button)
+        {
+            Button b = Get<Button>(button);
+            if (b.Enabled)
+            {
+                typeof(Control).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(b, new object[] { EventArgs.Empty });
+            }
+            Pump(20);
+            return b.Enabled;
         }
 
         public T Get<T>(string field) => (T)typeof(Form1).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(Form);

@@ -135,7 +135,7 @@ namespace Tests
                 Command(h, S.an(), "other");
                 Assert.NotNull(run.ActiveDialog);
 
-                Click(h, "dialogButton");
+                Assert.True(h.Click("dialogButton"));
                 h.Frame(st);
                 Assert.Equal(S.Gs(), run.GetCurrentTask().GetStateInfo());
                 Command(h, S.an(), S.Gt());
@@ -169,7 +169,7 @@ namespace Tests
 
                 Start(h, "Near one");
                 Assert.True(voice.HasPending);
-                Click(h, "stopButton");
+                Assert.True(h.Click("stopButton"));
                 Assert.False(voice.HasPending);
                 Assert.False(run.IsActive());
                 h.Frame(Harness.State(MissionFiles.NearLat, MissionFiles.Lon));
@@ -183,8 +183,7 @@ namespace Tests
         static Harness Started()
         {
             Harness h = new Harness();
-            h.Form.Load -= (EventHandler)Delegate.CreateDelegate(typeof(EventHandler), h.Form, "Form1_Load");
-            h.Form.Show();
+            h.Show();
             DateTime end = DateTime.Now.AddSeconds(1.2);
             while (DateTime.Now < end)
             {
@@ -200,17 +199,9 @@ namespace Tests
             ComboBox combo = h.Get<ComboBox>("missionComboBox");
             combo.SelectedValue = combo.Items.Cast<ComboItemMissionDef>().First(c => c.Text == mission).Index;
             h.Frame(Harness.State(MissionFiles.NearLat, MissionFiles.Lon));
-            Click(h, "startButton");
+            Assert.True(h.Click("startButton"));
             Assert.True(h.Form.FlightController.IsActive());
             h.Frame(Harness.State(MissionFiles.NearLat, MissionFiles.Lon));
-        }
-
-        static void Click(Harness h, string button)
-        {
-            Button b = h.Get<Button>(button);
-            Assert.True(b.Enabled, button);
-            b.PerformClick();
-            h.Pump();
         }
 
         static void Key(Harness h, Keys key) => h.Call("Form1_KeyDown", h.Form, new KeyEventArgs(Keys.Control | key));

@@ -173,21 +173,11 @@ namespace Tests
     /// <summary>The simulator side and the user's steps the tests share.</summary>
     internal static class Crew
     {
-        /// <summary>As the simulator: each AI object reports the position last written to it (altitude in metres).</summary>
-        public static void Sync()
-        {
-            foreach (SimObject o in Simulator.Objects.Where(o => o.Id != SimConnect.SIMCONNECT_OBJECT_ID_USER))
-            {
-                Simulator.SetData(o.Id, Form1.DataDefinition.PositionState, new Form1.GroundPosition { Latitude = o.Position.Latitude, Longitude = o.Position.Longitude, Altitude = o.Position.Altitude * 0.3048, Heading = o.Position.Heading });
-            }
-        }
-
         public static void Run(Harness h, Form1.FullState s, int frames = 1, int sleep = 0)
         {
             for (int i = 0; i < frames; i++)
             {
-                Sync();
-                h.Frame(s);
+                h.Step(s);
                 Thread.Sleep(sleep);
             }
         }
@@ -205,12 +195,10 @@ namespace Tests
 
         public static Form1.PlaneState Sent => (Form1.PlaneState)Simulator.User.Written[(uint)Form1.DataDefinition.SecondaryState];
 
-        public static void Click(Harness h, string button) => h.Get<Button>(button).PerformClick();
-
         /// <summary>Heading lock button, then the locked value.</summary>
         public static void Lock(Harness h, Form1.FullState s, int heading)
         {
-            Click(h, "headingLockButton");
+            h.Click("headingLockButton");
             Run(h, s);
             h.Get<NumericUpDown>("lockedHeadingUpDown").Value = heading;
         }
@@ -226,8 +214,7 @@ namespace Tests
                 h.Form.Signature = "5ac3";
                 h.Form.MachineName = Environment.MachineName;
             }
-            h.Form.Load -= (EventHandler)Delegate.CreateDelegate(typeof(EventHandler), h.Form, "Form1_Load");
-            h.Form.Show();
+            h.Show();
         }
 
         /// <summary>
@@ -238,7 +225,7 @@ namespace Tests
         {
             Show(h);
             h.Frame(s);
-            Click(h, "spawnButton");
+            Assert.True(h.Click("spawnButton"));
             Assert.True(Until(h, s, () => h.Form.CurrentFlight != null && h.Form.CurrentFlight.IsInitialized && !h.Form.IsBusyNow), "no marshaller");
             Run(h, s, 2);
             return h.Form.CurrentFlight;

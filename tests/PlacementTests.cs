@@ -20,7 +20,7 @@ namespace Tests
             using (Harness h = new Harness())
             {
                 ComboBox model = h.Get<ComboBox>("modelComboBox");
-                Sim.Step(h, Harness.State(47.7, 8.5));
+                h.Step(Harness.State(47.7, 8.5));
                 Assert.Single(Simulator.Objects);
 
                 Form1.FullState near = Harness.State(47.473, 8.5);
@@ -29,7 +29,7 @@ namespace Tests
                 Assert.Equal(47.5, Simulator.Objects[1].Position.Latitude);
                 Assert.Equal(Phrases.Strings.bC(), model.SelectedValue);
 
-                Sim.Step(h, Harness.State(47.446, 8.5));
+                h.Step(Harness.State(47.446, 8.5));
                 Assert.Null(h.Form.CurrentFlight);
                 Assert.Single(Simulator.Objects);
                 Assert.Equal(Phrases.Strings.bA(), model.SelectedValue);

@@ -21,7 +21,7 @@ namespace Tests
                 Form1.FullState here = Harness.State(47.5, 8.5);
                 h.Frame(here);
                 h.Get<ComboBox>("modelComboBox").SelectedIndex = 2;
-                Sim.Click(h, "spawnButton");
+                Assert.True(h.Click("spawnButton"));
                 Assert.True(Sim.Run(h, here, () => Simulator.Objects.Count == 3 && !h.Form.IsBusyNow));
 
                 SimObject request = Simulator.Objects[1], marshaller = Simulator.Objects[2];
@@ -48,19 +48,19 @@ namespace Tests
                     Form1.FullState far = Sim.NotReady(47.6), near = Sim.NotReady(47.5);
 
                     h.Frame(far);
-                    Sim.Click(h, "spawnButton");
+                    Assert.True(h.Click("spawnButton"));
                     Assert.Equal(string.Format(Phrases.Strings.cc(), 5000L), h.Form.StatusMessage);
                     Assert.Single(Simulator.Objects);
 
                     h.Frame(near);
-                    Sim.Click(h, "spawnButton");
+                    Assert.True(h.Click("spawnButton"));
                     Assert.True(Sim.Run(h, near, () => Simulator.Objects.Count == 3 && !h.Form.IsBusyNow));
                     Assert.Equal(47.5036, Simulator.Objects[1].Position.Latitude);
                     Assert.Equal(Phrases.Strings.cD(), h.Form.StatusMessage);
 
                     foreach (double spot in new[] { 47.5063, 47.5036 })
                     {
-                        Sim.Click(h, "cycleButton");
+                        Assert.True(h.Click("cycleButton"));
                         Assert.True(Sim.Run(h, near, () => Simulator.Objects.Count == 3 && !h.Form.IsBusyNow && h.Form.CurrentFlight != null));
                         Assert.Equal(spot, Simulator.Objects[1].Position.Latitude);
                         Assert.Equal(spot, h.Form.CurrentFlight.host.Position.GetLatitude());
@@ -82,22 +82,22 @@ namespace Tests
                 Form1.FullState here = Harness.State(47.5, 8.5);
                 Simulator.FailNextCreates = 61;
                 h.Form.BusySince = DateTime.Now.AddSeconds(-9);
-                Sim.Step(h, here);
+                h.Step(here);
                 Assert.Null(h.Get<AircraftTrack>("activePlacement"));
                 h.Form.BusySince = DateTime.Now.AddSeconds(-11);
-                Sim.Step(h, here);
+                h.Step(here);
                 Assert.Same(h.Form.Placements[0], h.Get<AircraftTrack>("activePlacement"));
 
                 // An automatic activation retries a failed create, 1 s after the last attempt.
                 List<RequestBase> tasks = h.Get<List<RequestBase>>("tasks");
-                Sim.Step(h, here);
-                Sim.Step(h, here);
+                h.Step(here);
+                h.Step(here);
                 Assert.Equal(60, Simulator.FailNextCreates);
                 List<int> windows = new List<int>();
                 for (int i = 0; i < 100 && tasks.Count > 0; i++)
                 {
                     tasks.OfType<RetryRequest>().ToList().ForEach(r => r.LastRetryTime = r.LastRetryTime?.AddSeconds(-2));
-                    Sim.Step(h, here);
+                    h.Step(here);
                     if (Sim.CloseErrorWindows() > 0) windows.Add(61 - Simulator.FailNextCreates);
                 }
                 Assert.Equal(new[] { 31, 61 }, windows);
@@ -106,8 +106,8 @@ namespace Tests
 
                 // A user's spawn is not retried: its failure opens the window at once.
                 Simulator.FailNextCreates = 1;
-                Sim.Click(h, "spawnButton");
-                Sim.Step(h, here);
+                Assert.True(h.Click("spawnButton"));
+                h.Step(here);
                 Assert.Equal(1, Sim.CloseErrorWindows());
                 Assert.Empty(tasks);
                 Assert.Single(Simulator.Objects);
@@ -118,29 +118,9 @@ namespace Tests
     /// <summary>The simulator side and the user's hand for these tests.</summary>
     internal static class Sim
     {
-        /// <summary>A click: the button's own OnClick (PerformClick needs the form shown, and showing it runs the checks).</summary>
-        public static void Click(Harness h, string button)
-        {
-            Button b = h.Get<Button>(button);
-            Assert.True(b.Enabled, button);
-            typeof(Control).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(b, new object[] { EventArgs.Empty });
-            h.Pump(20);
-        }
-
-        /// <summary>Each AI object reports the position it was placed at, then one frame runs.</summary>
-        public static void Step(Harness h, Form1.FullState state)
-        {
-            foreach (SimObject o in Simulator.Objects.Skip(1))
-            {
-                Simulator.SetData(o.Id, Form1.DataDefinition.PositionState, new Form1.GroundPosition { Latitude = o.Position.Latitude,
-                    Longitude = o.Position.Longitude, Altitude = GeoMath.FeetToMeters(o.Position.Altitude), Heading = o.Position.Heading });
-            }
-            h.Frame(state);
-        }
-
         public static bool Run(Harness h, Form1.FullState state, Func<bool> done)
         {
-            for (int i = 0; i < 20 && !done(); i++) Step(h, state);
+            for (int i = 0; i < 20 && !done(); i++) h.Step(state);
             return done();
         }
 

@@ -82,7 +82,7 @@ namespace Tests
         {
             using (Harness h = new Harness())
             {
-                ShowBehindChecks(h);
+                h.Show();
                 Size compact = h.Form.Size;
                 Panel panel = h.Get<Panel>("detailsPanel");
                 h.Form.Placements.Add(AircraftTrack.FromPlacing(new MarshPlacingJ(), h.Form));
@@ -110,17 +110,6 @@ namespace Tests
                 Assert.False(h.Form.VerboseLogging);
                 Assert.Equal(compact, h.Form.Size);
             }
-        }
-
-        /// <summary>
-        /// Shows the window as Application.Run does, behind the checks: the harness has already run
-        /// the rest of Form1_Load, so its handler (the checks) is taken off before the first Show.
-        /// </summary>
-        internal static void ShowBehindChecks(Harness h)
-        {
-            h.Form.Load -= (EventHandler)Delegate.CreateDelegate(typeof(EventHandler), h.Form, "Form1_Load");
-            h.Form.Show();
-            h.Pump(50);
         }
     }
 }
