@@ -493,7 +493,7 @@ namespace Core
 		{
 			if (kind == Phrases.Strings.bP())
 			{
-				return new Core.TrailingPattern(kind, context);
+				return new TrailingPattern(kind, context);
 			}
 			return default(SimplePattern);
 		}
