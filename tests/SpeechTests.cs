@@ -88,31 +88,7 @@ namespace Tests
         }
 
         [Fact]
-        public void PlaySoundPlaysAFileOfTheApplicationFolderAndTheProcessLives()
-        {
-            string path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "speech-test.wav");
-            File.WriteAllBytes(path, Wav(8000, 600));
-            try
-            {
-                using (Harness h = Start())
-                {
-                    VoiceAnnouncer announcer = h.Form.GetRecordingSession;
-                    announcer.PlaySound(Path.GetFileName(path));
-                    // While it plays, the reader holds the file open.
-                    Assert.True(h.WaitFor(() => IsOpen(path), 2000), "the sound was not opened");
-                    Assert.True(h.WaitFor(() => !IsOpen(path), 5000), "the sound never ended");
-                    // A thread that threw would have ended the process here.
-                    h.Pump(200);
-                }
-            }
-            finally
-            {
-                File.Delete(path);
-            }
-        }
-
-        [Fact]
-        public void PlaySoundIsSkippedWhileVerboseOrRefreshingAndAMissingFileIsNoFault()
+        public void PlaySoundPlaysAFileOfTheApplicationFolderUnlessVerboseOrRefreshing()
         {
             string path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "speech-test.wav");
             File.WriteAllBytes(path, Wav(8000, 600));
@@ -128,9 +104,15 @@ namespace Tests
                     announcer.PlaySound(Path.GetFileName(path));
                     h.Form.Refreshing = false;
                     Assert.False(h.WaitFor(() => IsOpen(path), 500), "a skipped sound was played");
+
+                    announcer.PlaySound(Path.GetFileName(path));
+                    // While it plays, the reader holds the file open.
+                    Assert.True(h.WaitFor(() => IsOpen(path), 2000), "the sound was not opened");
+                    Assert.True(h.WaitFor(() => !IsOpen(path), 5000), "the sound never ended");
                     // A missing file is logged; nothing is thrown and nothing plays.
                     announcer.PlaySound("speech-test-missing.wav");
-                    h.Pump(100);
+                    // A thread that threw would have ended the process here.
+                    h.Pump(200);
                 }
             }
             finally
