@@ -93,6 +93,8 @@ namespace Tests
 
                 form.Log("error", Phrases.Strings.c());
                 Assert.Equal(1, log.Lines);
+                Assert.EndsWith(" " + Phrases.Strings.c().ToUpper() + " error", File.ReadAllText(log.File).TrimEnd());
+                Assert.Contains(DateTime.Now.Year.ToString(), File.ReadAllText(log.File));
                 form.Log("info", Phrases.Strings.a());
                 form.Log("default level");
                 Assert.Equal(1, log.Lines);

@@ -39,6 +39,7 @@ namespace Tests
                     string near = File.ReadAllText(f.Plan("Near one"));
                     Assert.Contains(S.ek() + "AAAAA" + S.eL(), near);
                     Assert.Contains(S.ep() + "BBBBB" + S.eQ(), near);
+                    Assert.Contains(S.el() + string.Format(S.eZ(), S.ex(), 47, 0, 0) + S.BW() + string.Format(S.eZ(), S.ey(), 8, 0, 0) + S.BW(), near);
                     Assert.Contains(S.ek() + "CCCCC" + S.eL(), File.ReadAllText(stale));
                     Assert.False(File.Exists(f.Plan("Bad")));
                     Assert.False(File.Exists(f.Plan("Skipped", "d")));
@@ -78,7 +79,8 @@ namespace Tests
                 Key(h, Keys.D);
                 Start(h, "Near one");
                 MissionRunner run = h.Form.FlightController;
-                Assert.Equal(S.Ey(), run.GetCurrentTask().Waypoint.FSUserWaypointID);
+                Assert.Equal(string.Format(S.Ey(), 1), run.GetCurrentTask().Waypoint.FSUserWaypointID);
+                Assert.Equal(string.Format(S.Ey(), 2), run.GetCurrentTask().NextTask.Waypoint.FSUserWaypointID);
                 Assert.False(h.Get<Button>("startButton").Enabled);
                 Assert.True(h.Get<Button>("stopButton").Enabled);
 

@@ -56,7 +56,7 @@ namespace Tests
                     Assert.True(h.Click("spawnButton"));
                     Assert.True(Sim.Run(h, near, () => Simulator.Objects.Count == 3 && !h.Form.IsBusyNow));
                     Assert.Equal(47.5036, Simulator.Objects[1].Position.Latitude);
-                    Assert.Equal(Phrases.Strings.cD(), h.Form.StatusMessage);
+                    Assert.Equal(string.Format(Phrases.Strings.cD(), "A", string.Format(Phrases.Strings.ca(), 2), 1, 2), h.Form.StatusMessage);
 
                     foreach (double spot in new[] { 47.5063, 47.5036 })
                     {

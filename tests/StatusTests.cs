@@ -102,8 +102,10 @@ namespace Tests
                 // its values follow the frames
                 TextBox heading = h.Get<TextBox>("headingTextBox");
                 heading.Text = "";
-                h.Frame(Harness.State(47.5, 8.5, 400));
-                Assert.Equal(string.Format(Phrases.Strings.cK(), 0.0), heading.Text);
+                Form1.FullState state = Harness.State(47.5, 8.5, 400);
+                state.Speed = 123;
+                h.Frame(state);
+                Assert.Equal(string.Format(Phrases.Strings.cK(), 123.0), heading.Text);
 
                 h.Call("Form1_KeyDown", h.Form, new KeyEventArgs(Keys.Control | Keys.D));
                 Assert.False(h.Form.IsPanelVisible);
