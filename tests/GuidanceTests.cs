@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
@@ -82,6 +83,19 @@ namespace Tests
                 typeof(Control).GetMethod("OnKeyDown", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(radius, new object[] { new KeyEventArgs(Keys.Return) });
                 Crew.Run(h, s, 2);
                 Assert.Equal(8.4998402, o.Position.Longitude, 7);
+                // Typed as the box's culture writes it.
+                CultureInfo culture = CultureInfo.CurrentCulture;
+                CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+                try
+                {
+                    radius.Text = "12,5";
+                    typeof(Control).GetMethod("OnKeyDown", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(radius, new object[] { new KeyEventArgs(Keys.Return) });
+                    Assert.Equal(12.5m, radius.Value);
+                }
+                finally
+                {
+                    CultureInfo.CurrentCulture = culture;
+                }
                 h.Get<NumericUpDown>("stepSizeUpDown").Value = 5;
                 Crew.Run(h, s);
                 Assert.Equal(10.0, Crew.Sent.Bank);

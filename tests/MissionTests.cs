@@ -107,7 +107,7 @@ namespace Tests
                 Assert.Equal(new[] { S.gd(), S.GM(), S.fC(), S.Gs(), S.GV(), S.co() }, states);
                 Assert.Equal(new[] { S.co(), S.Fz(), S.gf(), S.Gl(), S.co() }, previous);
                 Assert.Equal(S.Fi(), h.Get<TextBox>("missionStatusTextBox").Text);
-                string[] lines = { "brief", "one", "lift", "away", "near", "down", "end" };
+                string[] lines = { "brief", "one", "lift", "away", "near", "over", "down", "end" };
                 string[] spoken = lines.Append("never").Select(l => S.HC() + l + S.Hc()).ToArray();
                 Assert.True(h.WaitFor(() => SpeechSynthesizer.Synthesized.Count(r => spoken.Any(r.Text.EndsWith)) >= lines.Length, 30000));
                 Assert.Equal(spoken.Take(lines.Length), SpeechSynthesizer.Synthesized.Select(r => spoken.FirstOrDefault(r.Text.EndsWith)).Where(l => l != null));
@@ -122,6 +122,19 @@ namespace Tests
             {
                 Start(h, "Near one");
                 MissionRunner run = h.Form.FlightController;
+                VoiceAnnouncer voice = h.Form.GetRecordingSession;
+                // The takeoff task answers an acknowledged dialog once and goes on waiting for takeoff.
+                Form1.FullState ground = Harness.State(MissionFiles.NearLat, MissionFiles.Lon);
+                Command(h, S.am(), S.ge());
+                h.Frame(ground);
+                Assert.True(h.Click("dialogButton"));
+                h.Frame(ground);
+                voice.ClearQueue();
+                Assert.True(h.WaitFor(() => !voice.IsBusy, 10000));
+                h.Frame(ground);
+                Assert.False(voice.IsBusy);
+                Assert.Equal(S.gd(), run.GetCurrentTask().GetStateInfo());
+
                 Key(h, Keys.N);
                 Form1.FullState st = Harness.State(MissionFiles.LandLat - 0.04, MissionFiles.Lon);
                 st.Year = 0;
@@ -144,6 +157,27 @@ namespace Tests
                 h.Frame(st);
                 Assert.False(dialog.Enabled);
                 Assert.Equal(S.cJ(), dialog.Text);
+            }
+        }
+
+        [Fact]
+        public void LandingAsTheFirstTaskKeepsItsArrivalDistance()
+        {
+            using (MissionFiles f = new MissionFiles())
+            {
+                JObject first = MissionFiles.Json("x");
+                first[S.Ff()] = new JArray(new JObject { ["Name"] = "Land first", ["Tasks"] = new JArray(MissionFiles.Task("down", "BBBBB", S.fa())) });
+                f.Write("de" + S.cX() + "c.json", first.ToString());
+                using (Harness h = Started())
+                {
+                    Key(h, Keys.D);
+                    Start(h, "Land first");
+                    Form1.FullState st = Harness.State(MissionFiles.LandLat - 0.04, MissionFiles.Lon);
+                    st.Year = 0;
+                    h.Frame(st);
+                    Assert.Equal(S.fC(), h.Form.FlightController.GetCurrentTask().GetStateInfo());
+                }
+                File.Delete(f.Plan("Land first"));
             }
         }
 
@@ -253,7 +287,7 @@ namespace Tests
 
         static JObject Wp(string id, double lat) => new JObject { ["WaypointType"] = "Location", ["Lat"] = lat, ["Lon"] = Lon, ["ID"] = id, ["Name"] = id, ["RadioType"] = "None" };
 
-        static JObject Task(string id, string wp, string cls) => new JObject { ["ID"] = id, [S.fA()] = cls, ["TaskClassID"] = cls, ["WaypointID"] = wp };
+        internal static JObject Task(string id, string wp, string cls) => new JObject { ["ID"] = id, [S.fA()] = cls, ["TaskClassID"] = cls, ["WaypointID"] = wp };
 
         static JObject Trigger(string wp, string reference, double value, string line) => new JObject { ["ID"] = line, ["Lines"] = new JArray(S.Gd() + ": " + line),
             ["Trigger"] = new JObject { ["Type"] = "Distance", ["WaypointID"] = wp, ["Reference"] = reference, ["Value"] = value, ["CompletedTaskID"] = "up" } };
@@ -262,7 +296,8 @@ namespace Tests
         public static JObject Json(string name)
         {
             JObject land = Task("down", "BBBBB", S.fa());
-            land["DialogMods"] = new JArray(new JObject { ["ID"] = S.GR(), ["AppendLines"] = new JArray(S.Gd() + ": end") });
+            land["DialogMods"] = new JArray(new JObject { ["ID"] = S.GR(), ["AppendLines"] = new JArray(S.Gd() + ": end") },
+                new JObject { ["ID"] = S.Gq(), ["ReplaceLines"] = new JArray(S.Gd() + ": over") });
             return new JObject
             {
                 [S.Fd()] = new JArray(Wp("AAAAA", NearLat), Wp("BBBBB", LandLat), Wp("CCCCC", FarLat)),

@@ -32,6 +32,10 @@ namespace Core
             return Task;
         }
 
+        // Writing is left to the default serializer: this converter would be chosen again for the
+        // same value and recurse without end.
+        public override bool CanWrite => false;
+
         public override void WriteJson(JsonWriter writer, MissionTaskJ value, JsonSerializer serializer)
         {
             serializer.Serialize(writer, value);

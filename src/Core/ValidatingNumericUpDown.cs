@@ -43,9 +43,9 @@ namespace Core
         {
             decimal parsed;
 
-            // Invariant culture, so '.' is the decimal point. Text that does not parse leaves
-            // Value unchanged. With Maximum 100, "250" becomes 100.
-            if (decimal.TryParse(this.Text, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out parsed))
+            // The current culture, in which the box shows its value. Text that does not parse
+            // leaves Value unchanged. With Maximum 100, "250" becomes 100.
+            if (decimal.TryParse(this.Text, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.CurrentCulture, out parsed))
             {
                 if (parsed < this.Minimum)
                 {
@@ -59,6 +59,9 @@ namespace Core
                 {
                     this.Value = parsed;
                 }
+
+                // An unchanged Value does not refresh the text, so a clamped entry is shown here.
+                this.UpdateEditText();
             }
         }
     }

@@ -153,6 +153,7 @@ namespace IxveRia
         private int savedHeight;
         public Navigator Navigator;
         private long pendingFacilityRequests;
+        private bool airportSearchRunning;
         private List<ItemCollection> nearbyAirports;
         private ItemCollection currentAirport;
         private long airportListPages;
@@ -808,6 +809,7 @@ namespace IxveRia
 
             ActiveAircraft = null;
             Navigator = null;
+            airportSearchRunning = false;
             RefreshUi();
             connectTimer.Start();
         }
@@ -1364,6 +1366,7 @@ namespace IxveRia
             StartAction();
             Log(Strings.BC(), Strings.a(), false);
             placeButton.Enabled = false;
+            airportSearchRunning = true;
             Connection.RequestFacilitiesList(SIMCONNECT_FACILITY_LIST_TYPE.AIRPORT, RequestId.Airport);
         }
 
@@ -1390,6 +1393,7 @@ namespace IxveRia
             }
 
             placeButton.Enabled = true;
+            airportSearchRunning = false;
         }
 
         /// <summary>
@@ -1555,7 +1559,7 @@ namespace IxveRia
             // Placement options require both a session and a valid licence. The Place button
             // itself needs only a session.
             bool placeEnabled = simEnabled && Validated;
-            placeButton.Enabled = simEnabled;
+            placeButton.Enabled = simEnabled && !airportSearchRunning;
             placeButton.BackColor = simEnabled ? Color.Lime : Color.Tomato;
             nextSpotButton.Enabled = placeEnabled && CanCyclePlacement;
             groundRadioButton.Enabled = placeEnabled;

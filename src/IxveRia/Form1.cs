@@ -91,6 +91,8 @@ namespace IxveRia
 
         private long receivedAirportBatches;
 
+        private bool airportSearchRunning;
+
         private List<RequestBase> tasks = new List<RequestBase>();
 
         private string publicKeyXml = Phrases.Strings.BZ();
@@ -923,7 +925,9 @@ namespace IxveRia
             }
 
             this.CurrentFlight = null;
+            this.activePlacement = null;
             this.ActiveAnnouncer = null;
+            this.airportSearchRunning = false;
 
             this.UpdateLabelAndButtonColor();
 
@@ -1502,6 +1506,7 @@ namespace IxveRia
             this.MarkLogSection();
             this.Log(Phrases.Strings.cB(), Phrases.Strings.a());
             this.spawnButton.Enabled = false;
+            this.airportSearchRunning = true;
             this.Connection.RequestFacilitiesList(
                 SIMCONNECT_FACILITY_LIST_TYPE.AIRPORT,
                 RequestId.FacilityListRequest);
@@ -1550,6 +1555,7 @@ namespace IxveRia
             }
 
             this.spawnButton.Enabled = true;
+            this.airportSearchRunning = false;
         }
 
         private void ApplyParkingSpot(AircraftTrack placement, AircraftProfile spot)
@@ -1743,7 +1749,7 @@ namespace IxveRia
 
             bool connected = this.isConnected;
             bool licensed = connected && this.LicenseValid;
-            this.spawnButton.Enabled = connected;
+            this.spawnButton.Enabled = connected && !this.airportSearchRunning;
             this.spawnButton.BackColor = connected ? Color.Lime : Color.Tomato;
             this.cycleButton.Enabled = licensed && this.CanCycle;
             this.onGroundRadioButton.Enabled = licensed;

@@ -95,8 +95,9 @@ namespace IxveRia
                 {
                     PlayLine(Strings.gE());
                     GetDialogByID(Strings.gB()).Show();
-                    // The state is left unchanged, so this branch is checked again on every update
-                    // for as long as the condition holds.
+                    // The acknowledged dialog is taken down, so this branch runs once for each
+                    // acknowledgement while the task goes on waiting for takeoff.
+                    Form.FlightController.HideDialog(Strings.ge());
                     State = Strings.gd();
                 }
 

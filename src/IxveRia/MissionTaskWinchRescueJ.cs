@@ -58,7 +58,7 @@ namespace IxveRia
             double SpecifiedDist = GetEnvNumber(Strings.Gn());
 
             // If specified distance is too big
-            if (PlaysBeginArrival && !HasArrival &&
+            if (PrevTask != null && PlaysBeginArrival && !HasArrival &&
                 SpecifiedDist > MinimumDist &&
                 !Environment.IsEnabled(Strings.Gn()))
             {
@@ -80,7 +80,7 @@ namespace IxveRia
             GetDialogByID(Strings.gG()).LogDialog();
             GetDialogByID(Strings.gg()).LogDialog();
 
-            PlayLine(Strings.gc());
+            new DialogPresenter(new string[] { Strings.gc() }, this).LogDialog();
 
             GetDialogByID(Strings.gC()).LogDialog();
         }

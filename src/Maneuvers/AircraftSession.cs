@@ -592,7 +592,7 @@ namespace Maneuvers
                         CurrentAnimation = Animation.MoveBack;
                     else if (HeightAboveRunway() < 1.5 && DistanceToTarget() < 2.0)
                         CurrentAnimation = Animation.Land;
-                    else if (GetApproachAngle() < lowerLimitCache)
+                    else if (GetApproachAngle() < GetLowerLimit())
                         CurrentAnimation = Animation.MoveAhead;
                     else if (GetRelativeBearing() < -9.0)
                         CurrentAnimation = Animation.MoveRight;
