@@ -1,4 +1,4 @@
-namespace Core { public enum Toggle { Off = 0, On = 1 } public enum LetterSet { UpperA = 0, LowerA = 1, UpperB = 2, LowerB = 3 } public enum Switch { Off = 0, On = 1 } }
+namespace Core { public enum ManeuverKind { Marshaller = 0, Track = 1 } public enum RequestState { New = 0, Sent = 1, RetryWaiting = 2, Cancelled = 3 } public enum PlacementOrigin { File = 0, Spawned = 1 } }
 
 namespace IxveRia
 {

@@ -19,7 +19,7 @@ namespace Core
 
         public AircraftPosition Host;
         protected Form1 Owner;
-        public LetterSet State;
+        public RequestState State;
         public DateTime StartedAt;
         public uint RequestId;
         public uint ReplyId;
@@ -35,7 +35,7 @@ namespace Core
             RequestId = NextRequestId();
             ReplyId = RequestId + 1000000;
             FailureId = RequestId + 2000000;
-            State = LetterSet.UpperA;
+            State = RequestState.New;
             StartedAt = DateTime.Now;
 
             Owner.RegisterTask(this);
@@ -52,7 +52,7 @@ namespace Core
             // Read right after the create call so it holds that call's packet id; SimConnect
             // exceptions name the failing call by send id.
             SentPacketId = Owner.Connection.GetLastSentPacketID();
-            State = LetterSet.LowerA;
+            State = RequestState.Sent;
         }
 
         public virtual void OnReplyReceived(uint objectId)
@@ -60,9 +60,9 @@ namespace Core
             Owner.Log(string.Format(Phrases.Strings.A(), objectId, RequestId), Phrases.Strings.a());
 
             ReceivedId = objectId;
-            // In state LowerB the created object is removed with FailureId instead of being
+            // In state Cancelled the created object is removed with FailureId instead of being
             // applied to the host.
-            if (State == LetterSet.LowerB)
+            if (State == RequestState.Cancelled)
             {
                 Owner.RemoveAiObject(objectId, (Form1.RequestId)FailureId);
             }
@@ -84,8 +84,8 @@ namespace Core
 
         public virtual void OnError(SimConnect connection, SIMCONNECT_RECV_EXCEPTION exception)
         {
-            // Reported only outside state LowerB; unregistered either way.
-            if (LetterSet.LowerB != State)
+            // Reported only outside state Cancelled; unregistered either way.
+            if (RequestState.Cancelled != State)
             {
                 HandleError(exception);
             }

@@ -31,9 +31,9 @@ namespace Core
 
         public override void OnError(SimConnect connection, SIMCONNECT_RECV_EXCEPTION exception)
         {
-            // With AllowRetry false and state not LowerB, the first 60 errors are logged and
-            // marked UpperB for retry, and the task stays registered.
-            if (!AllowRetry && LetterSet.LowerB != State && RetryCount < 60)
+            // With AllowRetry false and state not Cancelled, the first 60 errors are logged and
+            // marked RetryWaiting for retry, and the task stays registered.
+            if (!AllowRetry && RequestState.Cancelled != State && RetryCount < 60)
             {
                 Owner.Log(string.Format(Phrases.Strings.Gg(), BuildErrorMessage(exception), RetryCount + 1), Phrases.Strings.c());
                 // The dialog appears once, on the 31st error; the log counts from 1.
@@ -44,7 +44,7 @@ namespace Core
 
                 RetryCount++;
                 LastRetryTime = DateTime.Now;
-                State = LetterSet.UpperB;
+                State = RequestState.RetryWaiting;
             }
             else
             {

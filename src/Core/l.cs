@@ -24,8 +24,8 @@ namespace Core
     {
         public  Form1                  Owner;
         public  uint                   Id;
-        public  Switch                 Airport;
-        public  WaypointList           Guidance;
+        public  PlacementOrigin        Origin;
+        public  WaypointList           Airport;
         private string              designation;
         private double              radius;
         private double              approachAngle;
@@ -38,7 +38,7 @@ namespace Core
         private string              type;
         private bool                altitudeUnknown;
         public  bool                IsActive;
-        public  AircraftProfile     Route;
+        public  AircraftProfile     Spot;
         public  Maneuver            CurrentManeuver;
         private DateTime?           cooldownStart;
         /// <summary>
@@ -48,12 +48,12 @@ namespace Core
 
         /// <summary>
         /// Position is written through its setters here. That works because its field initializer
-        /// runs before this body. Route and Guidance start empty.
+        /// runs before this body. Spot and Airport start empty.
         /// </summary>
-        public AircraftTrack(Switch airport, string designation, double latitude, double longitude, double altitude, bool altitudeUnknown, double radius, double approachAngle, bool headingLocked, double lockedHeading, string marker, string light, string signal, string callsign, string type, Form1 owner, WaypointList guidance)
+        public AircraftTrack(PlacementOrigin origin, string designation, double latitude, double longitude, double altitude, bool altitudeUnknown, double radius, double approachAngle, bool headingLocked, double lockedHeading, string marker, string light, string signal, string callsign, string type, Form1 owner, WaypointList airport)
         {
             Id              = nextId;
-            Airport         = airport;
+            Origin          = origin;
             Designation     = designation;
             Position.SetLatitude(latitude);
             Position.SetLongitude(longitude);
@@ -69,8 +69,8 @@ namespace Core
             Callsign        = callsign;
             Type            = type;
             Owner           = owner;
-            Guidance        = guidance;
-            Route           = null;
+            Airport         = airport;
+            Spot            = null;
             // The counter moves on only after Id has been read, so the first track gets 0.
             nextId          = nextId + 1;
         }
@@ -78,8 +78,8 @@ namespace Core
         /// <summary>
         /// Builds a track from one placing record. Without a valid license, altitude, radius,
         /// approach angle, heading lock, marker and light ignore the record and take fixed
-        /// defaults. Character and signal are honoured either way. The track starts with Airport
-        /// Off and no guidance.
+        /// defaults. Character and signal are honoured either way. The track starts with Origin
+        /// File and no airport.
         /// </summary>
         public static AircraftTrack FromPlacing(MarshPlacingJ placing, Form1 form)
         {
@@ -204,7 +204,7 @@ namespace Core
 
             string callsign = placing.Callsign;
             string type = placing.Type;
-            return new AircraftTrack(Switch.Off, designation, placing.Lat, placing.Lon, altitude, altitudeUnknown, radius, approachAngle, headingLocked, lockedHeading, marker, light, signal, callsign, type, form,
+            return new AircraftTrack(PlacementOrigin.File, designation, placing.Lat, placing.Lon, altitude, altitudeUnknown, radius, approachAngle, headingLocked, lockedHeading, marker, light, signal, callsign, type, form,
                          null);
         }
 
@@ -356,9 +356,9 @@ namespace Core
 
                 if (Phrases.Strings.bL() != wantedSignal)
                 {
-                    // Off-kind signals need the marshaller. Without one, CurrentManeuver stays
+                    // Marshaller-kind signals need the marshaller. Without one, CurrentManeuver stays
                     // null after the clear above.
-                    if (Maneuver.ParseKind(wantedSignal) == Toggle.Off)
+                    if (Maneuver.ParseKind(wantedSignal) == ManeuverKind.Marshaller)
                     {
                         if (marshaller != null)
                         {
@@ -394,7 +394,7 @@ namespace Core
             }
         }
 
-        public bool NeedsRefresh
+        public bool HasCallsign
         {
             get => Phrases.Strings.e() != Callsign;
         }
@@ -733,9 +733,9 @@ namespace Core
     /// </summary>
     public abstract class Maneuver
     {
-        public Toggle           Kind;
+        public ManeuverKind     Kind;
         public string           Name;
-        public Maneuver(string name, Toggle kind, ManeuverRegistry registry)
+        public Maneuver(string name, ManeuverKind kind, ManeuverRegistry registry)
         {
             Kind = kind;
             Name = name;
@@ -746,17 +746,17 @@ namespace Core
         public abstract void SetRate(double p0);
         public abstract void Refresh();
         /// <summary>
-        /// Only the bq() name maps to Off. Any other value, including unknown names, maps to On.
+        /// Only the bq() name maps to Marshaller. Any other value, including unknown names, maps to Track.
         /// </summary>
-        public static Toggle ParseKind(string name)
+        public static ManeuverKind ParseKind(string name)
         {
             if (Phrases.Strings.bq() == name)
             {
-                return Toggle.Off;
+                return ManeuverKind.Marshaller;
             }
             else
             {
-                return Toggle.On;
+                return ManeuverKind.Track;
             }
         }
     }

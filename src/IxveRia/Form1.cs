@@ -958,7 +958,7 @@ namespace IxveRia
         {
             // At most one request is sent per frame. New tasks come first, oldest StartedAt first.
             RequestBase next = this.tasks.Where(
-                    unit => unit.State == LetterSet.UpperA).
+                    unit => unit.State == RequestState.New).
                 OrderBy(unit =>
                     unit.StartedAt).
                 FirstOrDefault();
@@ -973,7 +973,7 @@ namespace IxveRia
             // more than 1 s past its last attempt is sent. Tasks in this state are expected to
             // have LastRetryTime set.
             RetryRequest retry = this.tasks.OfType<RetryRequest>().Where(
-                    unit => LetterSet.UpperB == unit.State).
+                    unit => RequestState.RetryWaiting == unit.State).
                 OrderBy(unit =>
                     unit.LastRetryTime.Value).
                 FirstOrDefault(unit =>
@@ -1322,13 +1322,13 @@ namespace IxveRia
                 this.MarkLogSection();
                 this.Log(Phrases.Strings.cA(), Phrases.Strings.a());
                 AircraftTrack placement = this.CurrentFlight.host.Aircraft;
-                WaypointList guidance = placement.Guidance;
+                WaypointList airport = placement.Airport;
 
                 // After the last spot the index wraps to the first one. For example, with 3 spots
                 // the order is 0, 1, 2, 0.
-                int index = guidance.IndexOfWaypoint(placement.Route);
+                int index = airport.IndexOfWaypoint(placement.Spot);
 
-                if (index < guidance.Waypoints.Count - 1)
+                if (index < airport.Waypoints.Count - 1)
                 {
                     index++;
                 }
@@ -1341,17 +1341,17 @@ namespace IxveRia
                 // respawn keeps the user's model, radius and signals.
                 this.SavePlacementSettings(placement);
 
-                this.ApplyParkingSpot(placement, guidance.Waypoints[index]);
+                this.ApplyParkingSpot(placement, airport.Waypoints[index]);
             }
         }
 
         /// <summary>
-        /// Cycling only makes sense with an airport guidance list of at least two spots. A spawn at
-        /// the aircraft's own position has no guidance and never qualifies.
+        /// Cycling only makes sense with an airport list of at least two spots. A spawn at
+        /// the aircraft's own position has no airport and never qualifies.
         /// </summary>
         private bool CanCycle =>
-            this.CurrentFlight?.host?.Aircraft?.Guidance != null &&
-            this.CurrentFlight.host.Aircraft.Guidance.Waypoints.Count > 1;
+            this.CurrentFlight?.host?.Aircraft?.Airport != null &&
+            this.CurrentFlight.host.Aircraft.Airport.Waypoints.Count > 1;
 
         private void OnRecvAirportList(SimConnect sender, SIMCONNECT_RECV_AIRPORT_LIST data)
         {
@@ -1528,7 +1528,7 @@ namespace IxveRia
                 // Latitude, longitude and altitude start at zero here because ApplyParkingSpot
                 // overwrites them from the chosen spot.
                 AircraftTrack placement = new AircraftTrack(
-                    Switch.On,
+                    PlacementOrigin.Spawned,
                     this.modelComboBox.SelectedValue.ToString(),
                     0.0,
                     0.0,
@@ -1560,8 +1560,8 @@ namespace IxveRia
 
         private void ApplyParkingSpot(AircraftTrack placement, AircraftProfile spot)
         {
-            WaypointList guidance = placement.Guidance;
-            placement.Route = spot;
+            WaypointList airport = placement.Airport;
+            placement.Spot = spot;
             placement.Position.SetLatitude(spot.Position.GetLatitude());
             placement.Position.SetLongitude(spot.Position.GetLongitude());
             // When the placement's altitude is unknown it is set to 0 instead of the spot's
@@ -1576,24 +1576,24 @@ namespace IxveRia
                 Phrases.Strings.cD(),
                 new object[]
                 {
-                    guidance.Label,
+                    airport.Label,
                     spot.Callsign,
-                    guidance.IndexOfWaypoint(spot) + 1,
-                    guidance.Waypoints.Count
+                    airport.IndexOfWaypoint(spot) + 1,
+                    airport.Waypoints.Count
                 });
 
             this.ImplementMarshaller(placement, true, text);
         }
 
         /// <summary>
-        /// Choosing "on ground" spawns at altitude 0. Guidance is null, so this placement cannot be
+        /// Choosing "on ground" spawns at altitude 0. Airport is null, so this placement cannot be
         /// cycled.
         /// </summary>
         private void SpawnAtOwnPosition()
         {
             this.MarkLogSection();
             AircraftTrack placement = new AircraftTrack(
-                Switch.On,
+                PlacementOrigin.Spawned,
                 this.modelComboBox.SelectedValue.ToString(),
                 this.OwnAircraft.Position.GetLatitude(),
                 this.OwnAircraft.Position.GetLongitude(),
@@ -1742,7 +1742,7 @@ namespace IxveRia
                 : Color.Tomato;
 
             this.flightStatusLabel.Text = Phrases.Strings.cf() + (this.CurrentFlight != null
-                ? this.CurrentFlight.host.Aircraft.Airport == Switch.Off
+                ? this.CurrentFlight.host.Aircraft.Origin == PlacementOrigin.File
                     ? Phrases.Strings.cg()
                     : Phrases.Strings.cG()
                 : Phrases.Strings.e());
@@ -1888,22 +1888,22 @@ namespace IxveRia
                 this.placementsTextBox.Text = String.Format(
                     Phrases.Strings.ck(),
                     this.Placements.FindAll(unit =>
-                            unit.Airport == Switch.Off)
+                            unit.Origin == PlacementOrigin.File)
                         .Count,
                     this.Placements.FindAll(unit =>
-                            unit.Airport == Switch.On)
+                            unit.Origin == PlacementOrigin.Spawned)
                         .Count);
 
                 this.tasksTextBox.Text =
                     String.Format(Phrases.Strings.cL(), RequestBase.CreatedCount) +
                     String.Format(Phrases.Strings.cl(), this.tasks.Count(unit =>
-                        unit.State == LetterSet.UpperA)) +
+                        unit.State == RequestState.New)) +
                     String.Format(Phrases.Strings.cM(), this.tasks.Count(unit =>
-                        LetterSet.LowerA == unit.State)) +
+                        RequestState.Sent == unit.State)) +
                     String.Format(Phrases.Strings.cm(), this.tasks.Count(unit =>
-                        LetterSet.UpperB == unit.State)) +
+                        RequestState.RetryWaiting == unit.State)) +
                     String.Format(Phrases.Strings.cN(), this.tasks.Count(unit =>
-                        LetterSet.LowerB == unit.State)) +
+                        RequestState.Cancelled == unit.State)) +
                     String.Format(Phrases.Strings.cn(), this.skippedDataCount) +
                     String.Format(Phrases.Strings.cO(), this.FlightTracker.ActiveCount);
             }
@@ -2300,11 +2300,11 @@ namespace IxveRia
         {
             try
             {
-                // Only placements with Airport == Switch.Off are dropped and reloaded from files.
-                // Airport placements created at runtime survive a reload.
+                // Only placements with Origin == PlacementOrigin.File are dropped and reloaded from files.
+                // Spawned placements created at runtime survive a reload.
                 this.Placements.RemoveAll(unit =>
                 {
-                    if (unit.Airport == Switch.Off)
+                    if (unit.Origin == PlacementOrigin.File)
                     {
                         unit.ClearManeuver();
                         return true;

@@ -233,10 +233,10 @@ namespace App.SimObjects
                 StopLight();
             }
 
-            // A maneuver that needs the marshaller (kind Off) goes with it.
+            // A maneuver that needs the marshaller (kind Marshaller) goes with it.
             if (host.Aircraft.CurrentManeuver != null)
             {
-                if (host.Aircraft.CurrentManeuver.Kind == Toggle.Off)
+                if (host.Aircraft.CurrentManeuver.Kind == ManeuverKind.Marshaller)
                 {
                     host.Aircraft.ClearManeuver();
                 }
@@ -860,7 +860,7 @@ namespace App.SimObjects
                 return;
             }
             Owner.SavePlacementSettings(host.Aircraft);
-            if (host.Aircraft.Airport == Switch.On)
+            if (host.Aircraft.Origin == PlacementOrigin.Spawned)
             {
                 Owner.SavePlacementSettings(Owner.StartPlacement);
             }

@@ -79,7 +79,7 @@ namespace App.SimObjects
                 Core.RequestBase data = this.Owner.FindTaskByHandle(this);
                 if (data != null)
                 {
-                    data.State = Core.LetterSet.LowerB;
+                    data.State = Core.RequestState.Cancelled;
                 }
             }
         }

@@ -31,7 +31,7 @@ namespace App.SimObjects
     public abstract class OwnshipGuidance : Maneuver
     {
         public AircraftMarshaller vessel;
-        public OwnshipGuidance(string name, AircraftMarshaller vessel) : base(name, Toggle.Off, vessel.Owner.FlightTracker)
+        public OwnshipGuidance(string name, AircraftMarshaller vessel) : base(name, ManeuverKind.Marshaller, vessel.Owner.FlightTracker)
         {
             this.vessel = vessel;
         }
@@ -53,7 +53,7 @@ namespace App.SimObjects
     public abstract class AircraftGuidance : Maneuver
     {
         public AircraftTrack aircraft;
-        public AircraftGuidance(string name, AircraftTrack aircraft) : base(name, Toggle.On, aircraft.Owner.FlightTracker)
+        public AircraftGuidance(string name, AircraftTrack aircraft) : base(name, ManeuverKind.Track, aircraft.Owner.FlightTracker)
         {
             this.aircraft = aircraft;
         }
