@@ -22,9 +22,9 @@ namespace Core
             trailer.Spawn();
         }
 
-        public override void Advance(double step)
+        public override void SetAltitude(double altitude)
         {
-            trailer.SetAltitude(step);
+            trailer.SetAltitude(altitude);
         }
 
         private double TrailHeading()

@@ -743,7 +743,7 @@ namespace Core
         }
 
         public abstract void Stop();
-        public abstract void SetRate(double p0);
+        public abstract void SetAltitude(double altitude);
         public abstract void Refresh();
         /// <summary>
         /// Only the bq() name maps to Marshaller. Any other value, including unknown names, maps to Track.

@@ -885,15 +885,15 @@ namespace App.SimObjects
                         base.SetAltitude(this.HasObject());
                         if (this.markerPattern != null)
                         {
-                            this.markerPattern.Advance(this.HasObject());
+                            this.markerPattern.SetAltitude(this.HasObject());
                         }
                         if (this.lightPattern != null)
                         {
-                            this.lightPattern.Advance(this.HasObject());
+                            this.lightPattern.SetAltitude(this.HasObject());
                         }
                         if (this.host.Aircraft.CurrentManeuver != null)
                         {
-                            this.host.Aircraft.CurrentManeuver.SetRate(this.HasObject());
+                            this.host.Aircraft.CurrentManeuver.SetAltitude(this.HasObject());
                         }
                     }
                     if (this.host.Position.GetAltitude() < this.HasObject() - 0.1)

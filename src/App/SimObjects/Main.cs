@@ -476,7 +476,7 @@ namespace Core
 
 		public abstract void Stop();
 
-		public abstract void Advance(double p0);
+		public abstract void SetAltitude(double altitude);
 
 		public abstract void Refresh();
 
@@ -581,7 +581,7 @@ namespace Core
 
 		public abstract void Stop();
 
-		public abstract void Advance(double p0);
+		public abstract void SetAltitude(double altitude);
 
 		public abstract void Refresh();
 
@@ -734,7 +734,7 @@ namespace App.SimObjects
 			this.markers.Clear();
 		}
 
-		public override void Advance(double altitude)
+		public override void SetAltitude(double altitude)
 		{
 			foreach (AircraftPosition marker in markers)
 			{

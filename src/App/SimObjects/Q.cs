@@ -22,9 +22,9 @@ namespace App.SimObjects
             beacon.Spawn();
         }
 
-        public override void SetRate(double rate)
+        public override void SetAltitude(double altitude)
         {
-            beacon.SetAltitude(rate);
+            beacon.SetAltitude(altitude);
         }
     }
 
@@ -94,9 +94,9 @@ namespace App.SimObjects
             marker.Spawn();
         }
 
-        public override void SetRate(double rate)
+        public override void SetAltitude(double altitude)
         {
-            marker.SetAltitude(rate);
+            marker.SetAltitude(altitude);
         }
         
         /// <summary>
