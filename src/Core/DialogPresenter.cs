@@ -125,7 +125,7 @@ namespace Core
         {
             foreach (var Line in GetLines())
             {
-                Line.RegisterWith();
+                Line.Enqueue();
             }
         }
 

@@ -8,27 +8,27 @@ namespace Core
         public string Text;
         public double? NumberValue;
         public bool? BoolValue;
-        public bool IsVisible;
+        public bool IsModified;
 
-        public ConfigValue(string text, bool isVisible)
+        public ConfigValue(string text, bool isModified)
         {
             Text = text;
             NumberValue = null;
-            IsVisible = isVisible;
+            IsModified = isModified;
         }
 
-        public ConfigValue(string text, double number, bool isVisible)
+        public ConfigValue(string text, double number, bool isModified)
         {
             Text = text;
             NumberValue = number;
-            IsVisible = isVisible;
+            IsModified = isModified;
         }
 
-        public ConfigValue(string text, bool flag, bool isVisible)
+        public ConfigValue(string text, bool flag, bool isModified)
         {
             Text = text;
             BoolValue = flag;
-            IsVisible = isVisible;
+            IsModified = isModified;
         }
     }
 
@@ -42,7 +42,7 @@ namespace Core
             form = owner;
         }
 
-        public void LoadLines(string[] lines, bool isVisible)
+        public void LoadLines(string[] lines, bool isModified)
         {
             foreach (string line in lines)
             {
@@ -61,15 +61,15 @@ namespace Core
                     {
                         form.Log(Phrases.Strings.F() + line + Phrases.Strings.f(), Phrases.Strings.c());
                     }
-                    else if (isVisible && !Contains(key))
+                    else if (isModified && !Contains(key))
                     {
-                        // Visible loads may only update known keys; hidden loads may also add new
+                        // Modified loads may only update known keys; default loads may also add new
                         // ones.
                         form.Log(Phrases.Strings.G() + key + Phrases.Strings.g(), Phrases.Strings.c());
                     }
                     else
                     {
-                        Set(key, value, isVisible);
+                        Set(key, value, isModified);
                     }
                 }
             }
@@ -84,13 +84,13 @@ namespace Core
             return entries;
         }
 
-        public void Set(string key, string value, bool isVisible)
+        public void Set(string key, string value, bool isModified)
         {
-            // Same text keeps the existing entry with its visibility and cached parse. New text
-            // resets both caches and takes the new visibility.
+            // Same text keeps the existing entry with its modified flag and cached parse. New text
+            // resets both caches and takes the new flag.
             if (!Contains(key) || value != entries[key].Text)
             {
-                entries[key] = new ConfigValue(value, isVisible);
+                entries[key] = new ConfigValue(value, isModified);
             }
         }
 
@@ -99,9 +99,9 @@ namespace Core
             return entries.ContainsKey(key);
         }
 
-        public bool IsEnabled(string key)
+        public bool IsModified(string key)
         {
-            return entries.ContainsKey(key) && entries[key].IsVisible;
+            return entries.ContainsKey(key) && entries[key].IsModified;
         }
 
         public bool GetBool(string key)
@@ -109,7 +109,7 @@ namespace Core
             if (!Contains(key))
             {
                 form.Log(Phrases.Strings.H() + key + Phrases.Strings.h(), Phrases.Strings.c());
-                // The two-argument overload takes false as visibility, so BoolValue stays null and
+                // The two-argument overload takes false as the modified flag, so BoolValue stays null and
                 // the default text is parsed on the next call.
                 entries[key] = new ConfigValue(Phrases.Strings.I(), false);
                 return false;
@@ -158,8 +158,8 @@ namespace Core
             else
             {
                 form.Log(Phrases.Strings.H() + key + Phrases.Strings.k() + entry.Text + Phrases.Strings.L(), Phrases.Strings.c());
-                // Unlike GetBool, the replaced entry keeps its visibility; the cached value is 0.
-                entries[key] = new ConfigValue(Phrases.Strings.K(), 0, entry.IsVisible);
+                // Unlike GetBool, the replaced entry keeps its modified flag; the cached value is 0.
+                entries[key] = new ConfigValue(Phrases.Strings.K(), 0, entry.IsModified);
                 return 0;
             }
         }

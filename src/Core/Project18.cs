@@ -35,19 +35,19 @@ namespace Core
             this.SetTemplate(text);
         }
 
-        public void RegisterWith()
+        public void Enqueue()
         {
             form.GetRecordingSession.Enqueue(this);
         }
 
-        public bool IsPhrase()
+        public bool IsPause()
         {
             return this.GetTemplate().StartsWith(Phrases.Strings.P()) && this.GetTemplate().EndsWith(Phrases.Strings.p());
         }
 
         public int ResolveNumber()
         {
-            if (this.IsPhrase())
+            if (this.IsPause())
             {
                 // Strips one character from each end, so the P() and p() markers must each be one
                 // character long.
@@ -176,17 +176,17 @@ namespace Core
 
             if (Phrases.Strings.x() == name)
             {
-                return TextFormatter.FormatAngle(form.OwnAircraft.DurationMinutes());
+                return TextFormatter.FormatMinutes(form.OwnAircraft.DurationMinutes());
             }
 
             if (Phrases.Strings.Y() == name)
             {
-                return TextFormatter.FormatAngle(form.FlightController.Distance);
+                return TextFormatter.FormatMinutes(form.FlightController.Distance);
             }
 
             if (Phrases.Strings.y() == name)
             {
-                return TextFormatter.FormatAngle(form.FlightController.Duration);
+                return TextFormatter.FormatMinutes(form.FlightController.Duration);
             }
 
             if (null == task)
@@ -390,7 +390,7 @@ namespace Core
 
     public static class TextFormatter
     {
-        public static string FormatAngle(double value)
+        public static string FormatMinutes(double value)
         {
             return ExpandAbbreviations(SpellOut(string.Format(Phrases.Strings.ar(), value))) ?? Phrases.Strings.e();
         }

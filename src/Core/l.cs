@@ -533,9 +533,9 @@ namespace Core
                 try
                 {
                     IsSpeaking = true;
-                    // Phrase items are pauses of ResolveNumber milliseconds. Spoken items are
+                    // Pause items are pauses of ResolveNumber milliseconds. Spoken items are
                     // followed by a fixed 750 ms gap.
-                    if (template.IsPhrase())
+                    if (template.IsPause())
                     {
                         await Task.Delay(template.ResolveNumber());
                     }

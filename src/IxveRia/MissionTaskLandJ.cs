@@ -27,7 +27,7 @@ namespace IxveRia
         /// <summary>
         /// Caps the pre-alert and begin-arrival distances at 75% and 50% of the leg from the
         /// previous waypoint. This applies only when a task precedes that is no arrival task, and the
-        /// key is not enabled in Environment. For an 8 NM leg, a pre-alert of 10 becomes 6 and a begin-arrival
+        /// key is not modified in Environment. For an 8 NM leg, a pre-alert of 10 becomes 6 and a begin-arrival
         /// of 5 becomes 4.
         /// </summary>
         public override void CheckAndCorrectDefaultDistances()
@@ -35,7 +35,7 @@ namespace IxveRia
             // The first task has no leg (DistToPrevWaypoint_NM is -1), so its distances stay.
             double MinDistPreAlert_NM = DistToPrevWaypoint_NM * 0.75;
             double DistPreAlert_NM = GetEnvNumber(Phrases.Strings.Gm());
-            if (PrevTask != null && PlaysPreAlert && !HasArrival && DistPreAlert_NM > MinDistPreAlert_NM && !Environment.IsEnabled(Phrases.Strings.Gm()))
+            if (PrevTask != null && PlaysPreAlert && !HasArrival && DistPreAlert_NM > MinDistPreAlert_NM && !Environment.IsModified(Phrases.Strings.Gm()))
             {
                 Form.Log(string.Format(Phrases.Strings.GN(), ID, DistPreAlert_NM, DistToPrevWaypoint_NM, MinDistPreAlert_NM), Phrases.Strings.a());
                 // Written with the invariant culture so the decimal separator is always a dot.
@@ -43,7 +43,7 @@ namespace IxveRia
             }
             double MinDistBeginArrival_NM = DistToPrevWaypoint_NM * 0.5;
             double DistBeginArrival_NM = GetEnvNumber(Phrases.Strings.Gn());
-            if (PrevTask != null && PlaysBeginArrival && !HasArrival && DistBeginArrival_NM > MinDistBeginArrival_NM && !Environment.IsEnabled(Phrases.Strings.Gn()))
+            if (PrevTask != null && PlaysBeginArrival && !HasArrival && DistBeginArrival_NM > MinDistBeginArrival_NM && !Environment.IsModified(Phrases.Strings.Gn()))
             {
                 Form.Log(string.Format(Phrases.Strings.GO(), ID, DistBeginArrival_NM, DistToPrevWaypoint_NM, MinDistBeginArrival_NM), Phrases.Strings.a());
                 Environment.Set(Phrases.Strings.Gn(), MinDistBeginArrival_NM.ToString(CultureInfo.InvariantCulture), false);

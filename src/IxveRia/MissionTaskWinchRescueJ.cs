@@ -60,7 +60,7 @@ namespace IxveRia
             // If specified distance is too big
             if (PrevTask != null && PlaysBeginArrival && !HasArrival &&
                 SpecifiedDist > MinimumDist &&
-                !Environment.IsEnabled(Strings.Gn()))
+                !Environment.IsModified(Strings.Gn()))
             {
                 Form.Log(string.Format(Strings.GO(), new object[] { ID, SpecifiedDist, DistToPrevWaypoint_NM, MinimumDist }), Strings.a());
                 // Written with the invariant culture so the decimal separator is '.' whatever the
