@@ -18,10 +18,10 @@ namespace Core
 
         private MissionDefJ mission;
 
-        public bool IsSuspended;
+        public bool PatientOnBoard;
         public DialogState ActiveDialog;
 
-        public double Distance, Duration;
+        public double LandingMinute, TakeoffMinute;
 
         /// <summary>
         /// activate a new mission: this logs the mission and initializes its dynamic state
@@ -37,7 +37,7 @@ namespace Core
             // The first task is initialised before the briefing is shown.
             taskIndex = 0;
             GetCurrentTask().InitTaskDynamic();
-            IsSuspended = false;
+            PatientOnBoard = false;
             ActiveDialog = null;
 
             if (mission.Briefing != null)
@@ -69,7 +69,7 @@ namespace Core
         /// <summary>
         /// calls the Update method of the current task
         /// </summary>
-        public void Update2()
+        public void Update()
         {
             if (mission != null && !mission.IsCompleted)
             {

@@ -161,16 +161,16 @@ namespace Core
                 return Phrases.Strings.e();
             }
 
-            // The w() and X() prefixes switch FlightController.IsSuspended on and off and insert e().
+            // The w() and X() prefixes switch FlightController.PatientOnBoard on and off and insert e().
             if (name.StartsWith(Phrases.Strings.w()))
             {
-                form.FlightController.IsSuspended = true;
+                form.FlightController.PatientOnBoard = true;
                 return Phrases.Strings.e();
             }
 
             if (name.StartsWith(Phrases.Strings.X()))
             {
-                form.FlightController.IsSuspended = false;
+                form.FlightController.PatientOnBoard = false;
                 return Phrases.Strings.e();
             }
 
@@ -181,12 +181,12 @@ namespace Core
 
             if (Phrases.Strings.Y() == name)
             {
-                return TextFormatter.FormatMinutes(form.FlightController.Distance);
+                return TextFormatter.FormatMinutes(form.FlightController.LandingMinute);
             }
 
             if (Phrases.Strings.y() == name)
             {
-                return TextFormatter.FormatMinutes(form.FlightController.Duration);
+                return TextFormatter.FormatMinutes(form.FlightController.TakeoffMinute);
             }
 
             if (null == task)

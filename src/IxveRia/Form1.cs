@@ -529,7 +529,7 @@ namespace IxveRia
 
                 if (this.LicenseValid)
                 {
-                    this.FlightController.Update2();
+                    this.FlightController.Update();
                 }
             }
         }
@@ -871,7 +871,7 @@ namespace IxveRia
 
                 if (this.LicenseValid)
                 {
-                    this.FlightController.Update2();
+                    this.FlightController.Update();
                 }
 
                 this.UpdateLabelAndButtonColor();

@@ -174,14 +174,14 @@ namespace IxveRia
 
         /// <summary>
         /// Verbose logging is forced on for this dump, and the finally block restores the caller's
-        /// setting even if logging throws. The flight controller's suspension is not restored.
+        /// setting even if logging throws. The patient-on-board flag is not restored.
         /// </summary>
         public void WriteToLog()
         {
             bool enabled = Form.VerboseLogging;
             try
             {
-                Form.FlightController.IsSuspended = false;
+                Form.FlightController.PatientOnBoard = false;
                 Form.VerboseLogging = true;
 
                 Form.LogPlainLine();

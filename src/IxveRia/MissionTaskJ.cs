@@ -249,7 +249,7 @@ namespace IxveRia
             Form.Log(Phrases.Strings.Ft() + ID, Phrases.Strings.a());
             Form.Log(Phrases.Strings.FU() + TaskClassID, Phrases.Strings.a());
             Form.Log(Phrases.Strings.Fu() + Waypoint.ID + Phrases.Strings.Fr(), Phrases.Strings.a());
-            Form.Log(string.Format(Phrases.Strings.FV(), Form.FlightController.IsSuspended), Phrases.Strings.a());
+            Form.Log(string.Format(Phrases.Strings.FV(), Form.FlightController.PatientOnBoard), Phrases.Strings.a());
             if (NextTask != null)
             {
                 Form.Log(string.Format(Phrases.Strings.Fv(), DistToNextWaypoint_NM), Phrases.Strings.a());
@@ -306,10 +306,10 @@ namespace IxveRia
         {
             get
             {
-                string NativeUnitsFlag = Form.FlightController.IsSuspended ? Phrases.Strings.cC() : Phrases.Strings.e();
+                string PatientOnBoardFlag = Form.FlightController.PatientOnBoard ? Phrases.Strings.cC() : Phrases.Strings.e();
                 string WaypointDistStr = Waypoint.IsVisible ? Waypoint.BearingDistance + Phrases.Strings.Fl() : Phrases.Strings.e();
                 string FSUserWaypointIDStr = Waypoint.FSUserWaypointID != null ? Phrases.Strings.CW() + Waypoint.FSUserWaypointID + Phrases.Strings.r() : Phrases.Strings.e();
-                return WaypointDistStr + NativeUnitsFlag + Phrases.Strings.BM() + TaskClassID + Phrases.Strings.FX() + Waypoint.ID + FSUserWaypointIDStr;
+                return WaypointDistStr + PatientOnBoardFlag + Phrases.Strings.BM() + TaskClassID + Phrases.Strings.FX() + Waypoint.ID + FSUserWaypointIDStr;
             }
         }
 

@@ -33,7 +33,7 @@ namespace IxveRia
             if(HasPatientPickup)
             {
                 GetDialogByID(Strings.gA()).LogDialog();
-                Form.FlightController.IsSuspended = true;
+                Form.FlightController.PatientOnBoard = true;
             }
 
             if(IsFirstTask)
@@ -84,7 +84,7 @@ namespace IxveRia
                 if(!Form.OwnAircraft.IsEnabled())
                 {
                     PlayLine(Strings.gE());
-                    Form.FlightController.Duration = Form.OwnAircraft.DurationMinutes();
+                    Form.FlightController.TakeoffMinute = Form.OwnAircraft.DurationMinutes();
 
                     GetDialogByID(Strings.gb()).Show();
 
