@@ -20,8 +20,8 @@ namespace Core
         public MissionDefJ Mission;
         private List<TextTemplate> dialogLines;
         private ConfigStore dialogLineProperties;
-        public string GetTitle() => id;
-        public void SetTitle(string Value) => id = Value;
+        public string GetID() => id;
+        public void SetID(string Value) => id = Value;
 
         /// <summary>
         /// For Task Briefing/Debriefing
@@ -29,7 +29,7 @@ namespace Core
         public DialogPresenter(string ID, MissionTaskJ Task)
         {
             Form = Task.Form;            
-            SetTitle(ID);
+            SetID(ID);
             this.Task = Task;
             Mission = Task.Mission;
         }
@@ -40,7 +40,7 @@ namespace Core
         public DialogPresenter(string ID, string[] Lines, MissionDefJ Mission)
         {
             Form = Mission.Form;
-            SetTitle(ID);
+            SetID(ID);
             this.Task = null;
             this.Mission = Mission;
             SetLines(Lines);
@@ -50,7 +50,7 @@ namespace Core
         public DialogPresenter(string[] Lines, MissionTaskJ Task)
         {
             Form = Task.Form;
-            SetTitle(Phrases.Strings.e());
+            SetID(Phrases.Strings.e());
             this.Task = Task;
             this.Mission = Task.Mission;
             SetLines(Lines);
@@ -67,8 +67,8 @@ namespace Core
                 // Resolution rule: with no modification the base lines are used. ReplaceLines wins
                 // over everything else. Otherwise the result is prepend lines, then base lines,
                 // then append lines.
-                MissionBaseDialogDefinitionJ DefaultDialog = Task?.TaskClass?.GetBaseDialogDefinitionByID(GetTitle());
-                MissionModifyDialogDefinitionJ ModifiedDialog = Task?.GetModifyDialogDefinitionByID(GetTitle());
+                MissionBaseDialogDefinitionJ DefaultDialog = Task?.TaskClass?.GetBaseDialogDefinitionByID(GetID());
+                MissionModifyDialogDefinitionJ ModifiedDialog = Task?.GetModifyDialogDefinitionByID(GetID());
 
                 string[] Lines = DefaultDialog?.GetBaseDialogLinesForTask(Task) ?? new string[0];
                 if (ModifiedDialog == null)
@@ -105,8 +105,8 @@ namespace Core
                 // modifications take effect after the defaults.
                 dialogLineProperties = new ConfigStore(Form);
 
-                string[] DefaultProperties = Task?.TaskClass.GetBaseDialogDefinitionByID(GetTitle())?.Properties;
-                string[] ModifiedProperties = Task?.GetModifyDialogDefinitionByID(GetTitle())?.PropertyMods;
+                string[] DefaultProperties = Task?.TaskClass.GetBaseDialogDefinitionByID(GetID())?.Properties;
+                string[] ModifiedProperties = Task?.GetModifyDialogDefinitionByID(GetID())?.PropertyMods;
 
                 if (DefaultProperties != null)
                 {
@@ -160,7 +160,7 @@ namespace Core
         {
             if (GetLines().Count == 0) return;
 
-            Form.Log(Phrases.Strings.Fj() + GetTitle() + Phrases.Strings.FK(), Phrases.Strings.a());
+            Form.Log(Phrases.Strings.Fj() + GetID() + Phrases.Strings.FK(), Phrases.Strings.a());
 
             if (GetProperties().GetEntries().Count() > 0)
             {

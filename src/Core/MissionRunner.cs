@@ -95,7 +95,7 @@ namespace Core
                 {
                     foreach (TriggeredDialog TriggeredDialog in mission.TriggeredDialogsList)
                     {
-                        TriggeredDialog.GetLines();
+                        TriggeredDialog.CheckTrigger();
                     }
                 }
             }

@@ -74,7 +74,7 @@ namespace IxveRia
             {
                 foreach (TriggeredDialog TriggeredDialog in TriggeredDialogsList)
                 {
-                    TriggeredDialog.GetTitle();
+                    TriggeredDialog.Reset();
                 }
             }
 

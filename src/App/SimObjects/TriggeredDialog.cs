@@ -6,7 +6,7 @@ namespace App.SimObjects
 {
     /// <summary>
     /// Dialog that shows itself the first time its trigger fires. HasFired blocks any repeat until
-    /// GetTitle clears it.
+    /// Reset clears it.
     /// </summary>
     public class TriggeredDialog : DialogPresenter
     {
@@ -20,7 +20,7 @@ namespace App.SimObjects
             Trigger.SetDialog(this);
         }
 
-        public void GetTitle() => HasFired = false;
+        public void Reset() => HasFired = false;
 
         public override void LogDialog()
         {
@@ -28,7 +28,7 @@ namespace App.SimObjects
             Trigger.WriteToLog();
         }
 
-        public void GetLines()
+        public void CheckTrigger()
         {
             if(!HasFired)
             {
