@@ -8,7 +8,7 @@ namespace Core
     public class RequestBase
     {
         /// <summary>
-        /// Request ids cycle through 1000000–1999999. Reply ids add 1000000 and failure ids add
+        /// Request ids cycle through 1000000–1999999. Data request ids add 1000000 and removal ids add
         /// 2000000, so the three ranges never overlap. Example: 1000005 gives 2000005 and 3000005.
         /// </summary>
         private const uint FirstRequestId = 1000000;
@@ -22,10 +22,10 @@ namespace Core
         public RequestState State;
         public DateTime StartedAt;
         public uint RequestId;
-        public uint ReplyId;
+        public uint DataRequestId;
         public uint SentPacketId;
         public uint ReceivedId;
-        public uint FailureId;
+        public uint RemoveRequestId;
 
         public RequestBase(AircraftPosition host)
         {
@@ -33,8 +33,8 @@ namespace Core
             Owner = host.Owner;
 
             RequestId = NextRequestId();
-            ReplyId = RequestId + 1000000;
-            FailureId = RequestId + 2000000;
+            DataRequestId = RequestId + 1000000;
+            RemoveRequestId = RequestId + 2000000;
             State = RequestState.New;
             StartedAt = DateTime.Now;
 
@@ -60,11 +60,11 @@ namespace Core
             Owner.Log(string.Format(Phrases.Strings.A(), objectId, RequestId), Phrases.Strings.a());
 
             ReceivedId = objectId;
-            // In state Cancelled the created object is removed with FailureId instead of being
+            // In state Cancelled the created object is removed with RemoveRequestId instead of being
             // applied to the host.
             if (State == RequestState.Cancelled)
             {
-                Owner.RemoveAiObject(objectId, (Form1.RequestId)FailureId);
+                Owner.RemoveAiObject(objectId, (Form1.RequestId)RemoveRequestId);
             }
             else
             {

@@ -6,13 +6,13 @@ namespace Core
 {
     public class RetryRequest : RequestBase
     {
-        public bool AllowRetry;
+        public bool SuppressRetry;
         public DateTime? LastRetryTime;
         public uint RetryCount;
 
-        public RetryRequest(AircraftPosition host, bool allowRetry) : base(host)
+        public RetryRequest(AircraftPosition host, bool suppressRetry) : base(host)
         {
-            this.AllowRetry = allowRetry;
+            this.SuppressRetry = suppressRetry;
         }
 
         public override void SendInitPosition()
@@ -31,9 +31,9 @@ namespace Core
 
         public override void OnError(SimConnect connection, SIMCONNECT_RECV_EXCEPTION exception)
         {
-            // With AllowRetry false and state not Cancelled, the first 60 errors are logged and
+            // With SuppressRetry false and state not Cancelled, the first 60 errors are logged and
             // marked RetryWaiting for retry, and the task stays registered.
-            if (!AllowRetry && RequestState.Cancelled != State && RetryCount < 60)
+            if (!SuppressRetry && RequestState.Cancelled != State && RetryCount < 60)
             {
                 Owner.Log(string.Format(Phrases.Strings.Gg(), BuildErrorMessage(exception), RetryCount + 1), Phrases.Strings.c());
                 // The dialog appears once, on the 31st error; the log counts from 1.

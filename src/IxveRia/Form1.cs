@@ -726,14 +726,14 @@ namespace IxveRia
         private AircraftPosition FindObjectForData(SIMCONNECT_RECV_SIMOBJECT_DATA data)
         {
             if (
-                data.dwRequestID == this.CurrentFlight?.Sequence &&
+                data.dwRequestID == this.CurrentFlight?.DataRequestId &&
                 data.dwObjectID == this.CurrentFlight?.ObjectId)
             {
                 return this.CurrentFlight;
             }
 
             if (
-                data.dwRequestID == this.activeRequest?.Sequence &&
+                data.dwRequestID == this.activeRequest?.DataRequestId &&
                 data.dwObjectID == this.activeRequest?.ObjectId)
             {
                 return this.activeRequest;

@@ -8,20 +8,20 @@ namespace App.SimObjects
     {
         public AircraftTrack Aircraft;
 
-        public AircraftDataRequest(AircraftTrack track, bool allowRetry, Form1 form) : base(Phrases.Strings.Hf(), track.Position.Clone(), track.AltitudeUnknown, form)
+        public AircraftDataRequest(AircraftTrack track, bool suppressRetry, Form1 form) : base(Phrases.Strings.Hf(), track.Position.Clone(), track.AltitudeUnknown, form)
         {
             Aircraft = track;
             // The request registers itself with the form in its base constructor, so this
             // reference need not be kept.
-            new BusyRequest(this, allowRetry);
+            new BusyRequest(this, suppressRetry);
         }
 
         public override void ApplyReceivedData(RequestBase request)
         {
             base.ApplyReceivedData(request);
 
-            // Subscribes to position updates every visual frame, keyed by Sequence.
-            Owner.Connection.RequestDataOnSimObject((Form1.RequestId)Sequence, Form1.DataDefinition.PositionState, ObjectId, SIMCONNECT_PERIOD.VISUAL_FRAME, SIMCONNECT_DATA_REQUEST_FLAG.DEFAULT, 0, 0, 0);
+            // Subscribes to position updates every visual frame, keyed by DataRequestId.
+            Owner.Connection.RequestDataOnSimObject((Form1.RequestId)DataRequestId, Form1.DataDefinition.PositionState, ObjectId, SIMCONNECT_PERIOD.VISUAL_FRAME, SIMCONNECT_DATA_REQUEST_FLAG.DEFAULT, 0, 0, 0);
         }
 
         public override void OnDataReceived(SIMCONNECT_RECV_SIMOBJECT_DATA data)

@@ -246,7 +246,7 @@ namespace App.SimObjects
 
         private void RequestAircraftData()
         {
-            Owner.Connection.RequestDataOnSimObject((IxveRia.Form1.RequestId)Sequence, IxveRia.Form1.DataDefinition.PositionStateAlt, ObjectId, SIMCONNECT_PERIOD.VISUAL_FRAME, SIMCONNECT_DATA_REQUEST_FLAG.DEFAULT, 0u, 0u, 0u);
+            Owner.Connection.RequestDataOnSimObject((IxveRia.Form1.RequestId)DataRequestId, IxveRia.Form1.DataDefinition.PositionStateAlt, ObjectId, SIMCONNECT_PERIOD.VISUAL_FRAME, SIMCONNECT_DATA_REQUEST_FLAG.DEFAULT, 0u, 0u, 0u);
         }
 
         public override void OnDataReceived(SIMCONNECT_RECV_SIMOBJECT_DATA data)

@@ -11,9 +11,9 @@ namespace App.SimObjects
     {
         public uint ObjectId;
 
-        public uint Sequence;
+        public uint DataRequestId;
 
-        public uint Mode;
+        public uint RemoveRequestId;
 
         public string Label;
 
@@ -37,24 +37,24 @@ namespace App.SimObjects
             this.Owner = owner;
         }
 
-        public virtual void ApplyReceivedData(Core.RequestBase data)
+        public virtual void ApplyReceivedData(Core.RequestBase request)
         {
-            // Old id and mode are saved before being overwritten, because the old object is
+            // Old ids are saved before being overwritten, because the old object is
             // removed with them after the new one is positioned.
             uint oldId = this.ObjectId;
-            uint originOldId = this.Mode;
+            uint oldRemoveRequestId = this.RemoveRequestId;
             if (oldId != 0)
             {
-                this.Owner.Log(string.Format(Strings.Hd(), oldId, data.ReceivedId), Strings.a());
+                this.Owner.Log(string.Format(Strings.Hd(), oldId, request.ReceivedId), Strings.a());
             }
-            this.ObjectId = data.ReceivedId;
-            this.Sequence = data.ReplyId;
-            this.Mode = data.FailureId;
+            this.ObjectId = request.ReceivedId;
+            this.DataRequestId = request.DataRequestId;
+            this.RemoveRequestId = request.RemoveRequestId;
             // The new object is placed before the old one is removed.
             this.Reposition();
             if (oldId != 0)
             {
-                this.Owner.RemoveAiObject(oldId, (Form1.RequestId) originOldId);
+                this.Owner.RemoveAiObject(oldId, (Form1.RequestId) oldRemoveRequestId);
             }
         }
 
@@ -71,15 +71,15 @@ namespace App.SimObjects
         {
             if (this.HasObject())
             {
-                this.Owner.RemoveAiObject(this.ObjectId, (Form1.RequestId) this.Mode);
+                this.Owner.RemoveAiObject(this.ObjectId, (Form1.RequestId) this.RemoveRequestId);
                 return;
             }
             else
             {
-                Core.RequestBase data = this.Owner.FindTaskByHandle(this);
-                if (data != null)
+                Core.RequestBase request = this.Owner.FindTaskByHandle(this);
+                if (request != null)
                 {
-                    data.State = Core.RequestState.Cancelled;
+                    request.State = Core.RequestState.Cancelled;
                 }
             }
         }

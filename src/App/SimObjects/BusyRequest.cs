@@ -5,7 +5,7 @@ namespace App.SimObjects
 {
     public class BusyRequest : RetryRequest
     {
-        public BusyRequest(AircraftDataRequest aircraft, bool allowRetry) : base(aircraft, allowRetry)
+        public BusyRequest(AircraftDataRequest aircraft, bool suppressRetry) : base(aircraft, suppressRetry)
         {
         }
 

@@ -11,10 +11,10 @@ namespace App.SimObjects
     {
         private AircraftPosition beacon;
 
-        public BeaconGuidance(string name, AircraftTrack track, bool retry) : base(name, track)
+        public BeaconGuidance(string name, AircraftTrack track, bool suppressRetry) : base(name, track)
         {
             beacon = new AircraftPosition(Phrases.Strings.Hs(), track.Position.Clone(), track.AltitudeUnknown, track.Owner);
-            new RetryRequest(beacon, retry);
+            new RetryRequest(beacon, suppressRetry);
         }
 
         public override void Stop()
@@ -39,11 +39,11 @@ namespace App.SimObjects
         /// <summary>
         /// Returns null for any name other than bq(). Callers must allow for that.
         /// </summary>
-        public static OwnshipGuidance Create(string name, AircraftMarshaller vessel, bool retry)
+        public static OwnshipGuidance Create(string name, AircraftMarshaller vessel, bool suppressRetry)
         {
             if (Phrases.Strings.bq() == name)
             {
-                return new ApproachGuidance(name, vessel, retry);
+                return new ApproachGuidance(name, vessel, suppressRetry);
             }
 
             return null;
@@ -61,11 +61,11 @@ namespace App.SimObjects
         /// <summary>
         /// Returns null for any name other than bQ(). The track then stays without a maneuver.
         /// </summary>
-        public static AircraftGuidance Create(string name, AircraftTrack aircraft, bool retry)
+        public static AircraftGuidance Create(string name, AircraftTrack aircraft, bool suppressRetry)
         {
             if (Phrases.Strings.bQ() == name)
             {
-                return new BeaconGuidance(name, aircraft, retry);
+                return new BeaconGuidance(name, aircraft, suppressRetry);
             }
 
             return null;
@@ -80,13 +80,13 @@ namespace App.SimObjects
     public class ApproachGuidance : OwnshipGuidance
     {
         private AircraftPosition marker;
-        public ApproachGuidance(string name, AircraftMarshaller vessel, bool retry) : base(name, vessel)
+        public ApproachGuidance(string name, AircraftMarshaller vessel, bool suppressRetry) : base(name, vessel)
         {
             marker = new AircraftPosition(Phrases.Strings.HT(), ((PositionBase)vessel).Position.Clone(), vessel.OnGround, vessel.Owner);
             // Placed at its offset before the request is made. Otherwise the object would first
             // appear at the vessel's own position.
             this.Refresh();
-            new RetryRequest(marker, retry);
+            new RetryRequest(marker, suppressRetry);
         }
 
         public override void Stop()
