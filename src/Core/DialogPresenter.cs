@@ -146,8 +146,7 @@ namespace Core
             foreach (string Line in Lines)
             {
                 // Lines are trimmed before they become templates.
-                TextTemplate voiceLine = new TextTemplate(Line.Trim(), this);
-                dialogLines.Add(voiceLine);
+                dialogLines.Add(new TextTemplate(Line.Trim(), this));
             }
         }
 

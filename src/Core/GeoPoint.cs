@@ -77,9 +77,7 @@ namespace Core
 
         public double  MetersPerDegreeLat()
         {
-            double retVal = 111132.0;
-
-            return retVal;
+            return 111132.0;
         }
 
         public double DegreesPerMeterLat()
@@ -136,9 +134,7 @@ namespace Core
         /// </summary>
         public double BearingTo(GeoPoint other)
         {
-            double east = EastOffset(other);
-
-            return GeoMath.Normalize360(GeoMath.ToDegrees(Math.Atan2(NorthOffset(other), east)));
+            return GeoMath.Normalize360(GeoMath.ToDegrees(Math.Atan2(NorthOffset(other), EastOffset(other))));
         }
 
         public double CompassBearingTo(GeoPoint other)

@@ -36,15 +36,15 @@ namespace Core
             // Rescans only when forced, or when no mission is running, the aircraft check passes,
             // and the aircraft has moved more than 10 since the last scan. A mission is nearby
             // when its start lies within 50.
-            if (ForceReload || (!form.FlightController.IsActive() && form.OwnAircraft.HoldsFor(1) && (lastPosition == null || lastPosition.DistanceTo(((PositionBase)(form.OwnAircraft)).Position) > 10)))
+            if (ForceReload || (!form.FlightController.IsActive() && form.OwnAircraft.HoldsFor(1) && (lastPosition == null || lastPosition.DistanceTo(form.OwnAircraft.Position) > 10)))
             {
 
                 nearbyMissions = new List<MissionDefJ>();
-                lastPosition = ((PositionBase)(form.OwnAircraft)).Position.Clone();
+                lastPosition = form.OwnAircraft.Position.Clone();
 
                 foreach (MissionDefJ Mission in this.GetAllMissions())
                 {
-                    if (Mission.StartPOS.DistanceTo(((PositionBase)(form.OwnAircraft)).Position) < 50)
+                    if (Mission.StartPOS.DistanceTo(form.OwnAircraft.Position) < 50)
                         nearbyMissions.Add(Mission);
                 }
 
@@ -188,8 +188,8 @@ namespace Core
                             allMissions.Add(Mission);
                         } catch (JsonSerializationException mx)
                         {
-                            var verboseMissionToken = missionToken as IJsonLineInfo;
-                            var missionTokenLine = verboseMissionToken == null || !verboseMissionToken.HasLineInfo() ? 0 : verboseMissionToken.LineNumber;
+                            var missionLineInfo = missionToken as IJsonLineInfo;
+                            var missionTokenLine = missionLineInfo == null || !missionLineInfo.HasLineInfo() ? 0 : missionLineInfo.LineNumber;
 
                             // The mission index is shown 1-based, and the line is 0 when the token
                             // has no line info.

@@ -43,8 +43,7 @@ namespace Core
             if (mission.Briefing != null)
             {
                 // create init briefing
-                DialogPresenter briefing = new DialogPresenter(Phrases.Strings.ed(), mission.Briefing, mission);
-                briefing.Show();
+                new DialogPresenter(Phrases.Strings.ed(), mission.Briefing, mission).Show();
             }
         }
 

@@ -370,8 +370,7 @@ namespace Core
             // Arguments containing parentheses or a single quote are rejected before reaching
             // FlightController.
             char[] forbidden = new char[] { '(', ')', '\'' };
-            int forbiddenIndex = argument.IndexOfAny(forbidden);
-            if (-1 != forbiddenIndex)
+            if (-1 != argument.IndexOfAny(forbidden))
             {
                 form.Log(Phrases.Strings.aR() + argument + Phrases.Strings.aP(), Phrases.Strings.c());
                 return;

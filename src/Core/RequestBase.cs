@@ -41,7 +41,7 @@ namespace Core
             Owner.RegisterTask(this);
 
             // Wraps to 1, not 0, at UInt32.MaxValue.
-            CreatedCount = (uint)(CreatedCount < UInt32.MaxValue ? CreatedCount + 1 : 1);
+            CreatedCount = CreatedCount < UInt32.MaxValue ? CreatedCount + 1 : 1;
         }
 
         public virtual void SendInitPosition()
@@ -71,15 +71,14 @@ namespace Core
                 Host.ApplyReceivedData(this);
             }
 
-            CompletedCount = (uint)(CompletedCount < UInt32.MaxValue ? CompletedCount + 1 : 1);
+            CompletedCount = CompletedCount < UInt32.MaxValue ? CompletedCount + 1 : 1;
             Owner.UnregisterTask(this);
         }
 
         private static uint NextRequestId()
         {
             // Restarts at FirstRequestId on the first call and after 1999999 is issued.
-            uint next = lastIssuedId == 0 || LastRequestId == lastIssuedId ? FirstRequestId : lastIssuedId + 1;
-            return lastIssuedId = next;
+            return lastIssuedId = lastIssuedId == 0 || LastRequestId == lastIssuedId ? FirstRequestId : lastIssuedId + 1;
         }
 
         public virtual void OnError(SimConnect connection, SIMCONNECT_RECV_EXCEPTION exception)

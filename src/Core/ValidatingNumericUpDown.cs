@@ -16,18 +16,18 @@ namespace Core
         {
         }
 
-        protected override void OnLeave(EventArgs t)
+        protected override void OnLeave(EventArgs e)
         {
             this.ApplyEditText();
-            base.OnLeave(t);
+            base.OnLeave(e);
         }
 
-        protected override void OnKeyDown(KeyEventArgs t)
+        protected override void OnKeyDown(KeyEventArgs e)
         {
-            if (t.KeyCode == Keys.Return)
+            if (e.KeyCode == Keys.Return)
             {
                 // Enter is consumed here and never reaches base key handling.
-                t.SuppressKeyPress = true;
+                e.SuppressKeyPress = true;
 
                 this.UserEdit = false;
 
@@ -35,7 +35,7 @@ namespace Core
             }
             else
             {
-                base.OnKeyDown(t);
+                base.OnKeyDown(e);
             }
         }
 

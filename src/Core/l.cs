@@ -202,9 +202,7 @@ namespace Core
                 signal = Phrases.Strings.bL();
             }
 
-            string callsign = placing.Callsign;
-            string type = placing.Type;
-            return new AircraftTrack(PlacementOrigin.File, designation, placing.Lat, placing.Lon, altitude, altitudeUnknown, radius, approachAngle, headingLocked, lockedHeading, marker, light, signal, callsign, type, form,
+            return new AircraftTrack(PlacementOrigin.File, designation, placing.Lat, placing.Lon, altitude, altitudeUnknown, radius, approachAngle, headingLocked, lockedHeading, marker, light, signal, placing.Callsign, placing.Type, form,
                          null);
         }
 
@@ -284,7 +282,7 @@ namespace Core
         {
             if (Owner.IsPanelVisible)
             {
-                Owner.Log((Phrases.Strings.fw() + Id).ToString(), Phrases.Strings.a());
+                Owner.Log(Phrases.Strings.fw() + Id, Phrases.Strings.a());
                 Owner.Log(Phrases.Strings.fX() + Owner.GetModelNameById(Designation) + Phrases.Strings.CW() + Designation + Phrases.Strings.r(), Phrases.Strings.a());
                 Owner.Log(String.Format(Phrases.Strings.fx(), Position.GetLatitude()),  Phrases.Strings.a());
                 Owner.Log(String.Format(Phrases.Strings.fY(), Position.GetLongitude()), Phrases.Strings.a());
@@ -778,23 +776,22 @@ namespace Core
         /// </summary>
         public void RefreshPosition()
         {
-            if (lastPosition == null || lastPosition.DistanceTo(((PositionBase)owner.OwnAircraft).Position) > 300)
+            if (lastPosition == null || lastPosition.DistanceTo(owner.OwnAircraft.Position) > 300)
             {
-                lastPosition = ((PositionBase)owner.OwnAircraft).Position.Clone();
+                lastPosition = owner.OwnAircraft.Position.Clone();
                 UpdateAll();
             }
         }
 
         public void UpdateAll()
         {
-            List<AircraftTrack> placements = owner.Placements;
             TrackedAircraft ownAircraft = owner.OwnAircraft;
             
-            foreach (AircraftTrack track in placements)
+            foreach (AircraftTrack track in owner.Placements)
             {
                 // Tracks beyond 10000 lose their maneuver. Nearer ones are updated without
                 // throttle, so any cooldown does not delay them.
-                if (track.Position.DistanceTo(((PositionBase)ownAircraft).Position) > 10000)
+                if (track.Position.DistanceTo(ownAircraft.Position) > 10000)
                 {
                     if (track.CurrentManeuver != null)
                     {
