@@ -19,7 +19,7 @@ namespace Core
 
         public override void Stop()
         {
-            trailer.Spawn();
+            trailer.Remove();
         }
 
         public override void SetAltitude(double altitude)

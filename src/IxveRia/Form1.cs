@@ -1063,7 +1063,7 @@ namespace IxveRia
         {
             if (this.CurrentFlight != null)
             {
-                this.CurrentFlight.MarkNearCheck();
+                this.CurrentFlight.MarkMarkerCheck();
             }
         }
 
@@ -1073,7 +1073,7 @@ namespace IxveRia
         {
             if (this.CurrentFlight != null)
             {
-                this.CurrentFlight.MarkFarCheck();
+                this.CurrentFlight.MarkLightCheck();
             }
         }
 
@@ -1686,7 +1686,7 @@ namespace IxveRia
                     this.ActiveAnnouncer.ClearTargets();
                 }
 
-                this.CurrentFlight.Spawn();
+                this.CurrentFlight.Remove();
                 this.activePlacement = null;
                 this.CurrentFlight = null;
             }

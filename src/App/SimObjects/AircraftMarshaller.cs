@@ -112,7 +112,7 @@ namespace App.SimObjects
             new InitialRequest(this);
         }
 
-        public double HasObject()
+        public double PlacementAltitude()
         {
             return host.Aircraft.Position.GetAltitude();
         }
@@ -124,14 +124,14 @@ namespace App.SimObjects
             RequestAircraftData();
         }
 
-        public void Reposition()
+        public void ShowPlacementDetails()
         {
             host.Aircraft.ShowDetails();
         }
 
         private void UpdateMarker()
         {
-            // MarkNearCheck suppresses re-evaluation for RecheckInterval (0.2 s). After that the
+            // MarkMarkerCheck suppresses re-evaluation for RecheckInterval (0.2 s). After that the
             // stamp is cleared and checking resumes each tick.
             if (markerCheckTime.HasValue)
             {
@@ -162,7 +162,7 @@ namespace App.SimObjects
             }
         }
 
-        public void MarkNearCheck()
+        public void MarkMarkerCheck()
         {
             markerCheckTime = DateTime.Now;
         }
@@ -205,7 +205,7 @@ namespace App.SimObjects
             }
         }
 
-        public void MarkFarCheck()
+        public void MarkLightCheck()
         {
             lightCheckTime = DateTime.Now;
         }
@@ -219,9 +219,9 @@ namespace App.SimObjects
             }
         }
 
-        public override void Spawn()
+        public override void Remove()
         {
-            host.Spawn();
+            host.Remove();
             // The patterns are stopped before respawning, so they are recreated against the new
             // object on later ticks.
             if (markerPattern != null)
@@ -241,7 +241,7 @@ namespace App.SimObjects
                     host.Aircraft.ClearManeuver();
                 }
             }
-            base.Spawn();
+            base.Remove();
         }
 
         private void RequestAircraftData()
@@ -297,7 +297,7 @@ namespace App.SimObjects
             base.Reposition();
         }
 
-        public bool IsFarFromHost()
+        public bool IsFarFromAircraft()
         {
             return Position.DistanceTo(Owner.OwnAircraft.Position) > 5000.0;
         }
@@ -308,7 +308,7 @@ namespace App.SimObjects
             {
                 Latitude = Position.GetLatitude(),
                 Longitude = Position.GetLongitude(),
-                Altitude = OnGround ? 0 : GeoMath.MetersToFeet(HasObject()),
+                Altitude = OnGround ? 0 : GeoMath.MetersToFeet(PlacementAltitude()),
                 Pitch = 0.0,
                 Bank = 0.0,
                 Heading = GeoMath.Normalize360(Heading),
@@ -878,27 +878,27 @@ namespace App.SimObjects
                 if (this.lastGroundDistance > 500.0 && this.GroundDistance() <= 500.0 || (this.lastGroundDistance > 400.0 && this.GroundDistance() <= 400.0 || (this.lastGroundDistance > 300.0 && this.GroundDistance() <= 300.0 || (this.lastGroundDistance > 250.0 && this.GroundDistance() <= 250.0 || (this.lastGroundDistance > 200.0 && this.GroundDistance() <= 200.0 || (this.lastGroundDistance > 150.0 && this.GroundDistance() <= 150.0 || this.lastGroundDistance > 100.0 && this.GroundDistance() <= 100.0))))))
                 {
                     // The marshaller is only ever raised here, and only when it sits more than 0.1
-                    // below HasObject(). The patterns and the linked object are moved with it so
+                    // below PlacementAltitude(). The patterns and the linked object are moved with it so
                     // they stay level.
-                    if (this.Position.GetAltitude() < this.HasObject() - 0.1)
+                    if (this.Position.GetAltitude() < this.PlacementAltitude() - 0.1)
                     {
-                        base.SetAltitude(this.HasObject());
+                        base.SetAltitude(this.PlacementAltitude());
                         if (this.markerPattern != null)
                         {
-                            this.markerPattern.SetAltitude(this.HasObject());
+                            this.markerPattern.SetAltitude(this.PlacementAltitude());
                         }
                         if (this.lightPattern != null)
                         {
-                            this.lightPattern.SetAltitude(this.HasObject());
+                            this.lightPattern.SetAltitude(this.PlacementAltitude());
                         }
                         if (this.host.Aircraft.CurrentManeuver != null)
                         {
-                            this.host.Aircraft.CurrentManeuver.SetAltitude(this.HasObject());
+                            this.host.Aircraft.CurrentManeuver.SetAltitude(this.PlacementAltitude());
                         }
                     }
-                    if (this.host.Position.GetAltitude() < this.HasObject() - 0.1)
+                    if (this.host.Position.GetAltitude() < this.PlacementAltitude() - 0.1)
                     {
-                        this.host.SetAltitude(this.HasObject());
+                        this.host.SetAltitude(this.PlacementAltitude());
                     }
                 }
                 // This is updated after the check so the next tick compares against this tick's
@@ -1033,7 +1033,7 @@ namespace App.SimObjects
 
         /// <summary>
         /// This is the same construction as UpdatePosition, but at FocalFactor() metres. Its
-        /// altitude follows HasObject() while the host is airborne.
+        /// altitude follows PlacementAltitude() while the host is airborne.
         /// </summary>
         public GeoPoint ProjectedPosition()
         {
@@ -1042,7 +1042,7 @@ namespace App.SimObjects
                 projectedPositionCache = new GeoPoint();
                 projectedPositionCache.SetLatitude(HostPosition().GetLatitude() + this.FocalFactor() * HostPosition().DegreesPerMeterLat() * Math.Sin(GeoMath.ToRadians(this.ReciprocalHeading())));
                 projectedPositionCache.SetLongitude(HostPosition().GetLongitude() + this.FocalFactor() * HostPosition().DegreesPerMeterLon() * Math.Cos(GeoMath.ToRadians(this.ReciprocalHeading())));
-                projectedPositionCache.SetAltitude((!host.OnGround) ? this.HasObject() : HostPosition().GetAltitude());
+                projectedPositionCache.SetAltitude((!host.OnGround) ? this.PlacementAltitude() : HostPosition().GetAltitude());
             }
             return projectedPositionCache;
         }

@@ -67,7 +67,7 @@ namespace App.SimObjects
         /// With an object attached this only removes it and returns; otherwise it updates the state
         /// of the request found for this instance.
         /// </summary>
-        public virtual void Spawn()
+        public virtual void Remove()
         {
             if (this.HasObject())
             {

@@ -19,7 +19,7 @@ namespace App.SimObjects
 
         public override void Stop()
         {
-            beacon.Spawn();
+            beacon.Remove();
         }
 
         public override void SetAltitude(double altitude)
@@ -91,7 +91,7 @@ namespace App.SimObjects
 
         public override void Stop()
         {
-            marker.Spawn();
+            marker.Remove();
         }
 
         public override void SetAltitude(double altitude)

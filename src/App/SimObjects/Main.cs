@@ -308,7 +308,7 @@ public class PatternManager
 			}
 			foreach (global::App.SimObjects.OrbitTarget target in targets)
 			{
-				target.HasObject();
+				target.Refresh();
 			}
 		}
 
@@ -316,7 +316,7 @@ public class PatternManager
 		{
 			foreach (global::App.SimObjects.OrbitTarget target in targets)
 			{
-				target.Spawn();
+				target.Remove();
 			}
 			targets.Clear();
 		}
@@ -342,7 +342,7 @@ namespace App.SimObjects
 			new Core.RequestBase(this);
 		}
 
-		public void HasObject()
+		public void Refresh()
 		{
 			if (base.HasObject())
 			{
@@ -729,7 +729,7 @@ namespace App.SimObjects
 		{
 			foreach (AircraftPosition marker in markers)
 			{
-				marker.Spawn();
+				marker.Remove();
 			}
 			this.markers.Clear();
 		}
