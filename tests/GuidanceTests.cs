@@ -24,7 +24,7 @@ namespace Tests
             {
                 s.Latitude = 47.5 - south / 111132.0;
                 s.Altitude = height;
-                s.Year = height > 0 ? 0 : 1;
+                s.OnGround = height > 0 ? 0 : 1;
                 Crew.Run(h, s, 1, 30);
                 Animation a = (Animation)(uint)Crew.Sent.Altitude;
                 if (seen.Count == 0 || seen.Last() != a)

@@ -63,7 +63,7 @@ namespace Tests
 
         public static Form1.FullState State(double latitude, double longitude, double altitude = 0, int ready = 1)
         {
-            return new Form1.FullState { Latitude = latitude, Longitude = longitude, Altitude = altitude, Year = 1, Month = 1, Day = ready, Title = "", ModelName = "" };
+            return new Form1.FullState { Latitude = latitude, Longitude = longitude, Altitude = altitude, OnGround = 1, EngineRunning = 1, Ready = ready, Title = "", ModelName = "" };
         }
 
         /// <summary>

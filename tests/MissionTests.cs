@@ -95,13 +95,13 @@ namespace Tests
                 Form1.FullState st = Harness.State(MissionFiles.NearLat, MissionFiles.Lon);
                 fly(st);
                 Assert.Contains(S.Fz() + S.FX() + "AAAAA", h.Get<TextBox>("missionStatusTextBox").Text);
-                st.Year = 0;
+                st.OnGround = 0;
                 for (int i = 0; i <= 20; i++)
                 {
                     st.Latitude = MissionFiles.NearLat + i * 0.005;
                     fly(st);
                 }
-                st.Year = 1;
+                st.OnGround = 1;
                 Assert.True(h.WaitFor(() => { fly(st); return !run.IsActive(); }));
 
                 Assert.Equal(new[] { S.gd(), S.GM(), S.fC(), S.Gs(), S.GV(), S.co() }, states);
@@ -137,7 +137,7 @@ namespace Tests
 
                 Key(h, Keys.N);
                 Form1.FullState st = Harness.State(MissionFiles.LandLat - 0.04, MissionFiles.Lon);
-                st.Year = 0;
+                st.OnGround = 0;
                 h.Frame(st);
                 h.Frame(st);
                 Assert.Equal(S.fC(), run.GetCurrentTask().GetStateInfo());
@@ -173,7 +173,7 @@ namespace Tests
                     Key(h, Keys.D);
                     Start(h, "Land first");
                     Form1.FullState st = Harness.State(MissionFiles.LandLat - 0.04, MissionFiles.Lon);
-                    st.Year = 0;
+                    st.OnGround = 0;
                     h.Frame(st);
                     Assert.Equal(S.fC(), h.Form.FlightController.GetCurrentTask().GetStateInfo());
                 }

@@ -66,7 +66,7 @@ namespace Tests
                 Assert.True(Crew.Until(h, s, () => Crew.Titled(S.Gj()).Count == 0));
                 Crew.Run(h, s, 10, 30);
                 Assert.Empty(Crew.Titled(S.Gj()));
-                s.Day = 0;
+                s.Ready = 0;
                 Assert.True(Crew.Until(h, s, () => Crew.Titled(S.Gj()).Count == 1));
             }
         }
@@ -81,7 +81,7 @@ namespace Tests
                 h.Get<ComboBox>("lightComboBox").SelectedValue = S.bP();
                 Crew.Run(h, s, 10, 30);
                 Assert.Empty(Crew.Titled(S.GH()));
-                s.Day = 0;
+                s.Ready = 0;
                 Assert.True(Crew.Until(h, s, () => Crew.Titled(S.GH()).Count == 1));
                 // Heading 180: 4 m south of the spot, facing 0.
                 SimObject light = Crew.Titled(S.GH())[0];

@@ -128,7 +128,7 @@ namespace Tests
         public static Form1.FullState NotReady(double latitude)
         {
             Form1.FullState s = Harness.State(latitude, 8.5);
-            s.Year = 0;
+            s.OnGround = 0;
             return s;
         }
 

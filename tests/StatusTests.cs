@@ -23,8 +23,8 @@ namespace Tests
                 Assert.Equal(Color.Lime, h.Get<Panel>("simStatusPanel").BackColor);
 
                 Form1.FullState state = Harness.State(47.5, 8.5, 400);
-                state.Heading = 0.3;
-                state.Speed = 123;
+                state.Speed = 0.3;
+                state.Heading = 123;
                 h.Frame(state);
                 Assert.Equal(47.5, h.Form.OwnAircraft.Position.GetLatitude());
                 Assert.Equal(8.5, h.Form.OwnAircraft.Position.GetLongitude());
@@ -34,9 +34,9 @@ namespace Tests
                 Assert.Equal(Phrases.Strings.ch(), h.Get<RadioButton>("currentAltitudeRadioButton").Text);
                 Assert.Equal(Color.Tomato, h.Get<Panel>("flightStatusPanel").BackColor);
 
-                state.Year = 0;
+                state.OnGround = 0;
                 h.Frame(state);
-                Assert.False(h.Form.OwnAircraft.Enabled);
+                Assert.False(h.Form.OwnAircraft.OnGround);
                 Assert.Equal(Phrases.Strings.cH(), h.Get<RadioButton>("currentAltitudeRadioButton").Text);
                 // registering (OnRecvOpen) and handling plain frames logged no error
                 Assert.Equal(lines, log.Lines);
@@ -103,7 +103,7 @@ namespace Tests
                 TextBox heading = h.Get<TextBox>("headingTextBox");
                 heading.Text = "";
                 Form1.FullState state = Harness.State(47.5, 8.5, 400);
-                state.Speed = 123;
+                state.Heading = 123;
                 h.Frame(state);
                 Assert.Equal(string.Format(Phrases.Strings.cK(), 123.0), heading.Text);
 

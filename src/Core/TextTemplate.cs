@@ -176,7 +176,7 @@ namespace Core
 
             if (Phrases.Strings.x() == name)
             {
-                return TextFormatter.FormatMinutes(form.OwnAircraft.DurationMinutes());
+                return TextFormatter.FormatMinutes(form.OwnAircraft.ZuluMinute());
             }
 
             if (Phrases.Strings.Y() == name)

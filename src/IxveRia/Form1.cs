@@ -1693,7 +1693,7 @@ namespace IxveRia
         }
 
         private ReadinessState Readiness =>
-            this.OwnAircraft.IsEnabled()
+            this.OwnAircraft.IsOnGround()
                 ? ReadinessState.Ready
                 : ReadinessState.NotReady;
 
@@ -1883,7 +1883,7 @@ namespace IxveRia
             {
                 this.bankTextBox.Text = String.Format(
                     Phrases.Strings.cK(),
-                    this.OwnAircraft.Bank);
+                    this.OwnAircraft.WindDirection);
 
                 this.placementsTextBox.Text = String.Format(
                     Phrases.Strings.ck(),
@@ -3542,19 +3542,19 @@ namespace IxveRia
             public double Latitude;
             public double Longitude;
             public double Altitude;
-            public double Pitch;
+            public double AltitudeAboveGround;
             public double Bank;
-            public double Heading;
             public double Speed;
+            public double Heading;
+            public double ReferenceHeading;
+            public double WindDirection;
+            public double WindSpeed;
+            public double GroundSpeed;
             public double VerticalSpeed;
-            public double Fuel;
-            public double Weight;
-            public double Gear;
-            public double Flaps;
-            public double Spoilers;
-            public int Year;
-            public int Month;
-            public int Day;
+            public double Airspeed;
+            public int OnGround;
+            public int EngineRunning;
+            public int Ready;
             public double ZuluTime;
             [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 64)]
             public string Title;

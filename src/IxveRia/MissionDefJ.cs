@@ -237,7 +237,7 @@ namespace IxveRia
         {
             // While HeliCallsign still equals its initial value, the aircraft's own value is used
             // instead.
-            return HeliCallsign == Phrases.Strings.e() ? Form.OwnAircraft.BuildLabel() : HeliCallsign;
+            return HeliCallsign == Phrases.Strings.e() ? Form.OwnAircraft.BuildCallsign() : HeliCallsign;
         }
 
         public string HeliCallsignString => TextFormatter.FormatSpelling(GetHeliCallsign());

@@ -146,7 +146,7 @@ namespace IxveRia
                 if (Heli.HoldsFor(1) && HeliDistToWaypoint_NM < 20)
                 {
                     // Stored before the dialogs show, so the value is set when they run.
-                    Form.FlightController.LandingMinute = Form.OwnAircraft.DurationMinutes();
+                    Form.FlightController.LandingMinute = Form.OwnAircraft.ZuluMinute();
                     GetDialogByID(Phrases.Strings.GR()).Show();
                     if (HasPatientDropoff)
                     {

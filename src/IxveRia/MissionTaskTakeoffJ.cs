@@ -79,12 +79,12 @@ namespace IxveRia
             }
             else if(Strings.gd() == State)
             {
-                // When OwnAircraft reports not enabled, the flight duration in minutes is recorded
+                // When OwnAircraft is no longer on the ground, the takeoff minute is recorded
                 // and the task completes, but it only finishes after leaving the site.
-                if(!Form.OwnAircraft.IsEnabled())
+                if(!Form.OwnAircraft.IsOnGround())
                 {
                     PlayLine(Strings.gE());
-                    Form.FlightController.TakeoffMinute = Form.OwnAircraft.DurationMinutes();
+                    Form.FlightController.TakeoffMinute = Form.OwnAircraft.ZuluMinute();
 
                     GetDialogByID(Strings.gb()).Show();
 

@@ -374,7 +374,7 @@ namespace IxveRia
                 double SuspendDist = Environment.GetDouble(Strings.gv());
 
 
-                double HeliAlt = Form.OwnAircraft.TrueHeading;
+                double HeliAlt = Form.OwnAircraft.AltitudeAboveGround;
                 double MiddleAlt = (GeoMath.FeetToMeters(GuidanceDist) + GeoMath.FeetToMeters(SuspendDist)) / 2.0;
 
 

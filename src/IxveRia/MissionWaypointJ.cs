@@ -226,7 +226,7 @@ namespace IxveRia
         public string GetETA(double AddMinutes)
         {
             double dist_NM = GeoMath.MetersToNauticalMiles(Form.OwnAircraft.Position.DistanceTo(POS));
-            double hel_kts = GeoMath.MetersPerSecondToKnots(Form.OwnAircraft.TurnRate);
+            double hel_kts = GeoMath.MetersPerSecondToKnots(Form.OwnAircraft.GroundSpeed);
 
             if (hel_kts < 60.0)
                 hel_kts = 60.0;
@@ -304,9 +304,9 @@ namespace IxveRia
             {
                 TrackedAircraft Heli = Form.OwnAircraft;
 
-                double WindSpeed_KTS = Heli.VerticalSpeed;
+                double WindSpeed_KTS = Heli.WindSpeed;
 
-                double WindDir = Heli.Bank;
+                double WindDir = Heli.WindDirection;
                 double WindDirHeading = Heli.RelativeBearing(WindDir);
 
 

@@ -396,8 +396,8 @@ namespace App.SimObjects
             if (IsApproaching(Phase()))
             {
                 var aircraft = Owner.OwnAircraft;
-                double vsi = GeoMath.MetersPerSecondToFpm(aircraft.AltitudeMeters);
-                double ivv = GeoMath.MetersPerSecondToKnots(aircraft.TurnRate);
+                double vsi = GeoMath.MetersPerSecondToFpm(aircraft.VerticalSpeed);
+                double ivv = GeoMath.MetersPerSecondToKnots(aircraft.GroundSpeed);
                 double ivv2 = GeoMath.MetersPerSecondToKnots(aircraft.Airspeed);
                 double predictedZone = GeoMath.MetersToFeet(HeightAboveGround());
 
@@ -405,7 +405,7 @@ namespace App.SimObjects
                 // grows with height: 15 at 0 ft, 25 at 100 ft.
                 if (ivv > predictedZone / 10.0 + 15.0)
                 {
-                    warningText = Phrases.Strings.HH() + DescribeTurnRate() + Phrases.Strings.Hh() + DescribeHeight();
+                    warningText = Phrases.Strings.HH() + DescribeGroundSpeed() + Phrases.Strings.Hh() + DescribeHeight();
                     warningActive = true;
                 }
                 else if (ApproachAngleError() < MinApproachAngle())
@@ -506,7 +506,7 @@ namespace App.SimObjects
             }
             else
             {
-                targetHeading = GeoMath.Normalize360(eRagdoll.Bank + 180.0);
+                targetHeading = GeoMath.Normalize360(eRagdoll.WindDirection + 180.0);
             }
 
             DateTime now = DateTime.Now;
@@ -655,7 +655,7 @@ namespace App.SimObjects
             {
                 if (Phase() != IxveRia.Phase.OnGND)
                 {
-                    this.AddReason(DescribeEnabled());
+                    this.AddReason(DescribeOnGround());
                     // cutOffStart starts the 7 second CutOff window in UpdateAnimation.
                     cutOffStart = DateTime.Now;
                     Owner.SetStatusText(Phrases.Strings.HK());
@@ -675,9 +675,9 @@ namespace App.SimObjects
                     SetPhase(IxveRia.Phase.Enroute);
                     return;
                 }
-                if (Phase() == IxveRia.Phase.OnGND && !Owner.OwnAircraft.IsEnabled())
+                if (Phase() == IxveRia.Phase.OnGND && !Owner.OwnAircraft.IsOnGround())
                 {
-                    this.AddReason(DescribeEnabled());
+                    this.AddReason(DescribeOnGround());
                     SetPhase(IxveRia.Phase.TakeOff);
                     cutOffStart = null;
                     return;
@@ -773,9 +773,9 @@ namespace App.SimObjects
                 }
                 else if (Phase() == IxveRia.Phase.OnGND)
                 {
-                    if (!Owner.OwnAircraft.ShowLabels)
+                    if (!Owner.OwnAircraft.EngineRunning)
                     {
-                        this.AddReason(DescribeLabels());
+                        this.AddReason(DescribeEngineRunning());
                         CurrentAnimation = IxveRia.Animation.StartEngine;
                     }
                     else if (Owner.OwnAircraft.Speed > 0.1)
@@ -789,7 +789,7 @@ namespace App.SimObjects
                     }
                     else
                     {
-                        this.AddReason(DescribeLabels());
+                        this.AddReason(DescribeEngineRunning());
                         CurrentAnimation = IxveRia.Animation.Idle;
                     }
                 }
@@ -1154,9 +1154,9 @@ namespace App.SimObjects
 
         #region Various measurements
 
-        private string DescribeTurnRate()
+        private string DescribeGroundSpeed()
         {
-            return string.Format(Phrases.Strings.HN(), GeoMath.MetersPerSecondToKnots(Owner.OwnAircraft.TurnRate));
+            return string.Format(Phrases.Strings.HN(), GeoMath.MetersPerSecondToKnots(Owner.OwnAircraft.GroundSpeed));
         }
 
         private string DescribeHeight()
@@ -1166,7 +1166,7 @@ namespace App.SimObjects
 
         private string DescribeVerticalSpeed()
         {
-            return string.Format(Phrases.Strings.HO(), GeoMath.MetersPerSecondToFpm(Owner.OwnAircraft.AltitudeMeters));
+            return string.Format(Phrases.Strings.HO(), GeoMath.MetersPerSecondToFpm(Owner.OwnAircraft.VerticalSpeed));
         }
 
         private string DescribeAirspeed()
@@ -1199,14 +1199,14 @@ namespace App.SimObjects
             return string.Format(Phrases.Strings.HR(), this.Position.DistanceTo(this.Owner.OwnAircraft.Position));
         }
 
-        private string DescribeLabels()
+        private string DescribeEngineRunning()
         {
-            return string.Format(Phrases.Strings.Hr(), this.Owner.OwnAircraft.ShowLabels);
+            return string.Format(Phrases.Strings.Hr(), this.Owner.OwnAircraft.EngineRunning);
         }
 
-        private string DescribeEnabled()
+        private string DescribeOnGround()
         {
-            return string.Format(Phrases.Strings.HS(), this.Owner.OwnAircraft.IsEnabled());
+            return string.Format(Phrases.Strings.HS(), this.Owner.OwnAircraft.IsOnGround());
         }
 
         #endregion

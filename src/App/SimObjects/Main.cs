@@ -9,16 +9,16 @@ namespace App.SimObjects
 		public IxveRia.Form1 MainForm;
 		public double Speed = 0;
 		public double ReferenceHeading = 0;
-		public double Bank = 0;
+		public double WindDirection = 0;
+		public double WindSpeed = 0;
+		public double GroundSpeed = 0;
 		public double VerticalSpeed = 0;
-		public double TurnRate = 0;
-		public double AltitudeMeters = 0;
 		public double Airspeed = 0;
-		public double TrueHeading = 0;
+		public double AltitudeAboveGround = 0;
 		public int Mode;
-		public double Duration = 0;
-		public bool Enabled = true;
-		public bool ShowLabels = true;
+		public double ZuluTime = 0;
+		public bool OnGround = true;
+		public bool EngineRunning = true;
 		private bool isStationary = false;
 		private Nullable<DateTime> stationarySince;
 		public string PrefixText = Phrases.Strings.e();
@@ -29,9 +29,9 @@ namespace App.SimObjects
 		}
 
 		[global::System.Runtime.CompilerServices.SpecialName]
-		public bool IsEnabled()
+		public bool IsOnGround()
 		{
-			return this.Enabled;
+			return this.OnGround;
 		}
 
 		[global::System.Runtime.CompilerServices.SpecialName]
@@ -41,13 +41,13 @@ namespace App.SimObjects
 		}
 
 		/// <summary>
-		/// Returns true only after Speed has stayed under 0.1 while enabled for at least the given
+		/// Returns true only after Speed has stayed under 0.1 while on the ground for at least the given
 		/// seconds. The clock starts on the first polled call that sees the stop, so the method
 		/// must be called repeatedly, and any moving sample resets it.
 		/// </summary>
 		public bool HoldsFor(double seconds)
 		{
-			bool stopped = this.IsEnabled() && this.Speed < 0.1;
+			bool stopped = this.IsOnGround() && this.Speed < 0.1;
 			DateTime now = DateTime.Now;
 			if (!this.isStationary && stopped)
 			{
@@ -76,26 +76,26 @@ namespace App.SimObjects
 		{
 			this.Position.SetLatitude(state.Latitude);
 			this.Position.SetLongitude(state.Longitude);
-			this.Position.SetAltitude(state.Altitude - (state.Pitch - state.Bank));
-			this.TrueHeading = state.Pitch;
-			this.Speed = state.Heading;
-			this.ReferenceHeading = state.VerticalSpeed;
-			this.Position.SetHeading(state.Speed);
-			this.Bank = state.Fuel;
-			this.VerticalSpeed = state.Weight;
-			this.TurnRate = state.Gear;
-			this.AltitudeMeters = Core.GeoMath.FeetToMeters(state.Flaps);
-			this.Airspeed = state.Spoilers;
-			this.Enabled = state.Year != 0;
-			this.ShowLabels = state.Month != 0;
-			this.Mode = state.Day;
-			this.Duration = state.ZuluTime;
+			this.Position.SetAltitude(state.Altitude - (state.AltitudeAboveGround - state.Bank));
+			this.AltitudeAboveGround = state.AltitudeAboveGround;
+			this.Speed = state.Speed;
+			this.ReferenceHeading = state.ReferenceHeading;
+			this.Position.SetHeading(state.Heading);
+			this.WindDirection = state.WindDirection;
+			this.WindSpeed = state.WindSpeed;
+			this.GroundSpeed = state.GroundSpeed;
+			this.VerticalSpeed = Core.GeoMath.FeetToMeters(state.VerticalSpeed);
+			this.Airspeed = state.Airspeed;
+			this.OnGround = state.OnGround != 0;
+			this.EngineRunning = state.EngineRunning != 0;
+			this.Mode = state.Ready;
+			this.ZuluTime = state.ZuluTime;
 			this.PrefixText = state.Title;
 			this.SuffixText = state.ModelName;
 		}
 
 		[global::System.Runtime.CompilerServices.SpecialName]
-		public string BuildLabel()
+		public string BuildCallsign()
 		{
 			string prefix = this.PrefixText;
 			string suffix = this.SuffixText;
@@ -113,10 +113,10 @@ namespace App.SimObjects
 		}
 
 		[global::System.Runtime.CompilerServices.SpecialName]
-		public int DurationMinutes()
+		public int ZuluMinute()
 		{
 			// Minutes is only the minute component (0–59), so 3,700 s gives 1, not 61.
-			return TimeSpan.FromSeconds(this.Duration).Minutes;
+			return TimeSpan.FromSeconds(this.ZuluTime).Minutes;
 		}
 	}
 
