@@ -1449,7 +1449,7 @@ namespace IxveRia
 
                 AircraftProfile profile = new AircraftProfile();
                 profile.Position = point;
-                profile.Data = this.currentAirport;
+                profile.Airport = this.currentAirport;
                 // Spots are numbered from 1 in arrival order. For example, the third row for an
                 // airport is formatted with 3.
                 profile.Callsign =

@@ -145,19 +145,19 @@ namespace App.SimObjects
                 }
             }
 
-            string text = Owner.SelectedMarkerId;
-            bool canStart = PatternBase.CanStart(text, Owner);
+            string markerId = Owner.SelectedMarkerId;
+            bool canStart = PatternBase.CanStart(markerId, Owner);
             // A running pattern is stopped when the selection changes or can no longer start. A
             // new one is created only when the selection differs from bL() and can start.
-            if ((markerPattern != null && (markerPattern.Kind != text || !canStart)) || (markerPattern == null && Phrases.Strings.bL() != text && canStart))
+            if ((markerPattern != null && (markerPattern.Kind != markerId || !canStart)) || (markerPattern == null && Phrases.Strings.bL() != markerId && canStart))
             {
                 if (markerPattern != null)
                 {
                     StopMarker();
                 }
-                if (Phrases.Strings.bL() != text && canStart)
+                if (Phrases.Strings.bL() != markerId && canStart)
                 {
-                    markerPattern = PatternBase.Create(text, this);
+                    markerPattern = PatternBase.Create(markerId, this);
                 }
             }
         }
@@ -312,7 +312,7 @@ namespace App.SimObjects
                 Pitch = 0.0,
                 Bank = 0.0,
                 Heading = GeoMath.Normalize360(Heading),
-                OnGround = (uint)(OnGround ? 1u : 0u),
+                OnGround = OnGround ? 1u : 0u,
                 Airspeed = 0u
             };
         }
@@ -343,10 +343,10 @@ namespace App.SimObjects
                 }
             }
 
-            string text = Owner.SelectedModelId;
-            if (Label != text)
+            string modelId = Owner.SelectedModelId;
+            if (Label != modelId)
             {
-                ApplyModel(text);
+                ApplyModel(modelId);
             }
         }
 
@@ -392,18 +392,18 @@ namespace App.SimObjects
 
         private void CheckApproachWarnings()
         {
-            bool isDetected = warningActive;
+            bool wasWarningActive = warningActive;
             if (IsApproaching(Phase()))
             {
                 var aircraft = Owner.OwnAircraft;
                 double vsi = GeoMath.MetersPerSecondToFpm(aircraft.VerticalSpeed);
-                double ivv = GeoMath.MetersPerSecondToKnots(aircraft.GroundSpeed);
-                double ivv2 = GeoMath.MetersPerSecondToKnots(aircraft.Airspeed);
-                double predictedZone = GeoMath.MetersToFeet(HeightAboveGround());
+                double groundSpeedKnots = GeoMath.MetersPerSecondToKnots(aircraft.GroundSpeed);
+                double airspeedKnots = GeoMath.MetersPerSecondToKnots(aircraft.Airspeed);
+                double heightFeet = GeoMath.MetersToFeet(HeightAboveGround());
 
                 // The first matching check wins, so warningText names a single cause. The limit
                 // grows with height: 15 at 0 ft, 25 at 100 ft.
-                if (ivv > predictedZone / 10.0 + 15.0)
+                if (groundSpeedKnots > heightFeet / 10.0 + 15.0)
                 {
                     warningText = Phrases.Strings.HH() + DescribeGroundSpeed() + Phrases.Strings.Hh() + DescribeHeight();
                     warningActive = true;
@@ -418,7 +418,7 @@ namespace App.SimObjects
                     warningText = Phrases.Strings.HH() + DescribeVerticalSpeed();
                     warningActive = true;
                 }
-                else if (ivv2 < 30.0 && vsi < -500.0) // Higher than normal and rapidly approaching ground
+                else if (airspeedKnots < 30.0 && vsi < -500.0) // Higher than normal and rapidly approaching ground
                 {
                     warningText = Phrases.Strings.HH() + DescribeVerticalSpeed() + Phrases.Strings.Hh() + DescribeAirspeed();
                     warningActive = true;
@@ -446,7 +446,7 @@ namespace App.SimObjects
                 warningStart = null;
             }
 
-            // While a wave-off is active, its status text is left alone. isDetected clears the
+            // While a wave-off is active, its status text is left alone. wasWarningActive clears the
             // status only on the tick the warning stops.
             if (!waveOffActive)
             {
@@ -454,7 +454,7 @@ namespace App.SimObjects
                 {
                     Owner.SetStatusText(Phrases.Strings.Hi() + warningText);
                 }
-                else if (isDetected && !warningActive)
+                else if (wasWarningActive && !warningActive)
                 {
                     Owner.SetStatusText(Phrases.Strings.e());
                 }
@@ -493,7 +493,7 @@ namespace App.SimObjects
         private void UpdateHeading()
         {
             if (Owner.HeadingEnabled) { Heading = Owner.GetHeadingValue; return; } // If enabled, uses sim heading for synchrony
-            TrackedAircraft eRagdoll = Owner.OwnAircraft;
+            TrackedAircraft ownAircraft = Owner.OwnAircraft;
 
             // On the ground the target only changes while HoldsFor(0.0) holds. Otherwise the last
             // target is kept.
@@ -501,12 +501,12 @@ namespace App.SimObjects
             {
                 if (Owner.OwnAircraft.HoldsFor(0.0))
                 {
-                    targetHeading = GeoMath.Normalize360(eRagdoll.Position.GetHeading() + 180.0);
+                    targetHeading = GeoMath.Normalize360(ownAircraft.Position.GetHeading() + 180.0);
                 }
             }
             else
             {
-                targetHeading = GeoMath.Normalize360(eRagdoll.WindDirection + 180.0);
+                targetHeading = GeoMath.Normalize360(ownAircraft.WindDirection + 180.0);
             }
 
             DateTime now = DateTime.Now;
@@ -527,27 +527,27 @@ namespace App.SimObjects
                     lastHeadingUpdate = now;
                     return;
                 }
-                double num = (now - lastHeadingUpdate.Value).TotalSeconds;
+                double elapsedSeconds = (now - lastHeadingUpdate.Value).TotalSeconds;
                 lastHeadingUpdate = now;
-                double num2 = GeoMath.Normalize180(targetHeading - Heading);
+                double headingError = GeoMath.Normalize180(targetHeading - Heading);
                 // The turn rate is 20% of the remaining error per second, but never under 10
                 // degrees per second. A 30 degree error turns at 10 and a 100 degree error turns
                 // at 20. Math.Sign(0) keeps a zero error at zero rate.
-                double num3 = num2 * 0.2;
-                if (Math.Abs(num3) < 10.0)
+                double turnRate = headingError * 0.2;
+                if (Math.Abs(turnRate) < 10.0)
                 {
-                    num3 = 10.0 * Math.Sign(num3);
+                    turnRate = 10.0 * Math.Sign(turnRate);
                 }
-                double num4 = num3 * num;
+                double step = turnRate * elapsedSeconds;
                 // If this step would pass the target, the heading snaps to it rather than
                 // overshooting. At 10 deg/s over 0.5 s the step is 5 degrees, so a 3 degree
                 // remainder closes at once.
-                if (Math.Abs(num4) > Math.Abs(num2))
+                if (Math.Abs(step) > Math.Abs(headingError))
                 {
                     Heading = targetHeading;
                     return;
                 }
-                Heading = GeoMath.Normalize360(Heading + num4);
+                Heading = GeoMath.Normalize360(Heading + step);
                 return;
             }
             // Leaving the easing conditions clears the stamp, so a later easing run does not turn
@@ -1051,11 +1051,11 @@ namespace App.SimObjects
         {
             if (!bearingCache.HasValue)
             {
-                double x = Position.EastOffset(Owner.OwnAircraft.Position);
+                double eastOffset = Position.EastOffset(Owner.OwnAircraft.Position);
                 // Atan2(north, east) measures the angle from east. It is brought into 0–360 before
                 // conversion.
-                double num = GeoMath.Normalize360(GeoMath.ToDegrees(Math.Atan2(Position.NorthOffset(Owner.OwnAircraft.Position), x)));
-                bearingCache = GeoMath.ToMathFromBearing(num);
+                double mathAngle = GeoMath.Normalize360(GeoMath.ToDegrees(Math.Atan2(Position.NorthOffset(Owner.OwnAircraft.Position), eastOffset)));
+                bearingCache = GeoMath.ToMathFromBearing(mathAngle);
             }
             return bearingCache.Value;
         }
@@ -1086,9 +1086,9 @@ namespace App.SimObjects
                 // The error is the elevation of the own aircraft seen from the projected point,
                 // minus GetSpeedValue(). At 50 m high and 1000 m away the elevation is atan(0.05),
                 // about 2.86 degrees, so with 3 the error is about -0.14.
-                double num = Owner.OwnAircraft.Position.DistanceTo(this.ProjectedPosition());
-                double num2 = GeoMath.ToDegrees(Math.Atan2(this.HeightAboveGround(), num));
-                approachAngleErrorCache = num2 - Owner.GetSpeedValue;
+                double distance = Owner.OwnAircraft.Position.DistanceTo(this.ProjectedPosition());
+                double elevation = GeoMath.ToDegrees(Math.Atan2(this.HeightAboveGround(), distance));
+                approachAngleErrorCache = elevation - Owner.GetSpeedValue;
             }
             return approachAngleErrorCache.Value;
         }
@@ -1098,14 +1098,14 @@ namespace App.SimObjects
             if (!targetApproachAngleCache.HasValue)
             {
                 targetApproachAngleCache = -5.0;
-                double num = 5.0;
+                double minElevation = 5.0;
                 // The target is -5 unless GetSpeedValue() is below 10, where it becomes 5 minus
                 // that value. As an elevation (error plus GetSpeedValue()) the target is the
                 // larger of GetSpeedValue() - 5 and 5 degrees. So 3 gives a target error of 2, and
                 // 12 gives -5.
-                if (this.Owner.GetSpeedValue - -targetApproachAngleCache.Value < num)
+                if (this.Owner.GetSpeedValue - -targetApproachAngleCache.Value < minElevation)
                 {
-                    targetApproachAngleCache = -(this.Owner.GetSpeedValue - num);
+                    targetApproachAngleCache = -(this.Owner.GetSpeedValue - minElevation);
                 }
             }
             return targetApproachAngleCache.Value;

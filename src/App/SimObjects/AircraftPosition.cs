@@ -117,7 +117,7 @@ namespace App.SimObjects
             {
                 this.ApplyAltitude(altitude);
                 // Altitude is taken in meters and converted to feet before it is sent.
-                this.Owner.Log(string.Format(Strings.HF(), this.Describe(), altitude, this.Position.DistanceTo(((Core.PositionBase)this.Owner.OwnAircraft).Position)), Strings.a());
+                this.Owner.Log(string.Format(Strings.HF(), this.Describe(), altitude, this.Position.DistanceTo(this.Owner.OwnAircraft.Position)), Strings.a());
             }
         }
 
@@ -139,7 +139,7 @@ namespace App.SimObjects
                     Airspeed = 0
                 };
 
-                this.Owner.Connection.SetDataOnSimObject(Form1.DataDefinition.TitleDefinition, this.ObjectId, 0, position);
+                this.Owner.Connection.SetDataOnSimObject(Form1.DataDefinition.TitleDefinition, this.ObjectId, SIMCONNECT_DATA_SET_FLAG.DEFAULT, position);
                 // After the position, a heading value of 0 is written through the heading
                 // definition, in the same order as SendInitPosition.
                 Form1.HeadingValue freezeData = new Form1.HeadingValue()
@@ -147,7 +147,7 @@ namespace App.SimObjects
                     Heading = 0
                 };
 
-                this.Owner.Connection.SetDataOnSimObject(Form1.DataDefinition.HeadingDefinition, this.ObjectId, 0, freezeData);
+                this.Owner.Connection.SetDataOnSimObject(Form1.DataDefinition.HeadingDefinition, this.ObjectId, SIMCONNECT_DATA_SET_FLAG.DEFAULT, freezeData);
             }
         }
 
@@ -176,12 +176,12 @@ namespace App.SimObjects
             // Does nothing while ObjectId is 0.
             if (this.HasObject())
             {
-                this.Owner.Connection.SetDataOnSimObject(Form1.DataDefinition.TitleDefinition, this.ObjectId, 0, position);
+                this.Owner.Connection.SetDataOnSimObject(Form1.DataDefinition.TitleDefinition, this.ObjectId, SIMCONNECT_DATA_SET_FLAG.DEFAULT, position);
                 Form1.HeadingValue freezeData = new Form1.HeadingValue()
                 {
                     Heading = 0
                 };
-                this.Owner.Connection.SetDataOnSimObject(Form1.DataDefinition.HeadingDefinition, this.ObjectId, 0, freezeData);
+                this.Owner.Connection.SetDataOnSimObject(Form1.DataDefinition.HeadingDefinition, this.ObjectId, SIMCONNECT_DATA_SET_FLAG.DEFAULT, freezeData);
             }
         }
     }

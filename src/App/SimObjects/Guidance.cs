@@ -30,20 +30,20 @@ namespace App.SimObjects
 
     public abstract class OwnshipGuidance : Maneuver
     {
-        public AircraftMarshaller vessel;
-        public OwnshipGuidance(string name, AircraftMarshaller vessel) : base(name, ManeuverKind.Marshaller, vessel.Owner.FlightTracker)
+        public AircraftMarshaller marshaller;
+        public OwnshipGuidance(string name, AircraftMarshaller marshaller) : base(name, ManeuverKind.Marshaller, marshaller.Owner.FlightTracker)
         {
-            this.vessel = vessel;
+            this.marshaller = marshaller;
         }
 
         /// <summary>
         /// Returns null for any name other than bq(). Callers must allow for that.
         /// </summary>
-        public static OwnshipGuidance Create(string name, AircraftMarshaller vessel, bool suppressRetry)
+        public static OwnshipGuidance Create(string name, AircraftMarshaller marshaller, bool suppressRetry)
         {
             if (Phrases.Strings.bq() == name)
             {
-                return new ApproachGuidance(name, vessel, suppressRetry);
+                return new ApproachGuidance(name, marshaller, suppressRetry);
             }
 
             return null;
@@ -80,11 +80,11 @@ namespace App.SimObjects
     public class ApproachGuidance : OwnshipGuidance
     {
         private AircraftPosition marker;
-        public ApproachGuidance(string name, AircraftMarshaller vessel, bool suppressRetry) : base(name, vessel)
+        public ApproachGuidance(string name, AircraftMarshaller marshaller, bool suppressRetry) : base(name, marshaller)
         {
-            marker = new AircraftPosition(Phrases.Strings.HT(), ((PositionBase)vessel).Position.Clone(), vessel.OnGround, vessel.Owner);
+            marker = new AircraftPosition(Phrases.Strings.HT(), marshaller.Position.Clone(), marshaller.OnGround, marshaller.Owner);
             // Placed at its offset before the request is made. Otherwise the object would first
-            // appear at the vessel's own position.
+            // appear at the marshaller's own position.
             this.Refresh();
             new RetryRequest(marker, suppressRetry);
         }
@@ -100,11 +100,11 @@ namespace App.SimObjects
         }
         
         /// <summary>
-        /// 90° clockwise from the vessel heading, wrapped to 0..360. For example, 300 gives 30.
+        /// 90° clockwise from the marshaller heading, wrapped to 0..360. For example, 300 gives 30.
         /// </summary>
         private double MarkerHeading
         {
-            get => GeoMath.Normalize360(vessel.Heading + 90);
+            get => GeoMath.Normalize360(marshaller.Heading + 90);
         }
 
         private double OffsetBearing
@@ -117,19 +117,19 @@ namespace App.SimObjects
         /// </summary>
         private double OffsetDistance
         {
-            get => vessel.Owner.GetAltitudeFactor + 3;
+            get => marshaller.Owner.GetAltitudeFactor + 3;
         }
 
         /// <summary>
-        /// Offsets from the host's position along OffsetBearing, scaled by the vessel's degrees per
-        /// metre. Altitude is taken from the vessel, not the host.
+        /// Offsets from the host's position along OffsetBearing, scaled by the marshaller's degrees per
+        /// metre. Altitude is taken from the marshaller, not the host.
         /// </summary>
         public override void Refresh()
         {
-            ((PositionBase)marker).Position.SetLatitude(((PositionBase)vessel.host).Position.GetLatitude() + OffsetDistance * ((PositionBase)vessel).Position.DegreesPerMeterLat() * Math.Sin(GeoMath.ToRadians(OffsetBearing)));
-            ((PositionBase)marker).Position.SetLongitude(((PositionBase)vessel.host).Position.GetLongitude() + OffsetDistance * ((PositionBase)vessel).Position.DegreesPerMeterLon() * Math.Cos(GeoMath.ToRadians(OffsetBearing)));
-            ((PositionBase)marker).Position.SetAltitude(((PositionBase)vessel).Position.GetAltitude());
-            ((PositionBase)marker).Position.SetHeading(MarkerHeading);
+            marker.Position.SetLatitude(marshaller.host.Position.GetLatitude() + OffsetDistance * marshaller.Position.DegreesPerMeterLat() * Math.Sin(GeoMath.ToRadians(OffsetBearing)));
+            marker.Position.SetLongitude(marshaller.host.Position.GetLongitude() + OffsetDistance * marshaller.Position.DegreesPerMeterLon() * Math.Cos(GeoMath.ToRadians(OffsetBearing)));
+            marker.Position.SetAltitude(marshaller.Position.GetAltitude());
+            marker.Position.SetHeading(MarkerHeading);
             // Without a spawned object only the stored coordinates change. They take effect when
             // the object appears.
             if (marker.HasObject())

@@ -20,7 +20,7 @@ namespace App.SimObjects
 		public bool OnGround = true;
 		public bool EngineRunning = true;
 		private bool isStationary = false;
-		private Nullable<DateTime> stationarySince;
+		private DateTime? stationarySince;
 		public string PrefixText = Phrases.Strings.e();
 		public string SuffixText = Phrases.Strings.e();
 		public TrackedAircraft(IxveRia.Form1 mainForm)
@@ -28,7 +28,6 @@ namespace App.SimObjects
 			this.MainForm = mainForm;
 		}
 
-		[global::System.Runtime.CompilerServices.SpecialName]
 		public bool IsOnGround()
 		{
 			return this.OnGround;
@@ -52,12 +51,12 @@ namespace App.SimObjects
 			if (!this.isStationary && stopped)
 			{
 				this.isStationary = true;
-				this.stationarySince = new Nullable<DateTime>(now);
+				this.stationarySince = now;
 			}
 			else if (this.isStationary && !stopped)
 			{
 				this.isStationary = false;
-				this.stationarySince = new Nullable<DateTime>();
+				this.stationarySince = null;
 			}
 			if (this.isStationary)
 			{
@@ -94,7 +93,6 @@ namespace App.SimObjects
 			this.SuffixText = state.ModelName;
 		}
 
-		[global::System.Runtime.CompilerServices.SpecialName]
 		public string BuildCallsign()
 		{
 			string prefix = this.PrefixText;
@@ -112,7 +110,6 @@ namespace App.SimObjects
 			return prefix + Phrases.Strings.BM() + suffix;
 		}
 
-		[global::System.Runtime.CompilerServices.SpecialName]
 		public int ZuluMinute()
 		{
 			// Minutes is only the minute component (0–59), so 3,700 s gives 1, not 61.
@@ -124,7 +121,7 @@ namespace App.SimObjects
 	{
 		public string Callsign = null;
 
-		public Core.WaypointList Data = null;
+		public Core.WaypointList Airport = null;
 	}
 }
 
@@ -261,14 +258,13 @@ namespace Core
 public class PatternManager
 	{
 		private IxveRia.Form1 host;
-		private Nullable<DateTime> cooldownStart;
+		private DateTime? cooldownStart;
 		private List<global::App.SimObjects.OrbitTarget> targets = new List<global::App.SimObjects.OrbitTarget>();
 		public PatternManager(IxveRia.Form1 host)
 		{
 			this.host = host;
 		}
 
-		[global::System.Runtime.CompilerServices.SpecialName]
 		public IxveRia.Form1 GetHost()
 		{
 			return this.host;
@@ -282,7 +278,7 @@ public class PatternManager
 				// is then empty, the next Update rebuilds them from the current angle.
 				if (((DateTime.Now - this.cooldownStart.Value).TotalSeconds > 200.0 / 1000.0))
 				{
-					this.cooldownStart = new Nullable<DateTime>();
+					this.cooldownStart = null;
 					this.ClearTargets();
 				}
 			}
@@ -323,7 +319,7 @@ public class PatternManager
 
 		public void StartCooldown()
 		{
-			this.cooldownStart = new Nullable<DateTime>(DateTime.Now);
+			this.cooldownStart = DateTime.Now;
 		}
 	}
 }
@@ -379,7 +375,6 @@ namespace App.SimObjects
 		}
 
 
-		[global::System.Runtime.CompilerServices.SpecialName]
 		double HeightOffset()
 		{
 			return TangentOffset(this.distance, this.manager.GetHost().GetSpeedValue);
@@ -400,7 +395,6 @@ namespace Core
 			InitializeComponent();
 		}
 
-		[global::System.Runtime.CompilerServices.SpecialName]
 		public void ShowText(string text)
 		{
 			this.textBox.Text = text;
@@ -495,7 +489,7 @@ namespace Core
 			{
 				return new TrailingPattern(kind, context);
 			}
-			return default(SimplePattern);
+			return null;
 		}
 
 		public static bool CanStart(string kind, global::IxveRia.Form1 host)
@@ -698,7 +692,6 @@ namespace App.SimObjects
 			return global::Core.GeoMath.Normalize360(global::Core.GeoMath.Reciprocal(global::Core.GeoMath.ToBearingFromMath(this.GetHeading(index))));
 		}
 
-		[global::System.Runtime.CompilerServices.SpecialName]
 		double Spacing()
 		{
 			return this.Context.Owner.GetAltitudeFactor;
