@@ -17,7 +17,7 @@ namespace Core
         {
             base.OnReplyReceived(objectId);
 
-            Owner.ClearRoutingCache();
+            Owner.ResetPlacementSearch();
             Owner.SetBusy(false);
         }
 

@@ -204,11 +204,11 @@ namespace IxveRia
 
             this.Height = this.detailsPanel.Top + (this.Height - this.ClientSize.Height);
 
-            this.stepSizeUpDown.MouseWheel += this.MouseWheel_ScrollSpeed;
+            this.stepSizeUpDown.MouseWheel += this.MouseWheel_NumericUpDownStepSizeInt;
 
-            this.lockedHeadingUpDown.MouseWheel += this.MouseWheel_NumericUpDownPercentageInt;
+            this.lockedHeadingUpDown.MouseWheel += this.MouseWheel_NumericUpDownHeadingInt;
 
-            this.radiusUpDown.MouseWheel += this.MouseWheel_NumericUpDownTimeInt;
+            this.radiusUpDown.MouseWheel += this.MouseWheel_NumericUpDownRadiusInt;
 
             this.approachAngleUpDown.MouseWheel += this.MouseWheel_NumericUpDownAngleInt;
             this.lockedHeadingUpDown.Minimum = 0M;
@@ -227,7 +227,7 @@ namespace IxveRia
 
             this.MarshallerTypePicker();
 
-            this.SkillLevelPicker();
+            this.MarkerTypePicker();
 
             this.LightStatePicker();
 
@@ -256,7 +256,7 @@ namespace IxveRia
             this.modelComboBox.DropDownStyle = ComboBoxStyle.DropDownList;
         }
 
-        private void SkillLevelPicker()
+        private void MarkerTypePicker()
         {
             List<ComboItemMarker> comboBoxDataSource = new List<ComboItemMarker>
             {
@@ -491,7 +491,7 @@ namespace IxveRia
                 this.FlightTracker.UpdateAll();
             }
 
-            this.ClearRoutingCache();
+            this.ResetPlacementSearch();
             this.Refreshing = false;
         }
 
@@ -1049,7 +1049,7 @@ namespace IxveRia
             this.Height = this.savedHeight;
         }
 
-        private void AircraftTypeSelected(object sender, EventArgs e)
+        private void ModelSelected(object sender, EventArgs e)
         {
             if (this.CurrentFlight != null)
             {
@@ -1112,7 +1112,7 @@ namespace IxveRia
 
         public bool IsOwnAircraftReady => 1 == this.OwnAircraft.Mode;
 
-        public double GetSpeedValue => (double) this.approachAngleUpDown.Value;
+        public double GetApproachAngleValue => (double) this.approachAngleUpDown.Value;
 
         /// <summary>
         /// Marking the wheel event handled stops the control's own wheel stepping, so each notch
@@ -1143,22 +1143,22 @@ namespace IxveRia
             }
         }
 
-        public long GetAltitudeValue => (long) this.radiusUpDown.Value;
+        public long GetRadiusValue => (long) this.radiusUpDown.Value;
 
         /// <summary>
         /// Maps the radius range 6 to 30 linearly onto 5.5 to about 10.83. For example, 8 gives (8
         /// - 6) / 24 = 0.083, and 5.5 + 5.333 × 0.083 gives about 5.94.
         /// </summary>
-        public double GetAltitudeFactor
+        public double GetRadiusFactor
         {
             get
             {
-                double increment = (this.GetAltitudeValue - 6.0) / 24.0;
-                return 5.5 + 5.333333333333333 * increment;
+                double fraction = (this.GetRadiusValue - 6.0) / 24.0;
+                return 5.5 + 5.333333333333333 * fraction;
             }
         }
 
-        private void MouseWheel_NumericUpDownTimeInt(object sender, MouseEventArgs e)
+        private void MouseWheel_NumericUpDownRadiusInt(object sender, MouseEventArgs e)
         {
             ((HandledMouseEventArgs) e).Handled = true;
             NumericUpDown numericUpDown = (NumericUpDown) sender;
@@ -1189,7 +1189,7 @@ namespace IxveRia
         /// Unlike the other wheel handlers, this one wraps around. Above 359 it goes to 0, and
         /// below 0 it goes to 359, which suits a heading.
         /// </summary>
-        private void MouseWheel_NumericUpDownPercentageInt(object sender, MouseEventArgs e)
+        private void MouseWheel_NumericUpDownHeadingInt(object sender, MouseEventArgs e)
         {
             ((HandledMouseEventArgs) e).Handled = true;
             NumericUpDown numericUpDown = (NumericUpDown) sender;
@@ -1275,7 +1275,7 @@ namespace IxveRia
             }
         }
 
-        private void MouseWheel_ScrollSpeed(object sender, MouseEventArgs e)
+        private void MouseWheel_NumericUpDownStepSizeInt(object sender, MouseEventArgs e)
         {
             ((HandledMouseEventArgs) e).Handled = true;
             NumericUpDown numericUpDown = (NumericUpDown) sender;
@@ -1296,7 +1296,7 @@ namespace IxveRia
         /// While the own aircraft reports ready, the marshaller is spawned at the aircraft.
         /// Otherwise the nearest parking spot of an airport within 5000 m is looked up first.
         /// </summary>
-        private void ButtonPressed_SpawnAircraft(object sender, EventArgs e)
+        private void ButtonPressed_SpawnMarshaller(object sender, EventArgs e)
         {
             if (this.isConnected)
             {
@@ -1582,7 +1582,7 @@ namespace IxveRia
                     airport.Waypoints.Count
                 });
 
-            this.ImplementMarshaller(placement, true, text);
+            this.ActivatePlacement(placement, true, text);
         }
 
         /// <summary>
@@ -1612,14 +1612,14 @@ namespace IxveRia
                 null);
 
             string text = Phrases.Strings.cd();
-            this.ImplementMarshaller(placement, true, text);
+            this.ActivatePlacement(placement, true, text);
         }
 
         /// <summary>
         /// SetBusy comes first so that FindNextPlacement and ActivateNextPlacement do nothing until
         /// the spawn completes or 10 s pass.
         /// </summary>
-        private void ImplementMarshaller(AircraftTrack placement, bool resetStartPlacement, string text)
+        private void ActivatePlacement(AircraftTrack placement, bool resetStartPlacement, string text)
         {
             this.SetBusy(true);
 
@@ -1767,7 +1767,7 @@ namespace IxveRia
             }
 
             bool phaseEnabled = this.isConnected && this.LicenseValid && this.CurrentFlight != null;
-            this.DisableControl(this.phaseLabel, phaseEnabled);
+            this.SetLabelEnabled(this.phaseLabel, phaseEnabled);
             this.phaseComboBox.Enabled = phaseEnabled;
             if (this.CurrentFlight != null)
             {
@@ -1775,38 +1775,38 @@ namespace IxveRia
             }
 
             bool modelEnabled = this.isConnected;
-            this.DisableControl(this.modelLabel, modelEnabled);
+            this.SetLabelEnabled(this.modelLabel, modelEnabled);
             this.modelComboBox.Enabled = modelEnabled;
 
             bool approachEnabled = this.isConnected && this.LicenseValid;
             this.approachAngleUpDown.Enabled = approachEnabled;
-            this.DisableControl(this.approachAngleLabel, approachEnabled);
-            this.DisableControl(this.approachAngleUnitLabel, approachEnabled);
+            this.SetLabelEnabled(this.approachAngleLabel, approachEnabled);
+            this.SetLabelEnabled(this.approachAngleUnitLabel, approachEnabled);
 
             bool radiusEnabled = this.isConnected && this.LicenseValid;
             this.radiusUpDown.Enabled = radiusEnabled;
-            this.DisableControl(this.radiusLabel, radiusEnabled);
-            this.DisableControl(this.radiusUnitLabel, radiusEnabled);
+            this.SetLabelEnabled(this.radiusLabel, radiusEnabled);
+            this.SetLabelEnabled(this.radiusUnitLabel, radiusEnabled);
 
             bool headingEnabled = this.isConnected && this.LicenseValid && this.CurrentFlight != null;
             this.lockedHeadingUpDown.Enabled = headingEnabled && this.HeadingEnabled;
-            this.DisableControl(this.lockedHeadingLabel, headingEnabled);
-            this.DisableControl(this.lockedHeadingUnitLabel, headingEnabled);
+            this.SetLabelEnabled(this.lockedHeadingLabel, headingEnabled);
+            this.SetLabelEnabled(this.lockedHeadingUnitLabel, headingEnabled);
             this.headingLockButton.Text = this.HeadingEnabled
                 ? Phrases.Strings.ci()
                 : Phrases.Strings.cI();
             this.headingLockButton.Enabled = headingEnabled;
 
             bool markerEnabled = this.isConnected && this.LicenseValid;
-            this.DisableControl(this.markerLabel, markerEnabled);
+            this.SetLabelEnabled(this.markerLabel, markerEnabled);
             this.markerComboBox.Enabled = markerEnabled;
 
             bool lightEnabled = this.isConnected && this.LicenseValid;
-            this.DisableControl(this.lightLabel, lightEnabled);
+            this.SetLabelEnabled(this.lightLabel, lightEnabled);
             this.lightComboBox.Enabled = lightEnabled;
 
             bool signalEnabled = this.isConnected;
-            this.DisableControl(this.signalLabel, signalEnabled);
+            this.SetLabelEnabled(this.signalLabel, signalEnabled);
             this.signalComboBox.Enabled = signalEnabled;
 
             // This runs on every frame while a flight exists, so the field follows the flight's
@@ -1820,7 +1820,7 @@ namespace IxveRia
 
             bool announcerEnabled = this.isConnected && this.LicenseValid;
             this.announcerCheckBox.Enabled = announcerEnabled;
-            this.DisableControl(this.stepSizeLabel, announcerEnabled);
+            this.SetLabelEnabled(this.stepSizeLabel, announcerEnabled);
             this.stepSizeUpDown.Enabled = announcerEnabled;
 
             this.statusTextBox.Text = this.StatusMessage;
@@ -1830,7 +1830,7 @@ namespace IxveRia
 
         private void UpdateMissionControls()
         {
-            this.DisableControl(this.missionLabel, this.FlightController.IsIdle());
+            this.SetLabelEnabled(this.missionLabel, this.FlightController.IsIdle());
             this.missionComboBox.Enabled = this.FlightController.IsIdle();
             this.startButton.Enabled = this.FlightController.CanStart();
             this.stopButton.Enabled = this.FlightController.IsRunning();
@@ -1849,7 +1849,7 @@ namespace IxveRia
             this.missionStatusTextBox.Text = this.FlightController.GetStatusText();
         }
 
-        private void DisableControl(Label label, bool enabled)
+        private void SetLabelEnabled(Label label, bool enabled)
         {
             label.ForeColor = enabled ? SystemColors.ControlText : SystemColors.GrayText;
         }
@@ -2217,7 +2217,7 @@ namespace IxveRia
             }
         }
 
-        public void ClearRoutingCache()
+        public void ResetPlacementSearch()
         {
             this.lastSearchPosition = null;
         }
@@ -2227,7 +2227,7 @@ namespace IxveRia
             if (!this.IsBusyNow && !this.Refreshing && this.Placements.Count > 0)
             {
                 // The nearest placement is recomputed only after the aircraft has moved more than
-                // 200 m since the last search. ClearRoutingCache forces a search on the next
+                // 200 m since the last search. ResetPlacementSearch forces a search on the next
                 // frame.
                 if (this.lastSearchPosition == null ||
                     this.lastSearchPosition.DistanceTo(this.OwnAircraft.Position) > 200.0)
@@ -2254,7 +2254,7 @@ namespace IxveRia
                 string text = (this.NextPlacement.IsActive
                     ? Phrases.Strings.DA()
                     : Phrases.Strings.cz()) + Phrases.Strings.Da();
-                this.ImplementMarshaller(this.NextPlacement, false, text);
+                this.ActivatePlacement(this.NextPlacement, false, text);
             }
         }
 
@@ -2985,7 +2985,7 @@ namespace IxveRia
             this.spawnButton.TabIndex = 38;
             this.spawnButton.Text = Phrases.Strings.dM();
             this.spawnButton.UseVisualStyleBackColor = true;
-            this.spawnButton.Click += new System.EventHandler(this.ButtonPressed_SpawnAircraft);
+            this.spawnButton.Click += new System.EventHandler(this.ButtonPressed_SpawnMarshaller);
 
             this.simStatusLabel.AutoSize = true;
             this.simStatusLabel.Font = new System.Drawing.Font(Phrases.Strings.Dh(), 10.2F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, 0);
@@ -3222,7 +3222,7 @@ namespace IxveRia
             this.modelComboBox.Name = Phrases.Strings.Ed();
             this.modelComboBox.Size = new System.Drawing.Size(152, 27);
             this.modelComboBox.TabIndex = 66;
-            this.modelComboBox.SelectedIndexChanged += new System.EventHandler(this.AircraftTypeSelected);
+            this.modelComboBox.SelectedIndexChanged += new System.EventHandler(this.ModelSelected);
 
             this.modelLabel.AutoSize = true;
             this.modelLabel.Font = new System.Drawing.Font(Phrases.Strings.Dh(), 10.2F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, 0);

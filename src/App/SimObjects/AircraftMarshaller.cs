@@ -31,7 +31,7 @@ namespace App.SimObjects
 
         private const double EnrouteHeight = 40;
 
-        private double lastAltitudeValue;
+        private double lastRadiusValue;
 
         private double lastHeading;
 
@@ -260,7 +260,7 @@ namespace App.SimObjects
             Position.SetHeading(record.Speed);
             // The marshaller is repositioned only when an input recorded by UpdatePosition has
             // changed, not on every visual frame.
-            if (Owner.GetAltitudeValue != lastAltitudeValue || Heading != lastHeading || host.Position.GetHeading() != lastHostHeading || ObjectId != lastObjectId)
+            if (Owner.GetRadiusValue != lastRadiusValue || Heading != lastHeading || host.Position.GetHeading() != lastHostHeading || ObjectId != lastObjectId)
             {
                 UpdatePosition();
                 if (markerPattern != null)
@@ -283,16 +283,16 @@ namespace App.SimObjects
         {
             // The inputs are recorded first so that OnDataReceived compares against the values
             // actually used.
-            lastAltitudeValue = Owner.GetAltitudeValue;
+            lastRadiusValue = Owner.GetRadiusValue;
             lastHeading = Heading;
             lastHostHeading = host.Position.GetHeading();
             lastObjectId = ObjectId;
 
-            // The marshaller stands GetAltitudeValue() metres from the host along the reciprocal
+            // The marshaller stands GetRadiusValue() metres from the host along the reciprocal
             // heading. At a reciprocal of 90 degrees, sin is 1 and cos is 0, so the whole offset
             // goes into latitude.
-            Position.SetLatitude(HostPosition().GetLatitude() + Owner.GetAltitudeValue * HostPosition().DegreesPerMeterLat() * Math.Sin(GeoMath.ToRadians(ReciprocalHeading())));
-            Position.SetLongitude(HostPosition().GetLongitude() + Owner.GetAltitudeValue * HostPosition().DegreesPerMeterLon() * Math.Cos(GeoMath.ToRadians(ReciprocalHeading())));
+            Position.SetLatitude(HostPosition().GetLatitude() + Owner.GetRadiusValue * HostPosition().DegreesPerMeterLat() * Math.Sin(GeoMath.ToRadians(ReciprocalHeading())));
+            Position.SetLongitude(HostPosition().GetLongitude() + Owner.GetRadiusValue * HostPosition().DegreesPerMeterLon() * Math.Cos(GeoMath.ToRadians(ReciprocalHeading())));
 
             base.Reposition();
         }
@@ -745,8 +745,8 @@ namespace App.SimObjects
                     this.AddReason(DescribeApproachAngle());
                     this.AddReason(DescribeBearing());
                     // MoveBack applies while the aircraft is over 1.5 m from the host but closer
-                    // to the marshaller than the GetAltitudeValue() offset.
-                    if (GroundDistance() > LandingDistance && this.DistanceToAircraft() < Owner.GetAltitudeValue)
+                    // to the marshaller than the GetRadiusValue() offset.
+                    if (GroundDistance() > LandingDistance && this.DistanceToAircraft() < Owner.GetRadiusValue)
                     {
                         CurrentAnimation = IxveRia.Animation.MoveBack;
                     }
@@ -1019,9 +1019,9 @@ namespace App.SimObjects
         {
             if (!focalFactorCache.HasValue)
             {
-                // This is the cotangent of GetSpeedValue() degrees: 3 gives about 19.08. A value
+                // This is the cotangent of GetApproachAngleValue() degrees: 3 gives about 19.08. A value
                 // of 0 gives positive infinity.
-                focalFactorCache = 1.0 / Math.Tan(GeoMath.ToRadians(Owner.GetSpeedValue));
+                focalFactorCache = 1.0 / Math.Tan(GeoMath.ToRadians(Owner.GetApproachAngleValue));
             }
             return focalFactorCache.Value;
         }
@@ -1084,11 +1084,11 @@ namespace App.SimObjects
             if (!approachAngleErrorCache.HasValue)
             {
                 // The error is the elevation of the own aircraft seen from the projected point,
-                // minus GetSpeedValue(). At 50 m high and 1000 m away the elevation is atan(0.05),
+                // minus GetApproachAngleValue(). At 50 m high and 1000 m away the elevation is atan(0.05),
                 // about 2.86 degrees, so with 3 the error is about -0.14.
                 double distance = Owner.OwnAircraft.Position.DistanceTo(this.ProjectedPosition());
                 double elevation = GeoMath.ToDegrees(Math.Atan2(this.HeightAboveGround(), distance));
-                approachAngleErrorCache = elevation - Owner.GetSpeedValue;
+                approachAngleErrorCache = elevation - Owner.GetApproachAngleValue;
             }
             return approachAngleErrorCache.Value;
         }
@@ -1099,13 +1099,13 @@ namespace App.SimObjects
             {
                 targetApproachAngleCache = -5.0;
                 double minElevation = 5.0;
-                // The target is -5 unless GetSpeedValue() is below 10, where it becomes 5 minus
-                // that value. As an elevation (error plus GetSpeedValue()) the target is the
-                // larger of GetSpeedValue() - 5 and 5 degrees. So 3 gives a target error of 2, and
+                // The target is -5 unless GetApproachAngleValue() is below 10, where it becomes 5 minus
+                // that value. As an elevation (error plus GetApproachAngleValue()) the target is the
+                // larger of GetApproachAngleValue() - 5 and 5 degrees. So 3 gives a target error of 2, and
                 // 12 gives -5.
-                if (this.Owner.GetSpeedValue - -targetApproachAngleCache.Value < minElevation)
+                if (this.Owner.GetApproachAngleValue - -targetApproachAngleCache.Value < minElevation)
                 {
-                    targetApproachAngleCache = -(this.Owner.GetSpeedValue - minElevation);
+                    targetApproachAngleCache = -(this.Owner.GetApproachAngleValue - minElevation);
                 }
             }
             return targetApproachAngleCache.Value;
@@ -1117,11 +1117,11 @@ namespace App.SimObjects
             {
                 minApproachAngleCache = this.TargetApproachAngle() - 5.0;
                 // This floor keeps the minimum elevation at 4 degrees or more. With
-                // GetSpeedValue() 3, the target 2 first gives -3, which is raised to 1. With 12,
+                // GetApproachAngleValue() 3, the target 2 first gives -3, which is raised to 1. With 12,
                 // the target -5 first gives -10, which is raised to -8.
-                if (this.Owner.GetSpeedValue - -minApproachAngleCache.Value < 4.0)
+                if (this.Owner.GetApproachAngleValue - -minApproachAngleCache.Value < 4.0)
                 {
-                    minApproachAngleCache = -(this.Owner.GetSpeedValue - 4.0);
+                    minApproachAngleCache = -(this.Owner.GetApproachAngleValue - 4.0);
                 }
             }
             return minApproachAngleCache.Value;

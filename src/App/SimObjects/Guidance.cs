@@ -113,11 +113,11 @@ namespace App.SimObjects
         }
 
         /// <summary>
-        /// The altitude factor plus a fixed 3. For example, a factor of 2 gives 5.
+        /// The radius factor plus a fixed 3. For example, a factor of 2 gives 5.
         /// </summary>
         private double OffsetDistance
         {
-            get => marshaller.Owner.GetAltitudeFactor + 3;
+            get => marshaller.Owner.GetRadiusFactor + 3;
         }
 
         /// <summary>

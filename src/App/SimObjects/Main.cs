@@ -286,9 +286,9 @@ public class PatternManager
 			{
 				double distance = 60.0;
 				// The loop ends once the height offset d·tan(angle) passes 500 ft (152.4 m), so
-				// GetSpeedValue() must give an angle with a positive tangent for it to stop. At 3°
+				// GetApproachAngleValue() must give an angle with a positive tangent for it to stop. At 3°
 				// no target lies beyond about 2,908 m.
-				while (global::App.SimObjects.OrbitTarget.TangentOffset(distance, this.GetHost().GetSpeedValue) <= GeoMath.FeetToMeters(500.0))
+				while (global::App.SimObjects.OrbitTarget.TangentOffset(distance, this.GetHost().GetApproachAngleValue) <= GeoMath.FeetToMeters(500.0))
 				{
 					this.targets.Add(new global::App.SimObjects.OrbitTarget(distance, this, this.GetHost()));
 					// Spacing grows with the square root of distance but never drops below 60 m.
@@ -377,7 +377,7 @@ namespace App.SimObjects
 
 		double HeightOffset()
 		{
-			return TangentOffset(this.distance, this.manager.GetHost().GetSpeedValue);
+			return TangentOffset(this.distance, this.manager.GetHost().GetApproachAngleValue);
 		}
 	}
 }
@@ -694,7 +694,7 @@ namespace App.SimObjects
 
 		double Spacing()
 		{
-			return this.Context.Owner.GetAltitudeFactor;
+			return this.Context.Owner.GetRadiusFactor;
 		}
 
 		void PlaceMarker(int index)
