@@ -55,7 +55,7 @@ namespace Tests
                     Fly(h, ref s, seen, (0, 0));
                 }
                 Assert.Equal(new List<Animation> { Animation.Idle, Animation.FaceMe, Animation.MoveDown, Animation.Land, Animation.CutOff }, seen);
-                Assert.Equal(Phase.OnGND, h.Form.CurrentFlight.Phase());
+                Assert.Equal(Phase.OnGND, h.Form.CurrentMarshaller.Phase());
                 Assert.Equal(SystemColors.Control, h.Form.BackColor);
             }
         }

@@ -136,7 +136,7 @@ namespace Tests
                     Crew.Run(h, s, 5);
                     Assert.Equal(47.572, Crew.Titled(S.Hs()).Single().Position.Latitude, 7);
                     Assert.Empty(Crew.Titled(S.HT()));
-                    Assert.Null(h.Form.CurrentFlight);
+                    Assert.Null(h.Form.CurrentMarshaller);
                 }
             }
             finally
@@ -226,9 +226,9 @@ namespace Tests
             Show(h);
             h.Frame(s);
             Assert.True(h.Click("spawnButton"));
-            Assert.True(Until(h, s, () => h.Form.CurrentFlight != null && h.Form.CurrentFlight.IsInitialized && !h.Form.IsBusyNow), "no marshaller");
+            Assert.True(Until(h, s, () => h.Form.CurrentMarshaller != null && h.Form.CurrentMarshaller.IsInitialized && !h.Form.IsBusyNow), "no marshaller");
             Run(h, s, 2);
-            return h.Form.CurrentFlight;
+            return h.Form.CurrentMarshaller;
         }
     }
 }

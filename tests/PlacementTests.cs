@@ -30,7 +30,7 @@ namespace Tests
                 Assert.Equal(Phrases.Strings.bC(), model.SelectedValue);
 
                 h.Step(Harness.State(47.446, 8.5));
-                Assert.Null(h.Form.CurrentFlight);
+                Assert.Null(h.Form.CurrentMarshaller);
                 Assert.Single(Simulator.Objects);
                 Assert.Equal(Phrases.Strings.bA(), model.SelectedValue);
             }

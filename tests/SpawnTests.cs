@@ -31,7 +31,7 @@ namespace Tests
                 Assert.Equal(Phrases.Strings.bC(), marshaller.Title);
                 Assert.Equal(8.0, Sim.Distance(marshaller, 47.5, 8.5), 3);
                 Assert.Equal(Phrases.Strings.cd(), h.Form.StatusMessage);
-                Assert.Equal(Color.Lime, h.Get<Panel>("flightStatusPanel").BackColor);
+                Assert.Equal(Color.Lime, h.Get<Panel>("marshallerStatusPanel").BackColor);
             }
         }
 
@@ -61,9 +61,9 @@ namespace Tests
                     foreach (double spot in new[] { 47.5063, 47.5036 })
                     {
                         Assert.True(h.Click("cycleButton"));
-                        Assert.True(Sim.Run(h, near, () => Simulator.Objects.Count == 3 && !h.Form.IsBusyNow && h.Form.CurrentFlight != null));
+                        Assert.True(Sim.Run(h, near, () => Simulator.Objects.Count == 3 && !h.Form.IsBusyNow && h.Form.CurrentMarshaller != null));
                         Assert.Equal(spot, Simulator.Objects[1].Position.Latitude);
-                        Assert.Equal(spot, h.Form.CurrentFlight.host.Position.GetLatitude());
+                        Assert.Equal(spot, h.Form.CurrentMarshaller.host.Position.GetLatitude());
                     }
                 }
             }

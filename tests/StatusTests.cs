@@ -32,7 +32,7 @@ namespace Tests
                 Assert.Equal(0.3, h.Form.OwnAircraft.Speed);
                 Assert.True(h.Form.IsOwnAircraftReady);
                 Assert.Equal(Phrases.Strings.ch(), h.Get<RadioButton>("currentAltitudeRadioButton").Text);
-                Assert.Equal(Color.Tomato, h.Get<Panel>("flightStatusPanel").BackColor);
+                Assert.Equal(Color.Tomato, h.Get<Panel>("marshallerStatusPanel").BackColor);
 
                 state.OnGround = 0;
                 h.Frame(state);

@@ -330,10 +330,10 @@ namespace Core
                     return;
                 }
             }
-            // Only the track hosting the current flight gets the marshaller. Its signal then comes
+            // Only the track hosting the current marshaller gets it. Its signal then comes
             // from the UI selection.
-            AircraftMarshaller marshaller = Owner.CurrentFlight?.host.Aircraft == this
-                        ? Owner.CurrentFlight
+            AircraftMarshaller marshaller = Owner.CurrentMarshaller?.host.Aircraft == this
+                        ? Owner.CurrentMarshaller
                         : null;
             // Without a marshaller, a running maneuver wants its own name, so it is kept as is.
             // Only an idle track falls back to the placement's Signal.

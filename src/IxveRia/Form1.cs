@@ -37,7 +37,7 @@ namespace IxveRia
 
         private AircraftDataRequest activeRequest;
 
-        public AircraftMarshaller CurrentFlight;
+        public AircraftMarshaller CurrentMarshaller;
 
         public AircraftTrack NextPlacement;
 
@@ -119,7 +119,7 @@ namespace IxveRia
         private Label headingLabel;
         private TextBox rollTextBox;
         private Label rollLabel;
-        private Label flightHeaderLabel;
+        private Label marshallerHeaderLabel;
         private Label geometryHeaderLabel;
         private TextBox bearingTextBox;
         private Label bearingLabel;
@@ -140,10 +140,10 @@ namespace IxveRia
         private Label heightUnitLabel;
         private Panel detailsPanel;
         private Label simStatusLabel;
-        private Label flightStatusLabel;
+        private Label marshallerStatusLabel;
         private Label animationStatusLabel;
         private Panel simStatusPanel;
-        private Panel flightStatusPanel;
+        private Panel marshallerStatusPanel;
         private Panel animationStatusPanel;
         private Label approachAngleLabel;
         private Label radiusLabel;
@@ -469,16 +469,16 @@ namespace IxveRia
 
         /// <summary>
         /// Refreshing stops placement search and activation while the lists are reloaded. The
-        /// current flight's settings are saved into its placement before the flight is removed.
+        /// current marshaller's settings are saved into its placement before the marshaller is removed.
         /// </summary>
         private void RefreshPanel()
         {
             this.Refreshing = true;
-            if (this.CurrentFlight != null)
+            if (this.CurrentMarshaller != null)
             {
                 this.SavePlacementSettings(this.activeRequest.Aircraft);
 
-                this.RemoveCurrentFlight(
+                this.RemoveCurrentMarshaller(
                     Phrases.Strings.bV(),
                     Phrases.Strings.bV());
             }
@@ -720,16 +720,16 @@ namespace IxveRia
         }
 
         /// <summary>
-        /// A match needs both the request id and the object id. The current flight is checked
+        /// A match needs both the request id and the object id. The current marshaller is checked
         /// before the pending request. When either one is null, the lifted comparison is false.
         /// </summary>
         private AircraftPosition FindObjectForData(SIMCONNECT_RECV_SIMOBJECT_DATA data)
         {
             if (
-                data.dwRequestID == this.CurrentFlight?.DataRequestId &&
-                data.dwObjectID == this.CurrentFlight?.ObjectId)
+                data.dwRequestID == this.CurrentMarshaller?.DataRequestId &&
+                data.dwObjectID == this.CurrentMarshaller?.ObjectId)
             {
-                return this.CurrentFlight;
+                return this.CurrentMarshaller;
             }
 
             if (
@@ -780,7 +780,7 @@ namespace IxveRia
         /// <summary>
         /// The previous pending request is replaced, not queued.
         /// </summary>
-        public void SetSpareFlight(AircraftDataRequest request)
+        public void SetActiveRequest(AircraftDataRequest request)
         {
             this.activeRequest = request;
         }
@@ -845,18 +845,18 @@ namespace IxveRia
 
                 // A marshaller more than 5000 m away is removed. Before that, the UI is put back
                 // to the settings held in StartPlacement.
-                if (this.CurrentFlight != null &&
-                    this.CurrentFlight.Position.DistanceTo(this.OwnAircraft.Position) > 5000.0)
+                if (this.CurrentMarshaller != null &&
+                    this.CurrentMarshaller.Position.DistanceTo(this.OwnAircraft.Position) > 5000.0)
                 {
                     this.LoadPlacementSettings(this.StartPlacement);
                     string info = String.Format(Phrases.Strings.CY(), 5000L);
-                    this.RemoveCurrentFlight(info, info);
+                    this.RemoveCurrentMarshaller(info, info);
                 }
 
-                // This check runs again because the block above may just have removed the flight.
-                if (this.CurrentFlight != null)
+                // This check runs again because the block above may just have removed the marshaller.
+                if (this.CurrentMarshaller != null)
                 {
-                    this.CurrentFlight.Tick();
+                    this.CurrentMarshaller.Tick();
                     this.UpdatePatternManager();
                 }
 
@@ -912,7 +912,7 @@ namespace IxveRia
         }
 
         /// <summary>
-        /// The connection is disposed before the flight reference is cleared. RemoveCurrentFlight
+        /// The connection is disposed before the marshaller reference is cleared. RemoveCurrentMarshaller
         /// requires a live connection, so it is not used here.
         /// </summary>
         private void Disconnect()
@@ -924,7 +924,7 @@ namespace IxveRia
                 this.Connection = null;
             }
 
-            this.CurrentFlight = null;
+            this.CurrentMarshaller = null;
             this.activePlacement = null;
             this.ActiveAnnouncer = null;
             this.airportSearchRunning = false;
@@ -1051,9 +1051,9 @@ namespace IxveRia
 
         private void ModelSelected(object sender, EventArgs e)
         {
-            if (this.CurrentFlight != null)
+            if (this.CurrentMarshaller != null)
             {
-                this.CurrentFlight.MarkStatusCheck();
+                this.CurrentMarshaller.MarkStatusCheck();
             }
         }
 
@@ -1061,9 +1061,9 @@ namespace IxveRia
 
         private void MarkerSelected(object sender, EventArgs e)
         {
-            if (this.CurrentFlight != null)
+            if (this.CurrentMarshaller != null)
             {
-                this.CurrentFlight.MarkMarkerCheck();
+                this.CurrentMarshaller.MarkMarkerCheck();
             }
         }
 
@@ -1071,9 +1071,9 @@ namespace IxveRia
 
         private void LightSelected(object sender, EventArgs e)
         {
-            if (this.CurrentFlight != null)
+            if (this.CurrentMarshaller != null)
             {
-                this.CurrentFlight.MarkLightCheck();
+                this.CurrentMarshaller.MarkLightCheck();
             }
         }
 
@@ -1081,9 +1081,9 @@ namespace IxveRia
 
         private void SignalSelected(object sender, EventArgs e)
         {
-            if (this.CurrentFlight != null)
+            if (this.CurrentMarshaller != null)
             {
-                this.CurrentFlight.host.Aircraft.StartCooldown();
+                this.CurrentMarshaller.host.Aircraft.StartCooldown();
             }
         }
 
@@ -1095,7 +1095,7 @@ namespace IxveRia
         /// </summary>
         private void PhaseSelected(object sender, EventArgs e)
         {
-            if (this.CurrentFlight == null)
+            if (this.CurrentMarshaller == null)
             {
                 return;
             }
@@ -1104,9 +1104,9 @@ namespace IxveRia
                 typeof(Phase),
                 ((ComboItemPhase) this.phaseComboBox.SelectedItem).ID);
 
-            if (phase != this.CurrentFlight.Phase())
+            if (phase != this.CurrentMarshaller.Phase())
             {
-                this.CurrentFlight.SetPhase(phase);
+                this.CurrentMarshaller.SetPhase(phase);
             }
         }
 
@@ -1227,7 +1227,7 @@ namespace IxveRia
                     this.ActiveAnnouncer = new PatternManager(this);
                 }
 
-                if (this.CurrentFlight != null && !this.IsBusyNow)
+                if (this.CurrentMarshaller != null && !this.IsBusyNow)
                 {
                     this.ActiveAnnouncer.Update();
                 }
@@ -1321,7 +1321,7 @@ namespace IxveRia
             {
                 this.MarkLogSection();
                 this.Log(Phrases.Strings.cA(), Phrases.Strings.a());
-                AircraftTrack placement = this.CurrentFlight.host.Aircraft;
+                AircraftTrack placement = this.CurrentMarshaller.host.Aircraft;
                 WaypointList airport = placement.Airport;
 
                 // After the last spot the index wraps to the first one. For example, with 3 spots
@@ -1350,8 +1350,8 @@ namespace IxveRia
         /// the aircraft's own position has no airport and never qualifies.
         /// </summary>
         private bool CanCycle =>
-            this.CurrentFlight?.host?.Aircraft?.Airport != null &&
-            this.CurrentFlight.host.Aircraft.Airport.Waypoints.Count > 1;
+            this.CurrentMarshaller?.host?.Aircraft?.Airport != null &&
+            this.CurrentMarshaller.host.Aircraft.Airport.Waypoints.Count > 1;
 
         private void OnRecvAirportList(SimConnect sender, SIMCONNECT_RECV_AIRPORT_LIST data)
         {
@@ -1634,9 +1634,9 @@ namespace IxveRia
                 this.SavePlacementSettings(this.StartPlacement);
             }
 
-            if (this.CurrentFlight != null)
+            if (this.CurrentMarshaller != null)
             {
-                this.RemoveCurrentFlight(Phrases.Strings.ce(), null);
+                this.RemoveCurrentMarshaller(Phrases.Strings.ce(), null);
             }
 
             // A new placement is added, and adding also removes the placements near it. A
@@ -1651,34 +1651,34 @@ namespace IxveRia
             }
 
             // The UI is switched to this placement's settings before the request is built, because
-            // later reads of the controls go to the new flight.
+            // later reads of the controls go to the new marshaller.
             this.LoadPlacementSettings(placement);
             this.activePlacement = placement;
 
-            this.SetSpareFlight(new AircraftDataRequest(
+            this.SetActiveRequest(new AircraftDataRequest(
                 placement,
                 resetStartPlacement,
                 this));
         }
 
         /// <summary>
-        /// Nothing happens unless there is a live connection and a current flight. Announcer
-        /// targets are cleared before the flight is released.
+        /// Nothing happens unless there is a live connection and a current marshaller. Announcer
+        /// targets are cleared before the marshaller is released.
         /// </summary>
-        private void RemoveCurrentFlight(string reason, string detail)
+        private void RemoveCurrentMarshaller(string reason, string detail)
         {
-            if (this.Connection != null && this.isConnected && this.CurrentFlight != null)
+            if (this.Connection != null && this.isConnected && this.CurrentMarshaller != null)
             {
                 if (reason != null)
                 {
                     this.Log(
-                        Phrases.Strings.cF() + this.CurrentFlight.Describe() + Phrases.Strings.CW() + reason + Phrases.Strings.C(),
+                        Phrases.Strings.cF() + this.CurrentMarshaller.Describe() + Phrases.Strings.CW() + reason + Phrases.Strings.C(),
                         Phrases.Strings.a());
                 }
 
                 if (detail != null)
                 {
-                    this.Log(Phrases.Strings.cF() + this.CurrentFlight.DescribeSelf() + Phrases.Strings.CW() + detail + Phrases.Strings.C());
+                    this.Log(Phrases.Strings.cF() + this.CurrentMarshaller.DescribeSelf() + Phrases.Strings.CW() + detail + Phrases.Strings.C());
                 }
 
                 if (this.ActiveAnnouncer != null)
@@ -1686,9 +1686,9 @@ namespace IxveRia
                     this.ActiveAnnouncer.ClearTargets();
                 }
 
-                this.CurrentFlight.Remove();
+                this.CurrentMarshaller.Remove();
                 this.activePlacement = null;
-                this.CurrentFlight = null;
+                this.CurrentMarshaller = null;
             }
         }
 
@@ -1733,16 +1733,16 @@ namespace IxveRia
                 ? Color.Lime
                 : Color.Tomato;
 
-            this.flightStatusPanel.BackColor = this.isConnected && this.CurrentFlight != null
+            this.marshallerStatusPanel.BackColor = this.isConnected && this.CurrentMarshaller != null
                 ? Color.Lime
                 : Color.Tomato;
 
-            this.animationStatusPanel.BackColor = this.isConnected && this.CurrentFlight != null && this.CurrentFlight.IsAnimating()
+            this.animationStatusPanel.BackColor = this.isConnected && this.CurrentMarshaller != null && this.CurrentMarshaller.IsAnimating()
                 ? Color.Lime
                 : Color.Tomato;
 
-            this.flightStatusLabel.Text = Phrases.Strings.cf() + (this.CurrentFlight != null
-                ? this.CurrentFlight.host.Aircraft.Origin == PlacementOrigin.File
+            this.marshallerStatusLabel.Text = Phrases.Strings.cf() + (this.CurrentMarshaller != null
+                ? this.CurrentMarshaller.host.Aircraft.Origin == PlacementOrigin.File
                     ? Phrases.Strings.cg()
                     : Phrases.Strings.cG()
                 : Phrases.Strings.e());
@@ -1766,10 +1766,10 @@ namespace IxveRia
                 this.validatedCheckBox.Checked = false;
             }
 
-            bool phaseEnabled = this.isConnected && this.LicenseValid && this.CurrentFlight != null;
+            bool phaseEnabled = this.isConnected && this.LicenseValid && this.CurrentMarshaller != null;
             this.SetLabelEnabled(this.phaseLabel, phaseEnabled);
             this.phaseComboBox.Enabled = phaseEnabled;
-            if (this.CurrentFlight != null)
+            if (this.CurrentMarshaller != null)
             {
                 this.UpdatePhaseCombo();
             }
@@ -1788,7 +1788,7 @@ namespace IxveRia
             this.SetLabelEnabled(this.radiusLabel, radiusEnabled);
             this.SetLabelEnabled(this.radiusUnitLabel, radiusEnabled);
 
-            bool headingEnabled = this.isConnected && this.LicenseValid && this.CurrentFlight != null;
+            bool headingEnabled = this.isConnected && this.LicenseValid && this.CurrentMarshaller != null;
             this.lockedHeadingUpDown.Enabled = headingEnabled && this.HeadingEnabled;
             this.SetLabelEnabled(this.lockedHeadingLabel, headingEnabled);
             this.SetLabelEnabled(this.lockedHeadingUnitLabel, headingEnabled);
@@ -1809,13 +1809,13 @@ namespace IxveRia
             this.SetLabelEnabled(this.signalLabel, signalEnabled);
             this.signalComboBox.Enabled = signalEnabled;
 
-            // This runs on every frame while a flight exists, so the field follows the flight's
+            // This runs on every frame while a marshaller exists, so the field follows the marshaller's
             // heading. Rounding can give 360, so Normalize360 must return 0 to 359, because
             // Maximum is 359 and a larger value would throw.
-            if (this.CurrentFlight != null)
+            if (this.CurrentMarshaller != null)
             {
                 this.lockedHeadingUpDown.Value = (decimal) GeoMath.Normalize360(
-                    Math.Round(this.CurrentFlight.Heading));
+                    Math.Round(this.CurrentMarshaller.Heading));
             }
 
             bool announcerEnabled = this.isConnected && this.LicenseValid;
@@ -1855,16 +1855,16 @@ namespace IxveRia
         }
 
         /// <summary>
-        /// The list is rebuilt only when the flight's phase changes, so the selection is not reset
+        /// The list is rebuilt only when the marshaller's phase changes, so the selection is not reset
         /// every frame. Setting DataSource raises SelectedIndexChanged, and PhaseSelected ignores
         /// it when the phase is unchanged.
         /// </summary>
         private void UpdatePhaseCombo()
         {
-            if (this.phaseComboBox.DataSource == null || this.CurrentPhase != this.CurrentFlight.Phase())
+            if (this.phaseComboBox.DataSource == null || this.CurrentPhase != this.CurrentMarshaller.Phase())
             {
                 List<ComboItemPhase> comboBoxDataSource = new List<ComboItemPhase>();
-                foreach (Phase phase in this.CurrentFlight.GetNextPhases())
+                foreach (Phase phase in this.CurrentMarshaller.GetNextPhases())
                 {
                     comboBoxDataSource.Add(new ComboItemPhase(phase.ToString()));
                 }
@@ -1872,8 +1872,8 @@ namespace IxveRia
                 this.phaseComboBox.DisplayMember = nameof(ComboItemPhase.Text);
                 this.phaseComboBox.ValueMember = nameof(ComboItemPhase.ID);
                 this.phaseComboBox.DataSource = comboBoxDataSource;
-                this.phaseComboBox.SelectedValue = this.CurrentFlight.Phase().ToString();
-                this.CurrentPhase = this.CurrentFlight.Phase();
+                this.phaseComboBox.SelectedValue = this.CurrentMarshaller.Phase().ToString();
+                this.CurrentPhase = this.CurrentMarshaller.Phase();
             }
         }
 
@@ -1914,13 +1914,13 @@ namespace IxveRia
                 this.tasksTextBox.Text = Phrases.Strings.co();
             }
 
-            if (this.isConnected && this.CurrentFlight != null)
+            if (this.isConnected && this.CurrentMarshaller != null)
             {
                 // Roll is shown offset by 100 and speed scaled by 100. For example, a speed of
                 // 0.42 displays as 42.
-                this.rollTextBox.Text = String.Format(Phrases.Strings.cK(), this.CurrentFlight.RollOffset + 100.0);
-                this.animationTextBox.Text = this.CurrentFlight.CurrentAnimation.ToString();
-                this.animationOffsetTextBox.Text = String.Format(Phrases.Strings.cK(), this.CurrentFlight.GetAnimationOffset());
+                this.rollTextBox.Text = String.Format(Phrases.Strings.cK(), this.CurrentMarshaller.RollOffset + 100.0);
+                this.animationTextBox.Text = this.CurrentMarshaller.CurrentAnimation.ToString();
+                this.animationOffsetTextBox.Text = String.Format(Phrases.Strings.cK(), this.CurrentMarshaller.GetAnimationOffset());
             }
             else
             {
@@ -1950,12 +1950,12 @@ namespace IxveRia
                 this.currentTaskTextBox.Text = Phrases.Strings.co();
             }
 
-            if (this.isConnected && this.CurrentFlight != null)
+            if (this.isConnected && this.CurrentMarshaller != null)
             {
-                this.distanceTextBox.Text = this.CurrentFlight.Position.DistanceTo(this.OwnAircraft.Position).ToString(Phrases.Strings.cP());
-                this.heightTextBox.Text = String.Format(Phrases.Strings.cp(), this.CurrentFlight.HeightAboveGround());
-                this.bearingTextBox.Text = String.Format(Phrases.Strings.cK(), this.CurrentFlight.RelativeBearing());
-                this.approachErrorTextBox.Text = String.Format(Phrases.Strings.cK(), this.CurrentFlight.ApproachAngleError());
+                this.distanceTextBox.Text = this.CurrentMarshaller.Position.DistanceTo(this.OwnAircraft.Position).ToString(Phrases.Strings.cP());
+                this.heightTextBox.Text = String.Format(Phrases.Strings.cp(), this.CurrentMarshaller.HeightAboveGround());
+                this.bearingTextBox.Text = String.Format(Phrases.Strings.cK(), this.CurrentMarshaller.RelativeBearing());
+                this.approachErrorTextBox.Text = String.Format(Phrases.Strings.cK(), this.CurrentMarshaller.ApproachAngleError());
                 return;
             }
 
@@ -2467,7 +2467,7 @@ namespace IxveRia
             this.headingLabel = new System.Windows.Forms.Label();
             this.rollTextBox = new System.Windows.Forms.TextBox();
             this.rollLabel = new System.Windows.Forms.Label();
-            this.flightHeaderLabel = new System.Windows.Forms.Label();
+            this.marshallerHeaderLabel = new System.Windows.Forms.Label();
             this.geometryHeaderLabel = new System.Windows.Forms.Label();
             this.bearingTextBox = new System.Windows.Forms.TextBox();
             this.bearingLabel = new System.Windows.Forms.Label();
@@ -2499,10 +2499,10 @@ namespace IxveRia
             this.placementsLabel = new System.Windows.Forms.Label();
             this.spawnButton = new System.Windows.Forms.Button();
             this.simStatusLabel = new System.Windows.Forms.Label();
-            this.flightStatusLabel = new System.Windows.Forms.Label();
+            this.marshallerStatusLabel = new System.Windows.Forms.Label();
             this.animationStatusLabel = new System.Windows.Forms.Label();
             this.simStatusPanel = new System.Windows.Forms.Panel();
-            this.flightStatusPanel = new System.Windows.Forms.Panel();
+            this.marshallerStatusPanel = new System.Windows.Forms.Panel();
             this.animationStatusPanel = new System.Windows.Forms.Panel();
             this.approachAngleLabel = new System.Windows.Forms.Label();
             this.radiusLabel = new System.Windows.Forms.Label();
@@ -2660,14 +2660,14 @@ namespace IxveRia
             this.rollLabel.Text = Phrases.Strings.DQ();
             this.rollLabel.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
 
-            this.flightHeaderLabel.AutoSize = true;
-            this.flightHeaderLabel.Font = new System.Drawing.Font(Phrases.Strings.Dh(), 10.2F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, 0);
-            this.flightHeaderLabel.Location = new System.Drawing.Point(27, 86);
-            this.flightHeaderLabel.Name = Phrases.Strings.Dq();
-            this.flightHeaderLabel.Size = new System.Drawing.Size(90, 19);
-            this.flightHeaderLabel.TabIndex = 18;
-            this.flightHeaderLabel.Text = Phrases.Strings.cf();
-            this.flightHeaderLabel.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
+            this.marshallerHeaderLabel.AutoSize = true;
+            this.marshallerHeaderLabel.Font = new System.Drawing.Font(Phrases.Strings.Dh(), 10.2F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, 0);
+            this.marshallerHeaderLabel.Location = new System.Drawing.Point(27, 86);
+            this.marshallerHeaderLabel.Name = Phrases.Strings.Dq();
+            this.marshallerHeaderLabel.Size = new System.Drawing.Size(90, 19);
+            this.marshallerHeaderLabel.TabIndex = 18;
+            this.marshallerHeaderLabel.Text = Phrases.Strings.cf();
+            this.marshallerHeaderLabel.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
 
             this.geometryHeaderLabel.AutoSize = true;
             this.geometryHeaderLabel.Font = new System.Drawing.Font(Phrases.Strings.Dh(), 10.2F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, 0);
@@ -2874,7 +2874,7 @@ namespace IxveRia
             this.detailsPanel.Controls.Add(this.bearingLabel);
             this.detailsPanel.Controls.Add(this.rollLabel);
             this.detailsPanel.Controls.Add(this.bearingTextBox);
-            this.detailsPanel.Controls.Add(this.flightHeaderLabel);
+            this.detailsPanel.Controls.Add(this.marshallerHeaderLabel);
             this.detailsPanel.Controls.Add(this.geometryHeaderLabel);
             this.detailsPanel.Location = new System.Drawing.Point(0, 596);
             this.detailsPanel.Margin = new System.Windows.Forms.Padding(3, 2, 3, 2);
@@ -2997,14 +2997,14 @@ namespace IxveRia
             this.simStatusLabel.Text = Phrases.Strings.dN();
             this.simStatusLabel.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
 
-            this.flightStatusLabel.AutoSize = true;
-            this.flightStatusLabel.Font = new System.Drawing.Font(Phrases.Strings.Dh(), 10.2F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, 0);
-            this.flightStatusLabel.Location = new System.Drawing.Point(20, 42);
-            this.flightStatusLabel.Margin = new System.Windows.Forms.Padding(11, 10, 11, 10);
-            this.flightStatusLabel.Name = Phrases.Strings.dn();
-            this.flightStatusLabel.Size = new System.Drawing.Size(90, 19);
-            this.flightStatusLabel.TabIndex = 40;
-            this.flightStatusLabel.Text = Phrases.Strings.cf();
+            this.marshallerStatusLabel.AutoSize = true;
+            this.marshallerStatusLabel.Font = new System.Drawing.Font(Phrases.Strings.Dh(), 10.2F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, 0);
+            this.marshallerStatusLabel.Location = new System.Drawing.Point(20, 42);
+            this.marshallerStatusLabel.Margin = new System.Windows.Forms.Padding(11, 10, 11, 10);
+            this.marshallerStatusLabel.Name = Phrases.Strings.dn();
+            this.marshallerStatusLabel.Size = new System.Drawing.Size(90, 19);
+            this.marshallerStatusLabel.TabIndex = 40;
+            this.marshallerStatusLabel.Text = Phrases.Strings.cf();
 
             this.animationStatusLabel.AutoSize = true;
             this.animationStatusLabel.Font = new System.Drawing.Font(Phrases.Strings.Dh(), 10.2F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, 0);
@@ -3023,13 +3023,13 @@ namespace IxveRia
             this.simStatusPanel.Size = new System.Drawing.Size(26, 24);
             this.simStatusPanel.TabIndex = 42;
 
-            this.flightStatusPanel.BackColor = System.Drawing.Color.Tomato;
-            this.flightStatusPanel.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
-            this.flightStatusPanel.Location = new System.Drawing.Point(240, 39);
-            this.flightStatusPanel.Margin = new System.Windows.Forms.Padding(5);
-            this.flightStatusPanel.Name = Phrases.Strings.dp();
-            this.flightStatusPanel.Size = new System.Drawing.Size(26, 24);
-            this.flightStatusPanel.TabIndex = 43;
+            this.marshallerStatusPanel.BackColor = System.Drawing.Color.Tomato;
+            this.marshallerStatusPanel.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
+            this.marshallerStatusPanel.Location = new System.Drawing.Point(240, 39);
+            this.marshallerStatusPanel.Margin = new System.Windows.Forms.Padding(5);
+            this.marshallerStatusPanel.Name = Phrases.Strings.dp();
+            this.marshallerStatusPanel.Size = new System.Drawing.Size(26, 24);
+            this.marshallerStatusPanel.TabIndex = 43;
 
             this.animationStatusPanel.BackColor = System.Drawing.Color.Tomato;
             this.animationStatusPanel.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
@@ -3423,10 +3423,10 @@ namespace IxveRia
             this.Controls.Add(this.radiusLabel);
             this.Controls.Add(this.approachAngleLabel);
             this.Controls.Add(this.animationStatusPanel);
-            this.Controls.Add(this.flightStatusPanel);
+            this.Controls.Add(this.marshallerStatusPanel);
             this.Controls.Add(this.simStatusPanel);
             this.Controls.Add(this.animationStatusLabel);
-            this.Controls.Add(this.flightStatusLabel);
+            this.Controls.Add(this.marshallerStatusLabel);
             this.Controls.Add(this.simStatusLabel);
             this.Controls.Add(this.detailsPanel);
             this.Icon = ((System.Drawing.Icon) (resources.GetObject(Phrases.Strings.Ep())));

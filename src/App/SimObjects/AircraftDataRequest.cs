@@ -37,7 +37,7 @@ namespace App.SimObjects
             // Position is filled first, so a new marshaller sees the received values.
             if (JustInitialized)
             {
-                Owner.CurrentFlight = new AircraftMarshaller(this, Owner);
+                Owner.CurrentMarshaller = new AircraftMarshaller(this, Owner);
             }
         }
     }

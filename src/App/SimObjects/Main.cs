@@ -358,7 +358,7 @@ namespace App.SimObjects
 
 		void UpdatePlacement()
 		{
-			AircraftMarshaller marshaller = this.manager.GetHost().CurrentFlight;
+			AircraftMarshaller marshaller = this.manager.GetHost().CurrentMarshaller;
 			// ToBearingFromMath turns the compass heading into a math angle, so sin drives
 			// latitude and cos drives longitude. Heading 0 moves the point only north, and heading
 			// 90 moves it only east.
@@ -367,7 +367,7 @@ namespace App.SimObjects
 			// Height rises by distance·tan(angle), so a target 300 m out at 3° sits about 15.7 m
 			// above the projected position.
 			this.Position.SetAltitude((marshaller.ProjectedPosition().GetAltitude() + this.HeightOffset()) * this.Owner.OwnAircraft.GetCounter());
-			this.Position.SetHeading(this.manager.GetHost().CurrentFlight.Heading);
+			this.Position.SetHeading(this.manager.GetHost().CurrentMarshaller.Heading);
 		}
 		public static double TangentOffset(double distance, double angle)
 		{
