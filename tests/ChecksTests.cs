@@ -41,7 +41,7 @@ namespace Tests
                     Assert.False(h.Form.LicenseValid);
                     Assert.False(h.Get<CheckBox>("validatedCheckBox").Checked);
                     Assert.False(h.Get<CheckBox>("validatedCheckBox").Enabled);
-                    foreach (string control in new[] { "cycleButton", "onGroundRadioButton", "markerComboBox", "lightComboBox", "radiusUpDown", "announcerCheckBox", "missionComboBox", "startButton" })
+                    foreach (string control in new[] { "cycleButton", "onGroundRadioButton", "markerComboBox", "lightComboBox", "radiusUpDown", "glidePathCheckBox", "missionComboBox", "startButton" })
                     {
                         Assert.False(h.Get<Control>(control).Enabled, control);
                     }

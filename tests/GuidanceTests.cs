@@ -171,7 +171,7 @@ namespace Tests
             {
                 Form1.FullState s = Harness.State(47.5, 8.5);
                 Crew.Place(h, s);
-                string[] licensed = { "cycleButton", "onGroundRadioButton", "currentAltitudeRadioButton", "validatedCheckBox", "lockedHeadingUpDown", "headingLockButton", "announcerCheckBox", "stepSizeUpDown", "radiusUpDown", "approachAngleUpDown", "phaseComboBox", "markerComboBox", "lightComboBox" };
+                string[] licensed = { "cycleButton", "onGroundRadioButton", "currentAltitudeRadioButton", "validatedCheckBox", "lockedHeadingUpDown", "headingLockButton", "glidePathCheckBox", "stepSizeUpDown", "radiusUpDown", "approachAngleUpDown", "phaseComboBox", "markerComboBox", "lightComboBox" };
                 Assert.All(licensed, name => Assert.False(h.Get<Control>(name).Enabled, name));
                 Assert.All(new[] { "spawnButton", "modelComboBox", "signalComboBox" }, name => Assert.True(h.Get<Control>(name).Enabled, name));
                 h.Click("headingLockButton");

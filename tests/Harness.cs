@@ -111,8 +111,8 @@ namespace Tests
         public void Dispose()
         {
             // The program ends here: lines still waiting to be spoken go, so that no later test hears (or logs) them.
-            Form.recordingSession?.ClearQueue();
-            WaitFor(() => !(Form.recordingSession?.IsBusy ?? false), 10000);
+            Form.voiceAnnouncer?.ClearQueue();
+            WaitFor(() => !(Form.voiceAnnouncer?.IsBusy ?? false), 10000);
             Form.Connection?.Dispose();
             Form.Dispose();
             Pump(10);

@@ -61,7 +61,7 @@ namespace Tests
                 {
                     Key(h, Keys.D);
                     Assert.Equal(new[] { S.bk(), "Far", "Near one" }, ComboTexts(h));
-                    Assert.Equal(S.fa(), h.Form.RouteGuide.FindTaskClass(S.fa()).ID);
+                    Assert.Equal(S.fa(), h.Form.TaskLoader.FindTaskClass(S.fa()).ID);
                 }
                 using (Harness h = new Harness(licensed: false))
                 {
@@ -78,7 +78,7 @@ namespace Tests
             {
                 Key(h, Keys.D);
                 Start(h, "Near one");
-                MissionRunner run = h.Form.FlightController;
+                MissionRunner run = h.Form.MissionRunner;
                 Assert.Equal(string.Format(S.Ey(), 1), run.GetCurrentTask().Waypoint.FSUserWaypointID);
                 Assert.Equal(string.Format(S.Ey(), 2), run.GetCurrentTask().NextTask.Waypoint.FSUserWaypointID);
                 Assert.False(h.Get<Button>("startButton").Enabled);
@@ -121,8 +121,8 @@ namespace Tests
             using (Harness h = Started())
             {
                 Start(h, "Near one");
-                MissionRunner run = h.Form.FlightController;
-                VoiceAnnouncer voice = h.Form.GetRecordingSession;
+                MissionRunner run = h.Form.MissionRunner;
+                VoiceAnnouncer voice = h.Form.GetVoiceAnnouncer;
                 // The takeoff task answers an acknowledged dialog once and goes on waiting for takeoff.
                 Form1.FullState ground = Harness.State(MissionFiles.NearLat, MissionFiles.Lon);
                 Command(h, S.am(), S.ge());
@@ -175,7 +175,7 @@ namespace Tests
                     Form1.FullState st = Harness.State(MissionFiles.LandLat - 0.04, MissionFiles.Lon);
                     st.OnGround = 0;
                     h.Frame(st);
-                    Assert.Equal(S.fC(), h.Form.FlightController.GetCurrentTask().GetStateInfo());
+                    Assert.Equal(S.fC(), h.Form.MissionRunner.GetCurrentTask().GetStateInfo());
                 }
                 File.Delete(f.Plan("Land first"));
             }
@@ -187,8 +187,8 @@ namespace Tests
             using (MissionFiles f = new MissionFiles())
             using (Harness h = Started())
             {
-                MissionRunner run = h.Form.FlightController;
-                VoiceAnnouncer voice = h.Form.GetRecordingSession;
+                MissionRunner run = h.Form.MissionRunner;
+                VoiceAnnouncer voice = h.Form.GetVoiceAnnouncer;
                 Start(h, "Near one");
                 Assert.True(voice.HasPending);
                 Key(h, Keys.N);
@@ -236,7 +236,7 @@ namespace Tests
             combo.SelectedValue = combo.Items.Cast<ComboItemMissionDef>().First(c => c.Text == mission).Index;
             h.Frame(Harness.State(MissionFiles.NearLat, MissionFiles.Lon));
             Assert.True(h.Click("startButton"));
-            Assert.True(h.Form.FlightController.IsActive());
+            Assert.True(h.Form.MissionRunner.IsActive());
             h.Frame(Harness.State(MissionFiles.NearLat, MissionFiles.Lon));
         }
 
@@ -246,7 +246,7 @@ namespace Tests
         /// its prefix test (v()/W()) and the command's (am()/an()).</summary>
         static void Command(Harness h, string kind, string argument)
         {
-            TextTemplate t = new TextTemplate(S.e(), new DialogPresenter(new string[0], h.Form.FlightController.GetCurrentTask()));
+            TextTemplate t = new TextTemplate(S.e(), new DialogPresenter(new string[0], h.Form.MissionRunner.GetCurrentTask()));
             typeof(TextTemplate).GetMethod("RunCommand", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(t, new object[] { kind + S.ap() + argument + S.aQ() });
         }
     }

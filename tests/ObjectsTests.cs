@@ -152,7 +152,7 @@ namespace Tests
             {
                 Form1.FullState s = Harness.State(47.5, 8.5);
                 Crew.Place(h, s);
-                h.Get<CheckBox>("announcerCheckBox").Checked = true;
+                h.Get<CheckBox>("glidePathCheckBox").Checked = true;
                 Assert.True(Crew.Until(h, s, () => Crew.Titled(S.HG()).Count == 8));
                 // At 12 degrees: from the projected point 4.705 m north of the spot, 60 m south and 60 tan 12 m up.
                 SimObject first = Crew.Titled(S.HG())[0];
@@ -164,7 +164,7 @@ namespace Tests
                 first = Crew.Titled(S.HG())[0];
                 h.Get<NumericUpDown>("stepSizeUpDown").Value = 4;
                 Assert.True(Crew.Until(h, s, () => !first.Alive && Crew.Titled(S.HG()).Count == 5));
-                h.Get<CheckBox>("announcerCheckBox").Checked = false;
+                h.Get<CheckBox>("glidePathCheckBox").Checked = false;
                 Assert.True(Crew.Until(h, s, () => Crew.Titled(S.HG()).Count == 0));
             }
         }

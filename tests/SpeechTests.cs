@@ -23,7 +23,7 @@ namespace Tests
         {
             using (Harness h = Start())
             {
-                VoiceAnnouncer announcer = h.Form.GetRecordingSession;
+                VoiceAnnouncer announcer = h.Form.GetVoiceAnnouncer;
                 Stopwatch clock = Stopwatch.StartNew();
                 Speak(h, Line(Phrases.Strings.GD(), "hello one"), Pause(400), Line(Phrases.Strings.Ge(), "hello two"));
                 Assert.True(announcer.IsBusy);
@@ -51,7 +51,7 @@ namespace Tests
         {
             using (Harness h = Start())
             {
-                VoiceAnnouncer announcer = h.Form.GetRecordingSession;
+                VoiceAnnouncer announcer = h.Form.GetVoiceAnnouncer;
                 // A line without a colon; a pause whose number has no closing marker (it throws);
                 // a line with an unknown voice name, which falls back to the first male voice.
                 Speak(h, "hello one", Phrases.Strings.P() + Phrases.Strings.R() + "5" + Phrases.Strings.p(), Line("zz", "hello two"));
@@ -70,7 +70,7 @@ namespace Tests
         {
             using (Harness h = Start())
             {
-                VoiceAnnouncer announcer = h.Form.GetRecordingSession;
+                VoiceAnnouncer announcer = h.Form.GetVoiceAnnouncer;
                 Stopwatch clock = Stopwatch.StartNew();
                 Speak(h, Line(Phrases.Strings.GF(), "hello one"), Line(Phrases.Strings.GE(), "hello two"), Pause(300));
                 Assert.True(h.WaitFor(() => SpeechSynthesizer.Synthesized.Count == 1, 10000), "nothing was spoken");
@@ -96,7 +96,7 @@ namespace Tests
             {
                 using (Harness h = Start())
                 {
-                    VoiceAnnouncer announcer = h.Form.GetRecordingSession;
+                    VoiceAnnouncer announcer = h.Form.GetVoiceAnnouncer;
                     h.Form.VerboseLogging = true;
                     announcer.PlaySound(Path.GetFileName(path));
                     h.Form.VerboseLogging = false;

@@ -88,14 +88,14 @@ namespace Tests
                 h.Form.Placements.Add(AircraftTrack.FromPlacing(new MarshPlacingJ(), h.Form));
                 object missions = h.Form.MissionSource.GetAllMissions();
                 FieldInfo taskClasses = typeof(MissionTaskLoader).GetField("TaskClasses", BindingFlags.Instance | BindingFlags.NonPublic);
-                object classes = taskClasses.GetValue(h.Form.RouteGuide);
+                object classes = taskClasses.GetValue(h.Form.TaskLoader);
 
                 h.Call("Form1_KeyDown", h.Form, new KeyEventArgs(Keys.Control | Keys.D));
                 Assert.True(h.Form.IsPanelVisible);
                 Assert.True(h.Form.VerboseLogging);
                 Assert.Empty(h.Form.Placements);
                 Assert.NotSame(missions, h.Form.MissionSource.GetAllMissions());
-                Assert.NotSame(classes, taskClasses.GetValue(h.Form.RouteGuide));
+                Assert.NotSame(classes, taskClasses.GetValue(h.Form.TaskLoader));
                 Assert.Equal(panel.Width, h.Form.ClientSize.Width);
                 Assert.Equal(panel.Top + panel.Height, h.Form.ClientSize.Height);
 

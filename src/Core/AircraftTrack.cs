@@ -388,7 +388,7 @@ namespace Core
             {
                 CurrentManeuver.Stop();
                 CurrentManeuver = null;
-                Owner.FlightTracker.ActiveCount = Owner.FlightTracker.ActiveCount - 1;
+                Owner.ManeuverRegistry.ActiveCount = Owner.ManeuverRegistry.ActiveCount - 1;
             }
         }
 

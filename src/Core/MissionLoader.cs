@@ -36,7 +36,7 @@ namespace Core
             // Rescans only when forced, or when no mission is running, the aircraft check passes,
             // and the aircraft has moved more than 10 since the last scan. A mission is nearby
             // when its start lies within 50.
-            if (ForceReload || (!form.FlightController.IsActive() && form.OwnAircraft.HoldsFor(1) && (lastPosition == null || lastPosition.DistanceTo(form.OwnAircraft.Position) > 10)))
+            if (ForceReload || (!form.MissionRunner.IsActive() && form.OwnAircraft.HoldsFor(1) && (lastPosition == null || lastPosition.DistanceTo(form.OwnAircraft.Position) > 10)))
             {
 
                 nearbyMissions = new List<MissionDefJ>();

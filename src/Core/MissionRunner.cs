@@ -53,7 +53,7 @@ namespace Core
         public void Stop()
         {
             mission = null;
-            form.GetRecordingSession.ClearQueue();
+            form.GetVoiceAnnouncer.ClearQueue();
             ActiveDialog = null;
         }
 
@@ -139,7 +139,7 @@ namespace Core
 
         public void ShowDialog(string Text)
         {
-            form.GetRecordingSession.PlaySound(Phrases.Strings.FJ());
+            form.GetVoiceAnnouncer.PlaySound(Phrases.Strings.FJ());
             ActiveDialog = new DialogState(Text);
         }
 

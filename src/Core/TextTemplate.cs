@@ -37,7 +37,7 @@ namespace Core
 
         public void Enqueue()
         {
-            form.GetRecordingSession.Enqueue(this);
+            form.GetVoiceAnnouncer.Enqueue(this);
         }
 
         public bool IsPause()
@@ -161,16 +161,16 @@ namespace Core
                 return Phrases.Strings.e();
             }
 
-            // The w() and X() prefixes switch FlightController.PatientOnBoard on and off and insert e().
+            // The w() and X() prefixes switch MissionRunner.PatientOnBoard on and off and insert e().
             if (name.StartsWith(Phrases.Strings.w()))
             {
-                form.FlightController.PatientOnBoard = true;
+                form.MissionRunner.PatientOnBoard = true;
                 return Phrases.Strings.e();
             }
 
             if (name.StartsWith(Phrases.Strings.X()))
             {
-                form.FlightController.PatientOnBoard = false;
+                form.MissionRunner.PatientOnBoard = false;
                 return Phrases.Strings.e();
             }
 
@@ -181,12 +181,12 @@ namespace Core
 
             if (Phrases.Strings.Y() == name)
             {
-                return TextFormatter.FormatMinutes(form.FlightController.LandingMinute);
+                return TextFormatter.FormatMinutes(form.MissionRunner.LandingMinute);
             }
 
             if (Phrases.Strings.y() == name)
             {
-                return TextFormatter.FormatMinutes(form.FlightController.TakeoffMinute);
+                return TextFormatter.FormatMinutes(form.MissionRunner.TakeoffMinute);
             }
 
             if (null == task)
@@ -368,7 +368,7 @@ namespace Core
                 return;
             }
             // Arguments containing parentheses or a single quote are rejected before reaching
-            // FlightController.
+            // MissionRunner.
             char[] forbidden = new char[] { '(', ')', '\'' };
             if (-1 != argument.IndexOfAny(forbidden))
             {
@@ -378,11 +378,11 @@ namespace Core
 
             if (Phrases.Strings.aN() == kind)
             {
-                form.FlightController.ShowDialog(argument);
+                form.MissionRunner.ShowDialog(argument);
             }
             else if (Phrases.Strings.aO() == kind)
             {
-                form.FlightController.HideDialog(argument);
+                form.MissionRunner.HideDialog(argument);
             }
         }
     }

@@ -45,15 +45,15 @@ namespace IxveRia
 
         public TrackedAircraft OwnAircraft;
 
-        public ManeuverRegistry FlightTracker;
+        public ManeuverRegistry ManeuverRegistry;
 
-        public MissionTaskLoader RouteGuide;
+        public MissionTaskLoader TaskLoader;
 
         public MissionLoader MissionSource;
 
-        public MissionRunner FlightController;
+        public MissionRunner MissionRunner;
 
-        public VoiceAnnouncer recordingSession;
+        public VoiceAnnouncer voiceAnnouncer;
 
         public string Signature = Phrases.Strings.e();
 
@@ -81,7 +81,7 @@ namespace IxveRia
 
         private int savedHeight;
 
-        public PatternManager ActiveAnnouncer;
+        public PatternManager ActiveGlidePath;
 
         private long pendingFacilityCount;
 
@@ -159,7 +159,7 @@ namespace IxveRia
         private NumericUpDown lockedHeadingUpDown;
         private Label lockedHeadingLabel;
         private Button headingLockButton;
-        private CheckBox announcerCheckBox;
+        private CheckBox glidePathCheckBox;
         private NumericUpDown stepSizeUpDown;
         private Label stepSizeLabel;
         private ValidatingNumericUpDown radiusUpDown;
@@ -330,17 +330,17 @@ namespace IxveRia
 
         private void ButtonPressed_Dialog(object sender, EventArgs e)
         {
-            this.FlightController.DismissDialog();
+            this.MissionRunner.DismissDialog();
         }
 
         private void ButtonPressed_Start(object sender, EventArgs e)
         {
-            this.FlightController.Start();
+            this.MissionRunner.Start();
         }
 
         private void ButtonPressed_Stop(object sender, EventArgs e)
         {
-            this.FlightController.Stop();
+            this.MissionRunner.Stop();
         }
 
         /// <summary>
@@ -402,15 +402,15 @@ namespace IxveRia
                 this);
             this.SavePlacementSettings(this.StartPlacement);
             this.LoadPlacements();
-            this.RouteGuide = new MissionTaskLoader(this);
-            this.RouteGuide.LoadMissionTasks();
-            // FlightController must exist before UpdateLabelAndButtonColor, because that path
+            this.TaskLoader = new MissionTaskLoader(this);
+            this.TaskLoader.LoadMissionTasks();
+            // MissionRunner must exist before UpdateLabelAndButtonColor, because that path
             // calls into it. The timer starts last so that its first tick finds every object
             // created.
-            this.FlightController = new MissionRunner(this);
+            this.MissionRunner = new MissionRunner(this);
             this.MissionSource = new MissionLoader(this);
             this.MissionSource.Load();
-            this.FlightTracker = new ManeuverRegistry(this);
+            this.ManeuverRegistry = new ManeuverRegistry(this);
             this.UpdateLabelAndButtonColor();
             this.connectTimer = new Timer();
             this.connectTimer.Interval = 1000;
@@ -419,16 +419,16 @@ namespace IxveRia
             this.Log(Phrases.Strings.bt(), Phrases.Strings.a());
         }
 
-        public VoiceAnnouncer GetRecordingSession
+        public VoiceAnnouncer GetVoiceAnnouncer
         {
             get
             {
-                if (this.recordingSession == null)
+                if (this.voiceAnnouncer == null)
                 {
-                    this.recordingSession = new VoiceAnnouncer(this);
+                    this.voiceAnnouncer = new VoiceAnnouncer(this);
                 }
 
-                return this.recordingSession;
+                return this.voiceAnnouncer;
             }
         }
 
@@ -484,11 +484,11 @@ namespace IxveRia
             }
 
             this.LoadPlacements();
-            this.RouteGuide.LoadMissionTasks();
+            this.TaskLoader.LoadMissionTasks();
             this.MissionSource.Load();
-            if (this.FlightTracker != null)
+            if (this.ManeuverRegistry != null)
             {
-                this.FlightTracker.UpdateAll();
+                this.ManeuverRegistry.UpdateAll();
             }
 
             this.ResetPlacementSearch();
@@ -529,7 +529,7 @@ namespace IxveRia
 
                 if (this.LicenseValid)
                 {
-                    this.FlightController.Update();
+                    this.MissionRunner.Update();
                 }
             }
         }
@@ -867,11 +867,11 @@ namespace IxveRia
                 this.FindNextPlacement();
                 this.ActivateNextPlacement();
                 this.MissionSource.Refresh(false);
-                this.FlightTracker.RefreshPosition();
+                this.ManeuverRegistry.RefreshPosition();
 
                 if (this.LicenseValid)
                 {
-                    this.FlightController.Update();
+                    this.MissionRunner.Update();
                 }
 
                 this.UpdateLabelAndButtonColor();
@@ -926,7 +926,7 @@ namespace IxveRia
 
             this.CurrentMarshaller = null;
             this.activePlacement = null;
-            this.ActiveAnnouncer = null;
+            this.ActiveGlidePath = null;
             this.airportSearchRunning = false;
 
             this.UpdateLabelAndButtonColor();
@@ -1004,10 +1004,10 @@ namespace IxveRia
 
             if (e.KeyCode == Keys.N)
             {
-                if (this.FlightController.IsActive())
+                if (this.MissionRunner.IsActive())
                 {
-                    this.GetRecordingSession.ClearQueue();
-                    this.FlightController.AdvanceTask();
+                    this.GetVoiceAnnouncer.ClearQueue();
+                    this.MissionRunner.AdvanceTask();
                 }
 
                 e.Handled = true;
@@ -1017,10 +1017,10 @@ namespace IxveRia
 
             if (e.KeyCode == Keys.P)
             {
-                if (this.FlightController.IsActive())
+                if (this.MissionRunner.IsActive())
                 {
-                    this.GetRecordingSession.ClearQueue();
-                    this.FlightController.RewindTask();
+                    this.GetVoiceAnnouncer.ClearQueue();
+                    this.MissionRunner.RewindTask();
                 }
 
                 e.Handled = true;
@@ -1137,9 +1137,9 @@ namespace IxveRia
 
         private void ApproachAngleChanged(object sender, EventArgs e)
         {
-            if (this.ActiveAnnouncer != null)
+            if (this.ActiveGlidePath != null)
             {
-                this.ActiveAnnouncer.StartCooldown();
+                this.ActiveGlidePath.StartCooldown();
             }
         }
 
@@ -1220,26 +1220,26 @@ namespace IxveRia
 
         private void UpdatePatternManager()
         {
-            if (this.IsAnnouncerEnabled)
+            if (this.IsGlidePathEnabled)
             {
-                if (this.ActiveAnnouncer == null)
+                if (this.ActiveGlidePath == null)
                 {
-                    this.ActiveAnnouncer = new PatternManager(this);
+                    this.ActiveGlidePath = new PatternManager(this);
                 }
 
                 if (this.CurrentMarshaller != null && !this.IsBusyNow)
                 {
-                    this.ActiveAnnouncer.Update();
+                    this.ActiveGlidePath.Update();
                 }
             }
-            else if (this.ActiveAnnouncer != null)
+            else if (this.ActiveGlidePath != null)
             {
-                this.ActiveAnnouncer.ClearTargets();
-                this.ActiveAnnouncer = null;
+                this.ActiveGlidePath.ClearTargets();
+                this.ActiveGlidePath = null;
             }
         }
 
-        public bool IsAnnouncerEnabled => this.announcerCheckBox.Checked;
+        public bool IsGlidePathEnabled => this.glidePathCheckBox.Checked;
 
         /// <summary>
         /// Maps control positions 1 to 5 onto step sizes. The default of 1.0 is reached only if the
@@ -1269,9 +1269,9 @@ namespace IxveRia
 
         private void StepSizeChanged(object sender, EventArgs e)
         {
-            if (this.ActiveAnnouncer != null)
+            if (this.ActiveGlidePath != null)
             {
-                this.ActiveAnnouncer.StartCooldown();
+                this.ActiveGlidePath.StartCooldown();
             }
         }
 
@@ -1662,7 +1662,7 @@ namespace IxveRia
         }
 
         /// <summary>
-        /// Nothing happens unless there is a live connection and a current marshaller. Announcer
+        /// Nothing happens unless there is a live connection and a current marshaller. Glide-path
         /// targets are cleared before the marshaller is released.
         /// </summary>
         private void RemoveCurrentMarshaller(string reason, string detail)
@@ -1681,9 +1681,9 @@ namespace IxveRia
                     this.Log(Phrases.Strings.cF() + this.CurrentMarshaller.DescribeSelf() + Phrases.Strings.CW() + detail + Phrases.Strings.C());
                 }
 
-                if (this.ActiveAnnouncer != null)
+                if (this.ActiveGlidePath != null)
                 {
-                    this.ActiveAnnouncer.ClearTargets();
+                    this.ActiveGlidePath.ClearTargets();
                 }
 
                 this.CurrentMarshaller.Remove();
@@ -1818,10 +1818,10 @@ namespace IxveRia
                     Math.Round(this.CurrentMarshaller.Heading));
             }
 
-            bool announcerEnabled = this.isConnected && this.LicenseValid;
-            this.announcerCheckBox.Enabled = announcerEnabled;
-            this.SetLabelEnabled(this.stepSizeLabel, announcerEnabled);
-            this.stepSizeUpDown.Enabled = announcerEnabled;
+            bool glidePathEnabled = this.isConnected && this.LicenseValid;
+            this.glidePathCheckBox.Enabled = glidePathEnabled;
+            this.SetLabelEnabled(this.stepSizeLabel, glidePathEnabled);
+            this.stepSizeUpDown.Enabled = glidePathEnabled;
 
             this.statusTextBox.Text = this.StatusMessage;
 
@@ -1830,15 +1830,15 @@ namespace IxveRia
 
         private void UpdateMissionControls()
         {
-            this.SetLabelEnabled(this.missionLabel, this.FlightController.IsIdle());
-            this.missionComboBox.Enabled = this.FlightController.IsIdle();
-            this.startButton.Enabled = this.FlightController.CanStart();
-            this.stopButton.Enabled = this.FlightController.IsRunning();
+            this.SetLabelEnabled(this.missionLabel, this.MissionRunner.IsIdle());
+            this.missionComboBox.Enabled = this.MissionRunner.IsIdle();
+            this.startButton.Enabled = this.MissionRunner.CanStart();
+            this.stopButton.Enabled = this.MissionRunner.IsRunning();
 
-            if (this.FlightController.ActiveDialog != null)
+            if (this.MissionRunner.ActiveDialog != null)
             {
                 this.dialogButton.Enabled = true;
-                this.dialogButton.Text = this.FlightController.ActiveDialog.Text;
+                this.dialogButton.Text = this.MissionRunner.ActiveDialog.Text;
             }
             else
             {
@@ -1846,7 +1846,7 @@ namespace IxveRia
                 this.dialogButton.Text = Phrases.Strings.cJ();
             }
 
-            this.missionStatusTextBox.Text = this.FlightController.GetStatusText();
+            this.missionStatusTextBox.Text = this.MissionRunner.GetStatusText();
         }
 
         private void SetLabelEnabled(Label label, bool enabled)
@@ -1905,7 +1905,7 @@ namespace IxveRia
                     String.Format(Phrases.Strings.cN(), this.tasks.Count(unit =>
                         RequestState.Cancelled == unit.State)) +
                     String.Format(Phrases.Strings.cn(), this.skippedDataCount) +
-                    String.Format(Phrases.Strings.cO(), this.FlightTracker.ActiveCount);
+                    String.Format(Phrases.Strings.cO(), this.ManeuverRegistry.ActiveCount);
             }
             else
             {
@@ -1934,13 +1934,13 @@ namespace IxveRia
                 this.speedTextBox.Text = String.Format(Phrases.Strings.cK(), this.OwnAircraft.Speed * 100.0);
                 this.headingTextBox.Text = String.Format(Phrases.Strings.cK(), this.OwnAircraft.Position.GetHeading());
                 this.currentTaskTextBox.Text =
-                    this.FlightController.IsActive()
-                        ? this.FlightController.GetCurrentTask().GetStateInfo()
+                    this.MissionRunner.IsActive()
+                        ? this.MissionRunner.GetCurrentTask().GetStateInfo()
                         : Phrases.Strings.co();
                 this.previousTaskTextBox.Text =
-                    this.FlightController.IsActive() &&
-                    this.FlightController.GetCurrentTask().PrevTask != null
-                        ? this.FlightController.GetCurrentTask().PrevTask.GetStateInfo()
+                    this.MissionRunner.IsActive() &&
+                    this.MissionRunner.GetCurrentTask().PrevTask != null
+                        ? this.MissionRunner.GetCurrentTask().PrevTask.GetStateInfo()
                         : Phrases.Strings.co();
             }
             else
@@ -2517,7 +2517,7 @@ namespace IxveRia
             this.lockedHeadingUpDown = new System.Windows.Forms.NumericUpDown();
             this.lockedHeadingLabel = new System.Windows.Forms.Label();
             this.headingLockButton = new System.Windows.Forms.Button();
-            this.announcerCheckBox = new System.Windows.Forms.CheckBox();
+            this.glidePathCheckBox = new System.Windows.Forms.CheckBox();
             this.stepSizeUpDown = new System.Windows.Forms.NumericUpDown();
             this.stepSizeLabel = new System.Windows.Forms.Label();
             this.approachAngleUpDown = new System.Windows.Forms.NumericUpDown();
@@ -3162,16 +3162,16 @@ namespace IxveRia
             this.headingLockButton.UseVisualStyleBackColor = true;
             this.headingLockButton.Click += new System.EventHandler(this.ButtonPressed_ToggleHeading);
 
-            this.announcerCheckBox.AutoSize = true;
-            this.announcerCheckBox.CheckAlign = System.Drawing.ContentAlignment.MiddleRight;
-            this.announcerCheckBox.Font = new System.Drawing.Font(Phrases.Strings.Dh(), 11.25F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, 0);
-            this.announcerCheckBox.Location = new System.Drawing.Point(20, 391);
-            this.announcerCheckBox.Margin = new System.Windows.Forms.Padding(4);
-            this.announcerCheckBox.Name = Phrases.Strings.EA();
-            this.announcerCheckBox.Size = new System.Drawing.Size(76, 26);
-            this.announcerCheckBox.TabIndex = 59;
-            this.announcerCheckBox.Text = Phrases.Strings.Ea();
-            this.announcerCheckBox.UseVisualStyleBackColor = true;
+            this.glidePathCheckBox.AutoSize = true;
+            this.glidePathCheckBox.CheckAlign = System.Drawing.ContentAlignment.MiddleRight;
+            this.glidePathCheckBox.Font = new System.Drawing.Font(Phrases.Strings.Dh(), 11.25F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, 0);
+            this.glidePathCheckBox.Location = new System.Drawing.Point(20, 391);
+            this.glidePathCheckBox.Margin = new System.Windows.Forms.Padding(4);
+            this.glidePathCheckBox.Name = Phrases.Strings.EA();
+            this.glidePathCheckBox.Size = new System.Drawing.Size(76, 26);
+            this.glidePathCheckBox.TabIndex = 59;
+            this.glidePathCheckBox.Text = Phrases.Strings.Ea();
+            this.glidePathCheckBox.UseVisualStyleBackColor = true;
 
             this.stepSizeUpDown.Enabled = false;
             this.stepSizeUpDown.Font = new System.Drawing.Font(Phrases.Strings.Dh(), 9.75F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, 0);
@@ -3407,7 +3407,7 @@ namespace IxveRia
             this.Controls.Add(this.radiusUpDown);
             this.Controls.Add(this.stepSizeLabel);
             this.Controls.Add(this.stepSizeUpDown);
-            this.Controls.Add(this.announcerCheckBox);
+            this.Controls.Add(this.glidePathCheckBox);
             this.Controls.Add(this.headingLockButton);
             this.Controls.Add(this.lockedHeadingLabel);
             this.Controls.Add(this.lockedHeadingUpDown);

@@ -181,7 +181,7 @@ namespace IxveRia
             bool enabled = Form.VerboseLogging;
             try
             {
-                Form.FlightController.PatientOnBoard = false;
+                Form.MissionRunner.PatientOnBoard = false;
                 Form.VerboseLogging = true;
 
                 Form.LogPlainLine();

@@ -164,7 +164,7 @@ namespace IxveRia
         public MissionTaskClassJ TaskClass
         {
             // Looked up on every read. Throws if the loader has no class with this ID.
-            get { return Form.RouteGuide.FindTaskClass(TaskClassID); }
+            get { return Form.TaskLoader.FindTaskClass(TaskClassID); }
         }
 
         public ConfigStore Environment
@@ -249,7 +249,7 @@ namespace IxveRia
             Form.Log(Phrases.Strings.Ft() + ID, Phrases.Strings.a());
             Form.Log(Phrases.Strings.FU() + TaskClassID, Phrases.Strings.a());
             Form.Log(Phrases.Strings.Fu() + Waypoint.ID + Phrases.Strings.Fr(), Phrases.Strings.a());
-            Form.Log(string.Format(Phrases.Strings.FV(), Form.FlightController.PatientOnBoard), Phrases.Strings.a());
+            Form.Log(string.Format(Phrases.Strings.FV(), Form.MissionRunner.PatientOnBoard), Phrases.Strings.a());
             if (NextTask != null)
             {
                 Form.Log(string.Format(Phrases.Strings.Fv(), DistToNextWaypoint_NM), Phrases.Strings.a());
@@ -306,7 +306,7 @@ namespace IxveRia
         {
             get
             {
-                string PatientOnBoardFlag = Form.FlightController.PatientOnBoard ? Phrases.Strings.cC() : Phrases.Strings.e();
+                string PatientOnBoardFlag = Form.MissionRunner.PatientOnBoard ? Phrases.Strings.cC() : Phrases.Strings.e();
                 string WaypointDistStr = Waypoint.IsVisible ? Waypoint.BearingDistance + Phrases.Strings.Fl() : Phrases.Strings.e();
                 string FSUserWaypointIDStr = Waypoint.FSUserWaypointID != null ? Phrases.Strings.CW() + Waypoint.FSUserWaypointID + Phrases.Strings.r() : Phrases.Strings.e();
                 return WaypointDistStr + PatientOnBoardFlag + Phrases.Strings.BM() + TaskClassID + Phrases.Strings.FX() + Waypoint.ID + FSUserWaypointIDStr;
@@ -326,7 +326,7 @@ namespace IxveRia
             // the last line that actually played, not the last request.
             if (PrevPlayTime == null || (TimeNow - PrevPlayTime.Value).TotalSeconds >= MinIntervalInSec)
             {
-                if (!Form.GetRecordingSession.IsBusy || 0 == MinIntervalInSec)
+                if (!Form.GetVoiceAnnouncer.IsBusy || 0 == MinIntervalInSec)
                 {
                     PlayLine(Line);
                     PrevPlayTime = TimeNow;

@@ -64,7 +64,7 @@ namespace IxveRia
             if (HasPatientDropoff)
             {
                 GetDialogByID(Phrases.Strings.Gr()).LogDialog();
-                Form.FlightController.PatientOnBoard = false;
+                Form.MissionRunner.PatientOnBoard = false;
             }
         }
 
@@ -124,7 +124,7 @@ namespace IxveRia
             }
             else if (Phrases.Strings.fC() == State)
             {
-                if (HeliDistToWaypoint_NM < GetEnvNumber(Phrases.Strings.GT()) || Form.FlightController.IsDialogDismissed(Phrases.Strings.Gt()))
+                if (HeliDistToWaypoint_NM < GetEnvNumber(Phrases.Strings.GT()) || Form.MissionRunner.IsDialogDismissed(Phrases.Strings.Gt()))
                 {
                     PlayLine(Phrases.Strings.GU());
                     GetDialogByID(Phrases.Strings.GQ()).Show();
@@ -146,7 +146,7 @@ namespace IxveRia
                 if (Heli.HoldsFor(1) && HeliDistToWaypoint_NM < 20)
                 {
                     // Stored before the dialogs show, so the value is set when they run.
-                    Form.FlightController.LandingMinute = Form.OwnAircraft.ZuluMinute();
+                    Form.MissionRunner.LandingMinute = Form.OwnAircraft.ZuluMinute();
                     GetDialogByID(Phrases.Strings.GR()).Show();
                     if (HasPatientDropoff)
                     {

@@ -2,7 +2,7 @@ namespace IxveRia
 {
     /// <summary>
     /// Search step. After the arrival state it moves between two states as the aircraft enters and
-    /// leaves the outer radius. It completes at the inner distance or when the FlightController
+    /// leaves the outer radius. It completes at the inner distance or when the MissionRunner
     /// check passes.
     /// </summary>
     public class MissionTaskSearchJ : MissionTaskJ
@@ -53,7 +53,7 @@ namespace IxveRia
             else if (Phrases.Strings.GY() == State)
             {
                 // Tested before the outer-radius check, so completion wins when both could hold.
-                if (HeliDistToWaypoint_NM < GetEnvNumber(Phrases.Strings.Gy()) || Form.FlightController.IsDialogDismissed(Phrases.Strings.Gt()))
+                if (HeliDistToWaypoint_NM < GetEnvNumber(Phrases.Strings.Gy()) || Form.MissionRunner.IsDialogDismissed(Phrases.Strings.Gt()))
                 {
                     PlayLine(Phrases.Strings.GU());
                     GetDialogByID(Phrases.Strings.GW()).Show();

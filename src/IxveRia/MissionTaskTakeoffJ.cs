@@ -33,7 +33,7 @@ namespace IxveRia
             if(HasPatientPickup)
             {
                 GetDialogByID(Strings.gA()).LogDialog();
-                Form.FlightController.PatientOnBoard = true;
+                Form.MissionRunner.PatientOnBoard = true;
             }
 
             if(IsFirstTask)
@@ -84,20 +84,20 @@ namespace IxveRia
                 if(!Form.OwnAircraft.IsOnGround())
                 {
                     PlayLine(Strings.gE());
-                    Form.FlightController.TakeoffMinute = Form.OwnAircraft.ZuluMinute();
+                    Form.MissionRunner.TakeoffMinute = Form.OwnAircraft.ZuluMinute();
 
                     GetDialogByID(Strings.gb()).Show();
 
                     IsCompleted = true;
                     State = Strings.Fz();
                 }
-                else if(Form.FlightController.IsDialogDismissed(Strings.ge()))
+                else if(Form.MissionRunner.IsDialogDismissed(Strings.ge()))
                 {
                     PlayLine(Strings.gE());
                     GetDialogByID(Strings.gB()).Show();
                     // The acknowledged dialog is taken down, so this branch runs once for each
                     // acknowledgement while the task goes on waiting for takeoff.
-                    Form.FlightController.HideDialog(Strings.ge());
+                    Form.MissionRunner.HideDialog(Strings.ge());
                     State = Strings.gd();
                 }
 

@@ -128,7 +128,7 @@ namespace IxveRia
             }
             else if(Strings.fC() == State)          // Arrival called out?
             {
-                if(HeliDistToWaypoint_NM < GetEnvNumber(Strings.GT()) || Form.FlightController.IsDialogDismissed(Strings.Gt()))
+                if(HeliDistToWaypoint_NM < GetEnvNumber(Strings.GT()) || Form.MissionRunner.IsDialogDismissed(Strings.Gt()))
                 {
                     PlayLine(Strings.GU());
 

@@ -518,7 +518,7 @@ namespace App.SimObjects
                 headingInitialized = true;
                 return;
             }
-            if ((Phase() == IxveRia.Phase.OnGND && Owner.OwnAircraft.HoldsFor(15.0)) || (IxveRia.Phase.Enroute == Phase() && (!Owner.IsAnnouncerEnabled || GroundDistance() > 3000.0)))
+            if ((Phase() == IxveRia.Phase.OnGND && Owner.OwnAircraft.HoldsFor(15.0)) || (IxveRia.Phase.Enroute == Phase() && (!Owner.IsGlidePathEnabled || GroundDistance() > 3000.0)))
             {
                 // The first eased tick only stamps the time, because there is no elapsed interval
                 // to scale by yet.

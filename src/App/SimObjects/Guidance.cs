@@ -31,7 +31,7 @@ namespace App.SimObjects
     public abstract class OwnshipGuidance : Maneuver
     {
         public AircraftMarshaller marshaller;
-        public OwnshipGuidance(string name, AircraftMarshaller marshaller) : base(name, ManeuverKind.Marshaller, marshaller.Owner.FlightTracker)
+        public OwnshipGuidance(string name, AircraftMarshaller marshaller) : base(name, ManeuverKind.Marshaller, marshaller.Owner.ManeuverRegistry)
         {
             this.marshaller = marshaller;
         }
@@ -53,7 +53,7 @@ namespace App.SimObjects
     public abstract class AircraftGuidance : Maneuver
     {
         public AircraftTrack aircraft;
-        public AircraftGuidance(string name, AircraftTrack aircraft) : base(name, ManeuverKind.Track, aircraft.Owner.FlightTracker)
+        public AircraftGuidance(string name, AircraftTrack aircraft) : base(name, ManeuverKind.Track, aircraft.Owner.ManeuverRegistry)
         {
             this.aircraft = aircraft;
         }
