@@ -26,7 +26,7 @@ namespace Tests
                 s.Altitude = height;
                 s.OnGround = height > 0 ? 0 : 1;
                 Crew.Run(h, s, 1, 30);
-                Animation a = (Animation)(uint)Crew.Sent.Altitude;
+                Animation a = (Animation)(uint)Crew.Sent.Animation;
                 if (seen.Count == 0 || seen.Last() != a)
                 {
                     seen.Add(a);
@@ -45,9 +45,9 @@ namespace Tests
                 List<Animation> seen = Fly(h, ref s, (300, 60), (150, 35), (80, 17), (40, 8.5), (10, 2.5), (0.5, 1));
                 Form1.PlaneState sent = Crew.Sent;
                 Assert.Equal(1.0, sent.Latitude);
-                Assert.Equal(100.0, sent.Heading);
-                Assert.Equal(1.0, sent.Bank);
-                Assert.Equal(0.05, sent.VerticalSpeed, 6);
+                Assert.Equal(100.0, sent.AnimationOffset);
+                Assert.Equal(1.0, sent.StepSize);
+                Assert.Equal(0.05, sent.RollOffset, 6);
                 Assert.Equal(Color.Lime, h.Get<Panel>("animationStatusPanel").BackColor);
                 // Touched down at the spot and stopped: Land until it has held for a second, then the cut-off.
                 for (int i = 0; i < 60 && seen.Last() != Animation.CutOff; i++)
@@ -98,7 +98,7 @@ namespace Tests
                 }
                 h.Get<NumericUpDown>("stepSizeUpDown").Value = 5;
                 Crew.Run(h, s);
-                Assert.Equal(10.0, Crew.Sent.Bank);
+                Assert.Equal(10.0, Crew.Sent.StepSize);
             }
         }
 
@@ -130,12 +130,12 @@ namespace Tests
                 Assert.Equal(new List<Animation> { Animation.Idle, Animation.FaceMe, Animation.MoveAhead }, Fly(h, ref s, (600, 50), (400, 35), (200, 10)));
                 Assert.Equal(Color.LemonChiffon, h.Form.BackColor);
                 Assert.StartsWith(Phrases.Strings.Hi() + Phrases.Strings.HI(), h.Form.StatusMessage);
-                Assert.True(Crew.Until(h, s, () => Crew.Sent.Altitude == (uint)Animation.WaveOff));
+                Assert.True(Crew.Until(h, s, () => Crew.Sent.Animation == (uint)Animation.WaveOff));
                 Assert.Equal(Color.LightCoral, h.Form.BackColor);
                 Assert.StartsWith(Phrases.Strings.Hj(), h.Form.StatusMessage);
                 h.Get<CheckBox>("validatedCheckBox").Checked = false;
                 Crew.Run(h, s, 20, 150);
-                Assert.Equal((uint)Animation.MoveAhead, Crew.Sent.Altitude);
+                Assert.Equal((uint)Animation.MoveAhead, Crew.Sent.Animation);
                 Assert.Equal(Color.LemonChiffon, h.Form.BackColor);
             }
         }
@@ -179,7 +179,7 @@ namespace Tests
                 string status = h.Form.StatusMessage;
                 Assert.Equal(new List<Animation> { Animation.Idle, Animation.FaceMe, Animation.Generic }, Fly(h, ref s, (600, 50), (400, 30), (200, 10)));
                 Crew.Run(h, s, 20, 150);
-                Assert.Equal((uint)Animation.Generic, Crew.Sent.Altitude);
+                Assert.Equal((uint)Animation.Generic, Crew.Sent.Animation);
                 Assert.Equal(SystemColors.Control, h.Form.BackColor);
                 Assert.Equal(status, h.Form.StatusMessage);
             }

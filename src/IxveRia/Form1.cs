@@ -621,9 +621,9 @@ namespace IxveRia
                 this.Connection.AddToDataDefinition(DataDefinition.PositionStateAlt, Phrases.Strings.CC(), Phrases.Strings.bY(), SIMCONNECT_DATATYPE.FLOAT64, 0.0f, SimConnect.SIMCONNECT_UNUSED);
                 this.Connection.RegisterDataDefineStruct<LocationRecord>(DataDefinition.PositionStateAlt);
 
-                // Nothing is registered for TitleDefinition because INITPOSITION is written to the
+                // Nothing is registered for InitPositionDefinition because INITPOSITION is written to the
                 // sim, not received.
-                this.Connection.AddToDataDefinition(DataDefinition.TitleDefinition, Phrases.Strings.Cp(), null, SIMCONNECT_DATATYPE.INITPOSITION, 0.0f, SimConnect.SIMCONNECT_UNUSED);
+                this.Connection.AddToDataDefinition(DataDefinition.InitPositionDefinition, Phrases.Strings.Cp(), null, SIMCONNECT_DATATYPE.INITPOSITION, 0.0f, SimConnect.SIMCONNECT_UNUSED);
 
                 this.Connection.AddToDataDefinition(DataDefinition.HeadingDefinition, Phrases.Strings.CQ(), Phrases.Strings.Cq(), SIMCONNECT_DATATYPE.FLOAT64, 0.0f, SimConnect.SIMCONNECT_UNUSED);
                 this.Connection.RegisterDataDefineStruct<HeadingValue>(DataDefinition.HeadingDefinition);
@@ -634,7 +634,7 @@ namespace IxveRia
                 // The user aircraft is polled once per rendered frame. Each reply goes through
                 // OnRecvSimobjectData to HandleUserData, which is the app's main update loop.
                 this.Connection.RequestDataOnSimObject(
-                    RequestId.ObjectStateRequest,
+                    RequestId.UserStateRequest,
                     DataDefinition.PrimaryState,
                     SimConnect.SIMCONNECT_OBJECT_ID_USER,
                     SIMCONNECT_PERIOD.VISUAL_FRAME,
@@ -709,14 +709,10 @@ namespace IxveRia
                 unit.SentPacketId == sendId);
         }
 
-        /// <summary>
-        /// The casts to object force a reference comparison, so a user-defined == on these types is
-        /// not used.
-        /// </summary>
-        public RequestBase FindTaskByHandle(AircraftPosition handle)
+        public RequestBase FindTaskByHost(AircraftPosition host)
         {
             return this.tasks.FirstOrDefault(unit =>
-                (object) unit.Host == (object) handle);
+                unit.Host == host);
         }
 
         /// <summary>
@@ -799,7 +795,7 @@ namespace IxveRia
 
         /// <summary>
         /// Replies for spawned objects are routed first. Only data that matches no spawned object
-        /// and carries ObjectStateRequest reaches the user-state handler.
+        /// and carries UserStateRequest reaches the user-state handler.
         /// </summary>
         private void OnRecvSimobjectData(SimConnect sender, SIMCONNECT_RECV_SIMOBJECT_DATA data)
         {
@@ -811,7 +807,7 @@ namespace IxveRia
                 return;
             }
 
-            if (data.dwRequestID == (uint) RequestId.ObjectStateRequest)
+            if (data.dwRequestID == (uint) RequestId.UserStateRequest)
             {
                 this.HandleUserData(data);
             }
@@ -1697,10 +1693,10 @@ namespace IxveRia
                 ? ReadinessState.Ready
                 : ReadinessState.NotReady;
 
-        public void RemoveTaskById(uint taskId)
+        public void RemoveTaskByObjectId(uint objectId)
         {
             RequestBase task = this.tasks.FirstOrDefault(unit =>
-                unit.ReceivedId == taskId);
+                unit.ReceivedId == objectId);
             if (task != null)
             {
                 this.UnregisterTask(task);
@@ -3467,7 +3463,7 @@ namespace IxveRia
             PositionState = 2,
             PositionStateAlt = 3,
             FacilityDefinition = 4,
-            TitleDefinition = 5,
+            InitPositionDefinition = 5,
             HeadingDefinition = 6,
         }
 
@@ -3482,12 +3478,12 @@ namespace IxveRia
         {
             public double Latitude;
             public double Longitude;
-            public double Altitude;
-            public double Heading;
+            public double Animation;
+            public double AnimationOffset;
             public double Pitch;
-            public double Bank;
-            public double Speed;
-            public double VerticalSpeed;
+            public double StepSize;
+            public double PanelVisible;
+            public double RollOffset;
         }
 
         [StructLayout(LayoutKind.Sequential, Pack = 1)]
@@ -3519,7 +3515,7 @@ namespace IxveRia
         public enum RequestId
         {
             UserRequest = 0,
-            ObjectStateRequest = 1,
+            UserStateRequest = 1,
             ObjectPositionRequest = 2,
             ObjectAltitudeRequest = 3,
             FacilityListRequest = 4,
@@ -3568,7 +3564,7 @@ namespace IxveRia
             public double Latitude;
             public double Longitude;
             public double Altitude;
-            public double Speed;
+            public double Heading;
         }
 
         /// <summary>

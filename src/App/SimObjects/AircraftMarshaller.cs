@@ -257,7 +257,7 @@ namespace App.SimObjects
             Position.SetLatitude(record.Latitude);
             Position.SetLongitude(record.Longitude);
             Position.SetAltitude(record.Altitude);
-            Position.SetHeading(record.Speed);
+            Position.SetHeading(record.Heading);
             // The marshaller is repositioned only when an input recorded by UpdatePosition has
             // changed, not on every visual frame.
             if (Owner.GetRadiusValue != lastRadiusValue || Heading != lastHeading || host.Position.GetHeading() != lastHostHeading || ObjectId != lastObjectId)
@@ -969,18 +969,16 @@ namespace App.SimObjects
 
         private void SendAnimationState()
         {
-            // These PlaneState fields carry animation data, not a position. Altitude holds the
-            // animation id, Heading the offset, Bank the step size, Speed the panel flag, and
-            // VerticalSpeed the roll offset.
+            // These PlaneState fields carry animation data, not a position.
             var state = default(IxveRia.Form1.PlaneState);
             state.Latitude = 1.0;
             state.Pitch = 0.0;
             state.Longitude = 0.0;
-            state.Altitude = (uint)CurrentAnimation;
-            state.Heading = GetAnimationOffset();
-            state.Bank = Owner.GetStepSize;
-            state.Speed = (Owner.IsPanelVisible ? 1u : 0u);
-            state.VerticalSpeed = RollOffset;
+            state.Animation = (uint)CurrentAnimation;
+            state.AnimationOffset = GetAnimationOffset();
+            state.StepSize = Owner.GetStepSize;
+            state.PanelVisible = (Owner.IsPanelVisible ? 1u : 0u);
+            state.RollOffset = RollOffset;
             Owner.Connection.SetDataOnSimObject(IxveRia.Form1.DataDefinition.SecondaryState, SimConnect.SIMCONNECT_OBJECT_ID_USER, SIMCONNECT_DATA_SET_FLAG.DEFAULT, state);
         }
 

@@ -76,7 +76,7 @@ namespace App.SimObjects
             }
             else
             {
-                Core.RequestBase request = this.Owner.FindTaskByHandle(this);
+                Core.RequestBase request = this.Owner.FindTaskByHost(this);
                 if (request != null)
                 {
                     request.State = Core.RequestState.Cancelled;
@@ -139,7 +139,7 @@ namespace App.SimObjects
                     Airspeed = 0
                 };
 
-                this.Owner.Connection.SetDataOnSimObject(Form1.DataDefinition.TitleDefinition, this.ObjectId, SIMCONNECT_DATA_SET_FLAG.DEFAULT, position);
+                this.Owner.Connection.SetDataOnSimObject(Form1.DataDefinition.InitPositionDefinition, this.ObjectId, SIMCONNECT_DATA_SET_FLAG.DEFAULT, position);
                 // After the position, a heading value of 0 is written through the heading
                 // definition, in the same order as SendInitPosition.
                 Form1.HeadingValue freezeData = new Form1.HeadingValue()
@@ -176,7 +176,7 @@ namespace App.SimObjects
             // Does nothing while ObjectId is 0.
             if (this.HasObject())
             {
-                this.Owner.Connection.SetDataOnSimObject(Form1.DataDefinition.TitleDefinition, this.ObjectId, SIMCONNECT_DATA_SET_FLAG.DEFAULT, position);
+                this.Owner.Connection.SetDataOnSimObject(Form1.DataDefinition.InitPositionDefinition, this.ObjectId, SIMCONNECT_DATA_SET_FLAG.DEFAULT, position);
                 Form1.HeadingValue freezeData = new Form1.HeadingValue()
                 {
                     Heading = 0
