@@ -699,20 +699,20 @@ namespace IxveRia
 
         private RequestBase FindTaskByRequestId(uint requestId)
         {
-            return this.tasks.FirstOrDefault(unit =>
-                unit.RequestId == requestId);
+            return this.tasks.FirstOrDefault(task =>
+                task.RequestId == requestId);
         }
 
         private RequestBase FindTaskBySendId(uint sendId)
         {
-            return this.tasks.FirstOrDefault(unit =>
-                unit.SentPacketId == sendId);
+            return this.tasks.FirstOrDefault(task =>
+                task.SentPacketId == sendId);
         }
 
         public RequestBase FindTaskByHost(AircraftPosition host)
         {
-            return this.tasks.FirstOrDefault(unit =>
-                unit.Host == host);
+            return this.tasks.FirstOrDefault(task =>
+                task.Host == host);
         }
 
         /// <summary>
@@ -787,10 +787,7 @@ namespace IxveRia
         /// </summary>
         private void OnRecvAssignedObjectId(SimConnect sender, SIMCONNECT_RECV_ASSIGNED_OBJECT_ID data)
         {
-            uint requestID = data.dwRequestID;
-            uint objectID = data.dwObjectID;
-            RequestBase task = this.FindTaskByRequestId(requestID);
-            task?.OnReplyReceived(objectID);
+            this.FindTaskByRequestId(data.dwRequestID)?.OnReplyReceived(data.dwObjectID);
         }
 
         /// <summary>
@@ -832,8 +829,7 @@ namespace IxveRia
 
             try
             {
-                FullState state = (FullState) (
-                    (object[]) data.dwData)[0];
+                FullState state = (FullState) data.dwData[0];
 
                 // The user state has to be applied first, because every distance check below uses
                 // the aircraft position from this frame.
@@ -954,9 +950,9 @@ namespace IxveRia
         {
             // At most one request is sent per frame. New tasks come first, oldest StartedAt first.
             RequestBase next = this.tasks.Where(
-                    unit => unit.State == RequestState.New).
-                OrderBy(unit =>
-                    unit.StartedAt).
+                    task => task.State == RequestState.New).
+                OrderBy(task =>
+                    task.StartedAt).
                 FirstOrDefault();
 
             if (next != null)
@@ -969,11 +965,11 @@ namespace IxveRia
             // more than 1 s past its last attempt is sent. Tasks in this state are expected to
             // have LastRetryTime set.
             RetryRequest retry = this.tasks.OfType<RetryRequest>().Where(
-                    unit => RequestState.RetryWaiting == unit.State).
-                OrderBy(unit =>
-                    unit.LastRetryTime.Value).
-                FirstOrDefault(unit =>
-                    (DateTime.Now - unit.LastRetryTime.Value).TotalSeconds > 1.0);
+                    task => RequestState.RetryWaiting == task.State).
+                OrderBy(task =>
+                    task.LastRetryTime.Value).
+                FirstOrDefault(task =>
+                    (DateTime.Now - task.LastRetryTime.Value).TotalSeconds > 1.0);
 
             if (retry != null)
             {
@@ -1412,7 +1408,7 @@ namespace IxveRia
 
         private void OnRecvFacilityData(SimConnect sender, SIMCONNECT_RECV_FACILITY_DATA data)
         {
-            object[] items = (object[]) data.Data;
+            object[] items = data.Data;
             if (data.UserRequestId != (uint) RequestId.FacilityDataRequest || items == null || items.Length == 0)
             {
                 return;
@@ -1425,8 +1421,8 @@ namespace IxveRia
             if (obj is FacilityRecord)
             {
                 FacilityRecord record = (FacilityRecord) obj;
-                this.currentAirport = this.nearbyAirports.Find(unit =>
-                    unit.Label == record.Ident);
+                this.currentAirport = this.nearbyAirports.Find(airport =>
+                    airport.Label == record.Ident);
                 return;
             }
 
@@ -1518,7 +1514,7 @@ namespace IxveRia
                 // Sorting by distance puts the nearest spot at index 0, which is used for the
                 // spawn. It also makes the cycle button walk outward from the aircraft.
                 airport.Waypoints = airport.Waypoints
-                    .OrderBy(unit => this.DistanceToProfile(unit)).
+                    .OrderBy(waypoint => this.DistanceToProfile(waypoint)).
                     ToList();
                 AircraftProfile spot = airport.Waypoints[0];
                 // Latitude, longitude and altitude start at zero here because ApplyParkingSpot
@@ -1570,13 +1566,10 @@ namespace IxveRia
             // 4.
             string text = String.Format(
                 Phrases.Strings.cD(),
-                new object[]
-                {
-                    airport.Label,
-                    spot.Callsign,
-                    airport.IndexOfWaypoint(spot) + 1,
-                    airport.Waypoints.Count
-                });
+                airport.Label,
+                spot.Callsign,
+                airport.IndexOfWaypoint(spot) + 1,
+                airport.Waypoints.Count);
 
             this.ActivatePlacement(placement, true, text);
         }
@@ -1607,8 +1600,7 @@ namespace IxveRia
                 this,
                 null);
 
-            string text = Phrases.Strings.cd();
-            this.ActivatePlacement(placement, true, text);
+            this.ActivatePlacement(placement, true, Phrases.Strings.cd());
         }
 
         /// <summary>
@@ -1695,8 +1687,8 @@ namespace IxveRia
 
         public void RemoveTaskByObjectId(uint objectId)
         {
-            RequestBase task = this.tasks.FirstOrDefault(unit =>
-                unit.ReceivedId == objectId);
+            RequestBase task = this.tasks.FirstOrDefault(candidate =>
+                candidate.ReceivedId == objectId);
             if (task != null)
             {
                 this.UnregisterTask(task);
@@ -1883,23 +1875,23 @@ namespace IxveRia
 
                 this.placementsTextBox.Text = String.Format(
                     Phrases.Strings.ck(),
-                    this.Placements.FindAll(unit =>
-                            unit.Origin == PlacementOrigin.File)
+                    this.Placements.FindAll(placement =>
+                            placement.Origin == PlacementOrigin.File)
                         .Count,
-                    this.Placements.FindAll(unit =>
-                            unit.Origin == PlacementOrigin.Spawned)
+                    this.Placements.FindAll(placement =>
+                            placement.Origin == PlacementOrigin.Spawned)
                         .Count);
 
                 this.tasksTextBox.Text =
                     String.Format(Phrases.Strings.cL(), RequestBase.CreatedCount) +
-                    String.Format(Phrases.Strings.cl(), this.tasks.Count(unit =>
-                        unit.State == RequestState.New)) +
-                    String.Format(Phrases.Strings.cM(), this.tasks.Count(unit =>
-                        RequestState.Sent == unit.State)) +
-                    String.Format(Phrases.Strings.cm(), this.tasks.Count(unit =>
-                        RequestState.RetryWaiting == unit.State)) +
-                    String.Format(Phrases.Strings.cN(), this.tasks.Count(unit =>
-                        RequestState.Cancelled == unit.State)) +
+                    String.Format(Phrases.Strings.cl(), this.tasks.Count(task =>
+                        task.State == RequestState.New)) +
+                    String.Format(Phrases.Strings.cM(), this.tasks.Count(task =>
+                        RequestState.Sent == task.State)) +
+                    String.Format(Phrases.Strings.cm(), this.tasks.Count(task =>
+                        RequestState.RetryWaiting == task.State)) +
+                    String.Format(Phrases.Strings.cN(), this.tasks.Count(task =>
+                        RequestState.Cancelled == task.State)) +
                     String.Format(Phrases.Strings.cn(), this.skippedDataCount) +
                     String.Format(Phrases.Strings.cO(), this.ManeuverRegistry.ActiveCount);
             }
@@ -2205,9 +2197,9 @@ namespace IxveRia
             // FindAll returns a copy, so removing entries while looping is allowed. Every other
             // placement closer than 500 m is removed. For example, a placement 300 m away is
             // replaced, and one 600 m away is kept.
-            foreach (AircraftTrack other in this.Placements.FindAll(unit =>
-                         !ReferenceEquals(unit, placement) &&
-                         unit.Position.DistanceTo(placement.Position) < 500.0))
+            foreach (AircraftTrack other in this.Placements.FindAll(candidate =>
+                         !ReferenceEquals(candidate, placement) &&
+                         candidate.Position.DistanceTo(placement.Position) < 500.0))
             {
                 this.RemovePlacement(other, Phrases.Strings.cZ());
             }
@@ -2230,7 +2222,7 @@ namespace IxveRia
                 {
                     this.lastSearchPosition = this.OwnAircraft.Position.Clone();
                     this.NextPlacement = this.Placements
-                        .OrderBy(unit => this.DistanceToPlacement(unit))
+                        .OrderBy(placement => this.DistanceToPlacement(placement))
                         .FirstOrDefault();
                 }
             }
@@ -2298,11 +2290,11 @@ namespace IxveRia
             {
                 // Only placements with Origin == PlacementOrigin.File are dropped and reloaded from files.
                 // Spawned placements created at runtime survive a reload.
-                this.Placements.RemoveAll(unit =>
+                this.Placements.RemoveAll(placement =>
                 {
-                    if (unit.Origin == PlacementOrigin.File)
+                    if (placement.Origin == PlacementOrigin.File)
                     {
-                        unit.ClearManeuver();
+                        placement.ClearManeuver();
                         return true;
                     }
 
@@ -2317,8 +2309,8 @@ namespace IxveRia
                     // Files load in case-insensitive name order. AddPlacement removes earlier
                     // placements within 500 m, so for nearby entries the later file wins.
                     foreach (string file in Directory.EnumerateFiles(path).
-                                 OrderBy(unit =>
-                                     unit, StringComparer.OrdinalIgnoreCase))
+                                 OrderBy(fileName =>
+                                     fileName, StringComparer.OrdinalIgnoreCase))
                     {
                         this.LoadPlacementFile(file);
                     }
@@ -2393,48 +2385,48 @@ namespace IxveRia
         public string GetModelIdByName(string modelName)
         {
             ComboItemMarshaller item =
-                ((List<ComboItemMarshaller>) this.modelComboBox.DataSource).FirstOrDefault(unit =>
-                    unit.Text == modelName);
+                ((List<ComboItemMarshaller>) this.modelComboBox.DataSource).FirstOrDefault(entry =>
+                    entry.Text == modelName);
             return item?.ModelID;
         }
 
         public string GetModelNameById(string modelId)
         {
             ComboItemMarshaller item =
-                ((List<ComboItemMarshaller>) this.modelComboBox.DataSource).FirstOrDefault(unit =>
-                    unit.ModelID == modelId);
+                ((List<ComboItemMarshaller>) this.modelComboBox.DataSource).FirstOrDefault(entry =>
+                    entry.ModelID == modelId);
             return item?.Text;
         }
 
         public string GetMarkerIdByName(string markerName)
         {
             ComboItemMarker item =
-                ((List<ComboItemMarker>) this.markerComboBox.DataSource).FirstOrDefault(unit =>
-                    unit.Text == markerName);
+                ((List<ComboItemMarker>) this.markerComboBox.DataSource).FirstOrDefault(entry =>
+                    entry.Text == markerName);
             return item?.MarkerID;
         }
 
         public string GetLightIdByName(string lightName)
         {
             ComboItemLight item =
-                ((List<ComboItemLight>) this.lightComboBox.DataSource).FirstOrDefault(unit =>
-                    unit.Text == lightName);
+                ((List<ComboItemLight>) this.lightComboBox.DataSource).FirstOrDefault(entry =>
+                    entry.Text == lightName);
             return item?.LightID;
         }
 
         public string GetSignalIdByName(string signalName)
         {
             ComboItemSignal item =
-                ((List<ComboItemSignal>) this.signalComboBox.DataSource).FirstOrDefault(unit =>
-                    unit.Text == signalName);
+                ((List<ComboItemSignal>) this.signalComboBox.DataSource).FirstOrDefault(entry =>
+                    entry.Text == signalName);
             return item?.SignalID;
         }
 
         public string GetMarkerNameById(string markerId)
         {
             ComboItemMarker item =
-                ((List<ComboItemMarker>) this.markerComboBox.DataSource).FirstOrDefault(unit =>
-                    unit.MarkerID == markerId);
+                ((List<ComboItemMarker>) this.markerComboBox.DataSource).FirstOrDefault(entry =>
+                    entry.MarkerID == markerId);
             return item?.Text;
         }
 

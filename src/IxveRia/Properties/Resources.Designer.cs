@@ -18,7 +18,7 @@ namespace IxveRia.Properties
         ///   Returns the cached ResourceManager instance used by this class.
         /// </summary>
         [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
-        internal static global::System.Resources.ResourceManager Manager
+        internal static global::System.Resources.ResourceManager ResourceManager
         {
             get
             {
