@@ -89,12 +89,10 @@ namespace IxveRia
                 {
                     if (11 == Form.SimVersion)  // use fs waypoint type 1-based
                     {
-                        uint ToOneBased = FSUserWaypointIndex + 1;
-                        Waypoint.FSUserWaypointID = string.Format(Phrases.Strings.Ey(), ToOneBased);
+                        Waypoint.FSUserWaypointID = string.Format(Phrases.Strings.Ey(), FSUserWaypointIndex + 1);
                     } else              // use fs waypoint type 0-based
                     {
-                        uint computeIndex = FSUserWaypointIndex;
-                        Waypoint.FSUserWaypointID = string.Format(Phrases.Strings.EZ(), computeIndex);
+                        Waypoint.FSUserWaypointID = string.Format(Phrases.Strings.EZ(), FSUserWaypointIndex);
                     }
 
                     FSUserWaypointIndex++;

@@ -133,7 +133,7 @@ namespace IxveRia
             }
             else if (Phrases.Strings.Gs() == State)
             {
-                // Also requires the difference between D(Waypoint.POS) and C(), after
+                // Also requires the difference between CompassBearingTo(Waypoint.POS) and GetHeading(), after
                 // Normalize180, to be under 10 in magnitude.
                 if (HeliDistToWaypoint_NM < GetEnvNumber(Phrases.Strings.Gu()) && Math.Abs(GeoMath.Normalize180(Heli.Position.CompassBearingTo(Waypoint.POS) - Heli.Position.GetHeading())) < 10)
                 {

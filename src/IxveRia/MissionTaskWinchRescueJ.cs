@@ -15,11 +15,11 @@ namespace IxveRia
 
         /// <summary>
         /// The order is significant: DevSeverity keeps the larger value, so NoTalk outranks Abort,
-        /// Abort outranks Suspend, and so on down to None2.
+        /// Abort outranks Suspend, and so on down to None.
         /// </summary>
         private enum Severity
         {
-            None2 = 0,
+            None = 0,
             Guide,
             Suspend,
             Abort,
@@ -62,7 +62,7 @@ namespace IxveRia
                 SpecifiedDist > MinimumDist &&
                 !Environment.IsModified(Strings.Gn()))
             {
-                Form.Log(string.Format(Strings.GO(), new object[] { ID, SpecifiedDist, DistToPrevWaypoint_NM, MinimumDist }), Strings.a());
+                Form.Log(string.Format(Strings.GO(), ID, SpecifiedDist, DistToPrevWaypoint_NM, MinimumDist), Strings.a());
                 // Written with the invariant culture so the decimal separator is '.' whatever the
                 // system locale.
                 Environment.Set(Strings.Gn(), MinimumDist.ToString(System.Globalization.CultureInfo.InvariantCulture), false);
@@ -152,7 +152,7 @@ namespace IxveRia
                 // is held.
                 if(Severity.NoTalk != DevSev)
                 {
-                    if(Severity.None2 == DevSev)
+                    if(Severity.None == DevSev)
                     {
                         PlayLineWithMinInterval(Strings.gI(), 0);
 
@@ -199,7 +199,7 @@ namespace IxveRia
                         // helicopter is stable, or back to holding on an Abort.
                         State = Strings.gN();
                     }
-                    else if(Severity.None2 != DevSev)
+                    else if(Severity.None != DevSev)
                     {
                         PlayLineWithMinInterval(Strings.gJ() + DevMsgString + Strings.aT(), 5);
                     }
@@ -214,7 +214,7 @@ namespace IxveRia
 
                     State = Strings.gh();
                 }
-                else if(Severity.None2 == DevSev)
+                else if(Severity.None == DevSev)
                 {
                     PlayLineWithMinInterval(Strings.gn(), 0);
 
@@ -233,7 +233,7 @@ namespace IxveRia
 
                     State = Strings.go();
                 }
-                else if(Severity.None2 != DevSev)
+                else if(Severity.None != DevSev)
                 {
                     PlayLineWithMinInterval(Strings.gJ() + DevMsgString + Strings.aT(), 5);
                 }
@@ -254,7 +254,7 @@ namespace IxveRia
 
                 // After 30, the outcome depends on stability: stable goes straight on, otherwise
                 // the task waits for stability first.
-                if(InStateDuration > 30 && Severity.None2 == DevSev)
+                if(InStateDuration > 30 && Severity.None == DevSev)
                 {
                     PlayLine(Strings.gQ());
 
@@ -263,7 +263,7 @@ namespace IxveRia
                     return;
                 }
 
-                if(InStateDuration > 30 && Severity.None2 != DevSev)
+                if(InStateDuration > 30 && Severity.None != DevSev)
                 {
                     PlayLine(Strings.gR());
 
@@ -274,7 +274,7 @@ namespace IxveRia
             }
             else if(Strings.gr() == State)
             {
-                if(Severity.None2 == DevSev)
+                if(Severity.None == DevSev)
                 {
                     PlayLineWithMinInterval(Strings.gS(), 0);
 
@@ -293,7 +293,7 @@ namespace IxveRia
 
                     State = Strings.gT();
                 }
-                else if(Severity.None2 != DevSev)
+                else if(Severity.None != DevSev)
                 {
                     PlayLineWithMinInterval(Strings.gJ() + DevMsgString+ Strings.aT(), 5);
                 }
@@ -449,7 +449,7 @@ namespace IxveRia
                     return Severity.Guide;
                 // Stable
                 else
-                    return Severity.None2;
+                    return Severity.None;
             }
         }
 
@@ -489,7 +489,7 @@ namespace IxveRia
                 else if (Factor > HorGuideThreshold)
                     return Severity.Guide;
                 else
-                    return Severity.None2;
+                    return Severity.None;
             }
         }
 
@@ -510,7 +510,7 @@ namespace IxveRia
         {
             get
             {
-                // Relies on the enum order None2 < Guide < Suspend < Abort < NoTalk.
+                // Relies on the enum order None < Guide < Suspend < Abort < NoTalk.
                 return VertSeverity > HorSeverity ? VertSeverity : HorSeverity;
             }
         }
