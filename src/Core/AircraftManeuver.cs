@@ -9,7 +9,7 @@ namespace Core
         /// <summary>
         /// Registers with the sequencer of the aircraft's owner so the active count is shared.
         /// </summary>
-        public AircraftManeuver(string identifier, AircraftSession aircraft) : base(identifier, ToggleState.Off, aircraft.owner.Sequencer) { this.Aircraft = aircraft; }
+        public AircraftManeuver(string identifier, AircraftSession aircraft) : base(identifier, ToggleState.Marshaller, aircraft.owner.Sequencer) { this.Aircraft = aircraft; }
 
         /// <summary>
         /// Returns null for any identifier other than the pursuit one.

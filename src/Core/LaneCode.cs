@@ -2,8 +2,8 @@ namespace Core
 {
     public enum ToggleState
     {
-        Off,
-        On
+        Marshaller,
+        Track
     }
 
     /// <summary>
@@ -11,15 +11,15 @@ namespace Core
     /// </summary>
     public enum LaneCode
     {
-        Primary,
-        Alternate,
-        Secondary,
-        Tertiary
+        New,
+        Sent,
+        RetryWaiting,
+        Cancelled
     }
 
     public enum ReadyState
     {
-        Inactive,
-        Active
+        File,
+        Spawned
     }
 }

@@ -16,10 +16,10 @@ namespace Core
             tracker.ActiveCount++;
         }
         /// <summary>
-        /// Exactly one identifier maps to Off, meaning aircraft-driven; every other identifier maps
-        /// to On.
+        /// Exactly one identifier maps to Marshaller, meaning aircraft-driven; every other identifier maps
+        /// to Track.
         /// </summary>
-        public static ToggleState ResolveKind(string identifier) { return Strings.V() == identifier ? ToggleState.Off : ToggleState.On; }
+        public static ToggleState ResolveKind(string identifier) { return Strings.V() == identifier ? ToggleState.Marshaller : ToggleState.Track; }
         public abstract void Stop();
         public abstract void SetAltitude(double altitude);
         public abstract void Update();

@@ -113,7 +113,7 @@ namespace Core
                 host.Log(host.CurrentFile + Strings.cv() + entry.Signal + Strings.cU(), Strings.c(), true);
                 signal = Strings.Q();
             }
-            return new MarkerPlacement(ReadyState.Inactive, model, entry.Lat, entry.Lon, altitude, onGround, radius, approachAngle, hasLockedHeading, lockedHeading, marker, light, signal, host, null);
+            return new MarkerPlacement(ReadyState.File, model, entry.Lat, entry.Lon, altitude, onGround, radius, approachAngle, hasLockedHeading, lockedHeading, marker, light, signal, host, null);
         }
         
         public string Name { get { return this.name; } set { this.name = value; } }
@@ -170,9 +170,9 @@ namespace Core
                     this.StopManeuver();
                 }
                 if (Strings.Q() != kind) {
-                    // Off kinds need an aircraft; without one the old maneuver is stopped and none
+                    // Marshaller kinds need an aircraft; without one the old maneuver is stopped and none
                     // replaces it.
-                    if (Maneuver.ResolveKind(kind) == ToggleState.Off) {
+                    if (Maneuver.ResolveKind(kind) == ToggleState.Marshaller) {
                         if (aircraft != null) {
                             this.ActiveManeuver = AircraftManeuver.Create(kind, aircraft, true);
                         }

@@ -90,7 +90,7 @@ namespace Core
       this.requestId = NextObjectId();
       this.periodicId = this.requestId + FirstObjectId;
       this.altRequestId = this.requestId + (LastObjectId + 1);
-      this.state = LaneCode.Primary;
+      this.state = LaneCode.New;
       this.createdAt = DateTime.Now;
       // Registers the request with the form before any send, so replies can be routed to it.
       this.form.AddSimObject(this);
@@ -111,7 +111,7 @@ namespace Core
       // Stores the packet id so a later SimConnect exception, which names the failing packet, can
       // be traced back to this request.
       this.lastPacketId = form.Connection.GetLastSentPacketID();
-      this.state = LaneCode.Requested;
+      this.state = LaneCode.Sent;
     }
 
     /// <summary>
@@ -123,9 +123,9 @@ namespace Core
       this.form.Log(string.Format(StringCatalog.Strings.A(), m, this.requestId), StringCatalog.Strings.a(), false);
       this.receivedValue = m;
 
-      // Tertiary marks a cancelled request: an object that arrives late is removed right away
+      // Cancelled marks a cancelled request: an object that arrives late is removed right away
       // instead of being handed to its owner.
-      if (this.state == LaneCode.Tertiary) {
+      if (this.state == LaneCode.Cancelled) {
         this.form.RemoveAiObject(m,
         (Form1.RequestId)this.altRequestId);
       } else {
@@ -161,7 +161,7 @@ namespace Core
     public virtual void HandleException(SimConnect m, SIMCONNECT_RECV_EXCEPTION n)
     {
       // A cancelled request fails silently, but it is still unregistered.
-      if (LaneCode.Tertiary != state)
+      if (LaneCode.Cancelled != state)
       {
         this.ReportError(n);
       }

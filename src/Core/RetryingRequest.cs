@@ -62,7 +62,7 @@ namespace Core
     public override void HandleException(SimConnect m, SIMCONNECT_RECV_EXCEPTION n)
     {
       // Do not retry if retries are suppressed or the request was cancelled.
-      if (!this.suppressRetry && LaneCode.Tertiary != state && 60 > this.retryCount)
+      if (!this.suppressRetry && LaneCode.Cancelled != state && 60 > this.retryCount)
       {
         // The attempt number is shown starting from 1.
         this.form.Log(String.Format(StringCatalog.Strings.Db(), this.BuildErrorText(n), (this.retryCount + 1)), StringCatalog.Strings.c(), false);
@@ -76,8 +76,8 @@ namespace Core
         // After 60 failures the base handler reports the error and unregisters the request.
         this.retryCount++;
         this.lastRetryTime = DateTime.Now;
-        // Secondary together with lastRetryTime marks the request as waiting for the next attempt.
-        this.state = LaneCode.Secondary;
+        // RetryWaiting together with lastRetryTime marks the request as waiting for the next attempt.
+        this.state = LaneCode.RetryWaiting;
       }
       else
       {

@@ -837,14 +837,14 @@ namespace IxveRia
         }
 
         /// <summary>
-        /// At most one request is sent per frame. The oldest Primary request always goes first.
-        /// Otherwise the Secondary retry with the oldest last attempt is sent, but only if that
+        /// At most one request is sent per frame. The oldest New request always goes first.
+        /// Otherwise the RetryWaiting retry with the oldest last attempt is sent, but only if that
         /// attempt was more than 1 second ago.
         /// </summary>
         private void ProcessRequests()
         {
             RequestBase pending = requests
-                .Where(request => request.state == LaneCode.Primary)
+                .Where(request => request.state == LaneCode.New)
                 .OrderBy(request => request.createdAt)
                 .FirstOrDefault();
             if (pending != null)
@@ -853,10 +853,10 @@ namespace IxveRia
                 return;
             }
 
-            // Every Secondary request is assumed to be a RetryingRequest with lastRetryTime set; a
+            // Every RetryWaiting request is assumed to be a RetryingRequest with lastRetryTime set; a
             // null value would throw from .Value here.
             RetryingRequest retry = requests.OfType<RetryingRequest>()
-                .Where(request => LaneCode.Secondary == request.state)
+                .Where(request => LaneCode.RetryWaiting == request.state)
                 .OrderBy(request => request.lastRetryTime.Value)
                 .FirstOrDefault(request => (DateTime.Now - request.lastRetryTime.Value).TotalSeconds > 1d);
             if (retry != null)
@@ -1379,7 +1379,7 @@ namespace IxveRia
                 // then steps outward from it.
                 airport.Items = airport.Items.OrderBy(DistanceToSpot).ToList();
                 SpotEntry spot = airport.Items[0];
-                MarkerPlacement placement = new MarkerPlacement(ReadyState.Active, modelComboBox.SelectedValue.ToString(),
+                MarkerPlacement placement = new MarkerPlacement(ReadyState.Spawned, modelComboBox.SelectedValue.ToString(),
                     0d, 0d, 0d, groundRadioButton.Checked, (double)radiusUpDown.Value, (double)angleUpDown.Value,
                     AutoPlace, (double)headingUpDown.Value, markerComboBox.SelectedValue.ToString(),
                     lightComboBox.SelectedValue.ToString(), signalComboBox.SelectedValue.ToString(), this, airport);
@@ -1414,7 +1414,7 @@ namespace IxveRia
         private void PlaceAtAircraft()
         {
             StartAction();
-            MarkerPlacement placement = new MarkerPlacement(ReadyState.Active, modelComboBox.SelectedValue.ToString(),
+            MarkerPlacement placement = new MarkerPlacement(ReadyState.Spawned, modelComboBox.SelectedValue.ToString(),
                 FlightModel.Position.NorthOffset, FlightModel.Position.EastOffset,
                 groundRadioButton.Checked ? 0d : FlightModel.Position.Altitude, groundRadioButton.Checked,
                 (double)radiusUpDown.Value, (double)angleUpDown.Value, AutoPlace, (double)headingUpDown.Value,
@@ -1550,7 +1550,7 @@ namespace IxveRia
             }
             else
             {
-                stateText = ActiveAircraft.Request.gameContext.Origin == ReadyState.Inactive ? Strings.Bg() : Strings.BG();
+                stateText = ActiveAircraft.Request.gameContext.Origin == ReadyState.File ? Strings.Bg() : Strings.BG();
             }
 
             aircraftStateLabel.Text = stateText;
@@ -1660,13 +1660,13 @@ namespace IxveRia
             {
                 bankTextBox.Text = string.Format(Strings.Bj(), FlightModel.BankAngle);
                 placementsTextBox.Text = string.Format(Strings.BK(),
-                    Placements.FindAll(placement => placement.Origin == ReadyState.Inactive).Count,
-                    Placements.FindAll(placement => placement.Origin == ReadyState.Active).Count);
+                    Placements.FindAll(placement => placement.Origin == ReadyState.File).Count,
+                    Placements.FindAll(placement => placement.Origin == ReadyState.Spawned).Count);
                 requestsTextBox.Text = string.Format(Strings.Bk(), RequestBase.CreatedCount)
-                    + string.Format(Strings.BL(), requests.Where(request => request.state == LaneCode.Primary).Count())
-                    + string.Format(Strings.Bl(), requests.Where(request => LaneCode.Confirmed == request.state).Count())
-                    + string.Format(Strings.BM(), requests.Where(request => LaneCode.Secondary == request.state).Count())
-                    + string.Format(Strings.Bm(), requests.Where(request => LaneCode.Tertiary == request.state).Count())
+                    + string.Format(Strings.BL(), requests.Where(request => request.state == LaneCode.New).Count())
+                    + string.Format(Strings.Bl(), requests.Where(request => LaneCode.Sent == request.state).Count())
+                    + string.Format(Strings.BM(), requests.Where(request => LaneCode.RetryWaiting == request.state).Count())
+                    + string.Format(Strings.Bm(), requests.Where(request => LaneCode.Cancelled == request.state).Count())
                     + string.Format(Strings.BN(), skippedFrames)
                     + string.Format(Strings.Bn(), Sequencer.ActiveCount);
             }
@@ -2020,7 +2020,7 @@ namespace IxveRia
         }
 
         /// <summary>
-        /// Drops Inactive placements, stopping their manoeuvres first, and keeps Active ones. Every
+        /// Drops File placements, stopping their manoeuvres first, and keeps Spawned ones. Every
         /// file in the folder is then reloaded, in case-insensitive name order, so the load order
         /// is repeatable.
         /// </summary>
@@ -2030,7 +2030,7 @@ namespace IxveRia
             {
                 Placements.RemoveAll(placement =>
                 {
-                    if (placement.Origin == ReadyState.Inactive)
+                    if (placement.Origin == ReadyState.File)
                     {
                         placement.StopManeuver();
                         return true;

@@ -671,7 +671,7 @@ namespace Maneuvers
                     if (Phase.Enroute == CurrentPhase())
                     {
                         owner.SavePlacement(Host.gameContext);
-                        if (Host.gameContext.oa == ReadyState.Active)
+                        if (Host.gameContext.oa == ReadyState.Spawned)
                             owner.SavePlacement(owner.DefaultPlacement);
                     }
                 }

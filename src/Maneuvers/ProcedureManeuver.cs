@@ -9,7 +9,7 @@ namespace Maneuvers
         /// <summary>
         /// Counts against the host's sequencer, the same counter that StopManeuver decrements.
         /// </summary>
-        public ProcedureManeuver(string identifier, MarkerPlacement marker) : base(identifier, ToggleState.On, marker.Host.Sequencer) {
+        public ProcedureManeuver(string identifier, MarkerPlacement marker) : base(identifier, ToggleState.Track, marker.Host.Sequencer) {
             this.Marker = marker;
         }
         public static ProcedureManeuver Create(string identifier, MarkerPlacement marker, bool immediate) {

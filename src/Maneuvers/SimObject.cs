@@ -48,7 +48,7 @@ namespace Maneuvers
             else {
                 RequestBase request = this.owner.FindObjectByOwner(this);
                 if (request != null) {
-                    request.state = LaneCode.Tertiary;
+                    request.state = LaneCode.Cancelled;
                 }
             }
         }
