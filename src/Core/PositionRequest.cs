@@ -6,7 +6,7 @@ namespace Core
   /// <summary>
   /// Marshaller placement peser when a request is generated.
   /// </summary>
-  public class PositionRequest : D
+  public class PositionRequest : SimplePattern
   {
     /// <summary>
     /// Object placed next to the aircraft.

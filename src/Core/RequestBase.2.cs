@@ -194,7 +194,7 @@ namespace Core
     protected void ShowErrorDialog(SIMCONNECT_RECV_EXCEPTION m)
     {
       // Shows the dialog without blocking, owned by the main form.
-      new e(this.BuildErrorText(m) + StringCatalog.Strings.D()).Show(form);
+      new MessageDialog(this.BuildErrorText(m) + StringCatalog.Strings.D()).Show(form);
     }
 
     /// <summary>

@@ -68,7 +68,7 @@ namespace Maneuvers
             RequestLocationData();
         }
 
-        Core.E guide;
+        Core.PatternBase guide;
         /// <summary>
         /// After TouchGuideTimestamp, checks are skipped for 0.2 s. After that, a guide whose value
         /// no longer matches, or is no longer chosen, is removed and replaced only if the new value
@@ -85,13 +85,13 @@ namespace Maneuvers
                     return;
             }
             string altitude = owner.g();
-            bool altitudeChosen = Core.E.A(altitude, owner);
+            bool altitudeChosen = Core.PatternBase.A(altitude, owner);
             if ((guide != null && (guide.lr != altitude || !altitudeChosen)) || (guide == null && Strings.Q() != altitude && altitudeChosen))
             {
                 if (guide != null)
                     RemoveGuide();
                 if (Strings.Q() != altitude && altitudeChosen)
-                    guide = Core.E.A(altitude, this);
+                    guide = Core.PatternBase.A(altitude, this);
             }
         }
         public void TouchGuideTimestamp()
@@ -120,13 +120,13 @@ namespace Maneuvers
                     return;
             }
             string altitude = owner.H();
-            bool altitudeChosen = Core.D.A(altitude, owner);
+            bool altitudeChosen = Core.SimplePattern.A(altitude, owner);
             if ((stop != null && (stop.lm != altitude || !altitudeChosen)) || (stop == null && Strings.Q() != altitude && altitudeChosen))
             {
                 if (stop != null)
                     RemoveStop();
                 if (Strings.Q() != altitude && altitudeChosen)
-                    stop = Core.D.A(altitude, this);
+                    stop = Core.SimplePattern.A(altitude, this);
             }
         }
         public void TouchStopTimestamp()
@@ -141,7 +141,7 @@ namespace Maneuvers
                 stop = null;
             }
         }
-        Core.D stop;
+        Core.SimplePattern stop;
         /// <summary>
         /// Guide and stop are removed before the base resync. UpdateGuide and UpdateStop recreate
         /// them on later frames, because a null field counts as needing creation.

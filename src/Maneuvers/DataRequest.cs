@@ -23,7 +23,7 @@ namespace Maneuvers
       // Keep the original model; the base received only a clone of its position, so later position
       // updates do not reach Model3D.
       this.gameContext = Model3D;
-      new b(this, AirPortParking);
+      new SimConnectSession(this, AirPortParking);
     }
 
     public override void Apply(RequestBase e)
