@@ -153,7 +153,7 @@ namespace Maneuvers
                 RemoveGuide();
             if (stop != null)
                 RemoveStop();
-            if (Host.gameContext.op != null && Host.gameContext.op.ou == Signal.Datalink)
+            if (Host.gameContext.op != null && Host.gameContext.op.ou == ToggleState.Marshaller)
                 Host.gameContext.g();
             base.Resync();
         }

@@ -19,9 +19,9 @@ namespace Maneuvers
         /// </summary>
         public override void Send()
         {
-            // Set before base.Send runs, so IsConnected is already true during the attempt, before
+            // Set before base.Send runs, so ManualPlacement is already true during the attempt, before
             // the simulator has answered.
-            SimState.IsConnected = true;
+            this.form.ManualPlacement = true;
             base.Send();
         }
 
@@ -31,8 +31,8 @@ namespace Maneuvers
         public override void HandleException(SimConnect sender, SIMCONNECT_RECV_EXCEPTION data)
         {
             base.HandleException(sender, data);
-            // Cleared only after base handling returns; if it throws, IsConnected stays true.
-            SimState.IsConnected = false;
+            // Cleared only after base handling returns; if it throws, ManualPlacement stays true.
+            this.form.ManualPlacement = false;
         }
     }
 }
