@@ -75,13 +75,13 @@ namespace Core
             double radius;
             if (host.Validated && entry.Radius.HasValue) {
                 // Radius is limited to the range 6 to 30, with 8 used when absent.
-                radius = Units.A(entry.Radius.Value, 6, 30);
+                radius = Units.Clamp(entry.Radius.Value, 6, 30);
             }
             else {radius = 8;}
             double approachAngle;
             if (host.Validated && entry.ApproachAngle.HasValue) {
                 // Approach angle is limited to 10 to 40, with 12 used when absent.
-                approachAngle = Units.A(entry.ApproachAngle.Value, 10, 40);
+                approachAngle = Units.Clamp(entry.ApproachAngle.Value, 10, 40);
             }
             else {approachAngle = 12;}
             bool hasLockedHeading;
@@ -90,7 +90,7 @@ namespace Core
                 hasLockedHeading = true;
                 // Locked heading is limited to 0 to 359; its presence, not its value, sets
                 // HasLockedHeading.
-                lockedHeading = Units.A(entry.LockedHeading.Value, 0, 359);
+                lockedHeading = Units.Clamp(entry.LockedHeading.Value, 0, 359);
             }
             else {
                 hasLockedHeading = false;

@@ -22,10 +22,10 @@ namespace Core
         public virtual double Altitude { get { return this.altitude; } set { this.altitude = value; } }
         public virtual double Heading { get { return this.heading; } set { this.heading = value; } }
         /// <summary>
-        /// Cosine of the latitude shrinks the longitude degree toward the poles; Units.A is taken
+        /// Cosine of the latitude shrinks the longitude degree toward the poles; Units.ToRadians is taken
         /// here to convert the latitude for Math.Cos.
         /// </summary>
-        public double LatitudeScale { get { return Math.Abs(Math.Cos(Units.A(this.NorthOffset))); } }
+        public double LatitudeScale { get { return Math.Abs(Math.Cos(Units.ToRadians(this.NorthOffset))); } }
         public double MetersPerDegree { get { return 111132; } }
         public double DegreesPerMeter { get { return 1 / this.MetersPerDegree; } }
         /// <summary>

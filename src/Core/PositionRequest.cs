@@ -48,8 +48,8 @@ namespace Core
     /// <returns>Azimuth rotated by 180 degrees.</returns>
     private double ReverseHeading()
     {
-      // Units.B is expected to wrap the heading back into range, so 350 + 180 becomes 170.
-      return Units.B(ll.mm + 180);
+      // Units.NormalizeDegrees is expected to wrap the heading back into range, so 350 + 180 becomes 170.
+      return Units.NormalizeDegrees(ll.mm + 180);
     }
 
     /// <summary>
@@ -58,7 +58,7 @@ namespace Core
     /// <returns>Signal Angle</returns>
     private double SignalAngle()
     {
-      return Units.B(Units.D(Units.C(this.ReverseHeading())));
+      return Units.NormalizeDegrees(Units.Reciprocal(Units.ToBearingFromMath(this.ReverseHeading())));
     }
 
     /// <summary>
@@ -78,8 +78,8 @@ namespace Core
     {
       // Latitude gains distance times sin(angle) converted to degrees, and longitude below uses
       // cos(angle) with its own degrees-per-meter factor, which depends on latitude.
-      this.placedObject.Position.NorthOffset(((LocatedObject)ll.lt).Position.NorthOffset() + MoveDistance() * ((LocatedObject)ll).Position.DegreesPerMeter() * System.Math.Sin(Units.A(SignalAngle())));
-      this.placedObject.Position.EastOffset(((LocatedObject)ll.lt).Position.EastOffset() + MoveDistance() * ((LocatedObject)ll).Position.DegreesPerLongitudeMeter() * System.Math.Cos(Units.A(SignalAngle())));
+      this.placedObject.Position.NorthOffset(((LocatedObject)ll.lt).Position.NorthOffset() + MoveDistance() * ((LocatedObject)ll).Position.DegreesPerMeter() * System.Math.Sin(Units.ToRadians(SignalAngle())));
+      this.placedObject.Position.EastOffset(((LocatedObject)ll.lt).Position.EastOffset() + MoveDistance() * ((LocatedObject)ll).Position.DegreesPerLongitudeMeter() * System.Math.Cos(Units.ToRadians(SignalAngle())));
       // The height is taken from the aircraft, not from the reference object, and the figure faces
       // opposite to the aircraft's heading.
       this.placedObject.Position.Altitude(((LocatedObject)ll).Position.Altitude());

@@ -175,7 +175,7 @@ namespace Core
     /// <returns>SimConnect Temporary Message Description Text</returns>
     protected string BuildErrorText(SIMCONNECT_RECV_EXCEPTION m)
     {
-      return StringCatalog.Strings.B() + owner.label + StringCatalog.Strings.b() + Units.A(m) + StringCatalog.Strings.C();
+      return StringCatalog.Strings.B() + owner.label + StringCatalog.Strings.b() + Units.Describe(m) + StringCatalog.Strings.C();
     }
 
     /// <summary>

@@ -196,8 +196,8 @@ namespace Maneuvers
             lastHeading = Heading;
             lastHostHeading = Host.Position.Heading();
             lastObjectId = ObjectId;
-            Position.NorthOffset(GetTarget().NorthOffset() + owner.HeightLimit * GetTarget().DegreesPerMeter() * Math.Sin(Units.A(GetOffsetBearing())));
-            Position.EastOffset(GetTarget().EastOffset() + owner.HeightLimit * GetTarget().DegreesPerLongitudeMeter() * Math.Cos(Units.A(GetOffsetBearing())));
+            Position.NorthOffset(GetTarget().NorthOffset() + owner.HeightLimit * GetTarget().DegreesPerMeter() * Math.Sin(Units.ToRadians(GetOffsetBearing())));
+            Position.EastOffset(GetTarget().EastOffset() + owner.HeightLimit * GetTarget().DegreesPerLongitudeMeter() * Math.Cos(Units.ToRadians(GetOffsetBearing())));
             Spawn(true);
         }
         public bool IsFarFromTarget()
@@ -214,10 +214,10 @@ namespace Maneuvers
             {
                 Latitude = Position.NorthOffset(),
                 Longitude = Position.EastOffset(),
-                Altitude = (isOnGround ? 0.0 : Units.d(IsSpawned())),
+                Altitude = (isOnGround ? 0.0 : Units.MetersToFeet(IsSpawned())),
                 Pitch = 0.0,
                 Bank = 0.0,
-                Heading = Units.B(Heading),
+                Heading = Units.NormalizeDegrees(Heading),
                 OnGround = (uint)(isOnGround ? 1 : 0),
                 Airspeed = 0
             };
@@ -257,12 +257,12 @@ namespace Maneuvers
         
         private double GetHeadingAngle()
         {
-            return Units.C(Heading);
+            return Units.ToBearingFromMath(Heading);
         }
         
         private double GetOffsetBearing()
         {
-            return Units.D(GetHeadingAngle());
+            return Units.Reciprocal(GetHeadingAngle());
         }
         
         public double HeightAboveRunway()
@@ -306,10 +306,10 @@ namespace Maneuvers
             if ((IsArriving(CurrentPhase())))
             {
                 FlightModel fl = owner.FlightModel;
-                double deltaHeadingDegrees = Units.F(fl.b);
-                double deltaTrackDegrees = Units.e(fl.B);
-                double deltaForward = Units.e(fl.C);
-                double heightMinusElevation = Units.d(HeightAboveRunway());
+                double deltaHeadingDegrees = Units.MetersPerSecondToFpm(fl.b);
+                double deltaTrackDegrees = Units.MetersPerSecondToKnots(fl.B);
+                double deltaForward = Units.MetersPerSecondToKnots(fl.C);
+                double heightMinusElevation = Units.MetersToFeet(HeightAboveRunway());
                 if (deltaTrackDegrees > heightMinusElevation / 10.0 + 15.0)
                 {
                     warningText = Strings.DI() + FormatTrack() + Strings.Di() + FormatHeight();
@@ -396,10 +396,10 @@ namespace Maneuvers
             if (CurrentPhase() == Phase.OnGND)
             {
                 if (owner.FlightModel.a(0.0))
-                    targetHeading = Units.B(fl.Position.Heading() + 180.0);
+                    targetHeading = Units.NormalizeDegrees(fl.Position.Heading() + 180.0);
             }
             else
-                targetHeading = Units.B(fl.ks + 180.0);
+                targetHeading = Units.NormalizeDegrees(fl.ks + 180.0);
             DateTime timeNow = DateTime.Now;
             if (headingInitialized == false)
             {
@@ -417,7 +417,7 @@ namespace Maneuvers
                 {
                     double elapsedTime = (timeNow - lastHeadingUpdate.Value).TotalSeconds;                    
                     lastHeadingUpdate = timeNow;
-                    double deltaAngle = Units.lb(targetHeading - Heading);
+                    double deltaAngle = Units.Normalize180(targetHeading - Heading);
                     double deltaMul = deltaAngle * 0.2;
                     if (Math.Abs(deltaMul) < 10.0)
                         deltaMul = 10.0 * Math.Sign(deltaMul);
@@ -429,7 +429,7 @@ namespace Maneuvers
                         Heading = targetHeading;
                         return;
                     }
-                    Heading = Units.B(Heading + deltaToApply);
+                    Heading = Units.NormalizeDegrees(Heading + deltaToApply);
                 }
             }
             else
@@ -750,7 +750,7 @@ namespace Maneuvers
         }
         private void UpdateLateralOffset()
         {
-            LateralOffset = Units.A(DistanceToTarget(), -500, 0, 0, 500) * 0.5;
+            LateralOffset = Units.ScaleBetweenRanges(DistanceToTarget(), -500, 0, 0, 500) * 0.5;
         }
         /// <summary>
         /// The placement struct fields are reused as a channel: Altitude carries the animation id,
@@ -795,7 +795,7 @@ namespace Maneuvers
         public double CotangentOfPitch()
         {
             if (cotangentCache == null)
-                cotangentCache = 1.0 / Math.Tan(Units.A(owner.MarkerSize));
+                cotangentCache = 1.0 / Math.Tan(Units.ToRadians(owner.MarkerSize));
             return cotangentCache.Value;
         }        
         PlanarPosition GetTarget()
@@ -813,8 +813,8 @@ namespace Maneuvers
             if (aimPointCache == null)
             {
                 aimPointCache = new PlanarPosition();
-                aimPointCache.NorthOffset(GetTarget().NorthOffset() + CotangentOfPitch() * GetTarget().DegreesPerMeter() * Math.Sin(Units.A(GetOffsetBearing())));
-                aimPointCache.EastOffset(GetTarget().EastOffset() + CotangentOfPitch() * GetTarget().DegreesPerLongitudeMeter() * Math.Cos(Units.A(GetOffsetBearing())));
+                aimPointCache.NorthOffset(GetTarget().NorthOffset() + CotangentOfPitch() * GetTarget().DegreesPerMeter() * Math.Sin(Units.ToRadians(GetOffsetBearing())));
+                aimPointCache.EastOffset(GetTarget().EastOffset() + CotangentOfPitch() * GetTarget().DegreesPerLongitudeMeter() * Math.Cos(Units.ToRadians(GetOffsetBearing())));
                 aimPointCache.Altitude(Host.isOnGround ? GetTarget().Altitude() : IsSpawned());
             }
             return aimPointCache;
@@ -829,8 +829,8 @@ namespace Maneuvers
             if (bearingCache == null)
             {
                 double bx = Position.EastMeters(owner.FlightModel.Position);
-                double ar = Units.c(Units.B(Units.a(Math.Atan2(Position.NorthMeters(owner.FlightModel.Position), bx))));
-                bearingCache = Units.lb(ar - Heading);
+                double ar = Units.ToMathFromBearing(Units.NormalizeDegrees(Units.ToDegrees(Math.Atan2(Position.NorthMeters(owner.FlightModel.Position), bx))));
+                bearingCache = Units.Normalize180(ar - Heading);
             }
             return bearingCache.Value;
         }
@@ -838,7 +838,7 @@ namespace Maneuvers
         public double GetClampedBearing()
         {
             if (clampedBearingCache == null)
-                clampedBearingCache = Units.A(GetRelativeBearing(), -20.0, -9.0, 9.0, 20.0);
+                clampedBearingCache = Units.ScaleBetweenRanges(GetRelativeBearing(), -20.0, -9.0, 9.0, 20.0);
             return clampedBearingCache.Value;
         }
         
@@ -852,7 +852,7 @@ namespace Maneuvers
             if (approachAngleCache == null)
             {
                 double bx = owner.FlightModel.Position.DistanceTo(GetAimPoint());
-                double e = Units.a(Math.Atan2(HeightAboveRunway(), bx));
+                double e = Units.ToDegrees(Math.Atan2(HeightAboveRunway(), bx));
                 approachAngleCache = e - owner.MarkerSize;
             }
             return approachAngleCache.Value;
@@ -887,7 +887,7 @@ namespace Maneuvers
         public double GetOffsetFactor()
         {
             if (offsetFactorCache == null)
-                offsetFactorCache = Units.A(GetApproachAngle(), GetLowerLimit(), 0.0, 0.0, 5.0);
+                offsetFactorCache = Units.ScaleBetweenRanges(GetApproachAngle(), GetLowerLimit(), 0.0, 0.0, 5.0);
             return offsetFactorCache.Value;
         }
         
@@ -907,19 +907,19 @@ namespace Maneuvers
         }
         string FormatTrack()
         {
-            return string.Format(Strings.DO(), Units.e(owner.FlightModel.B));
+            return string.Format(Strings.DO(), Units.MetersPerSecondToKnots(owner.FlightModel.B));
         }
         string FormatHeight()
         {
-            return string.Format(Strings.Do(), Units.d(HeightAboveRunway()));
+            return string.Format(Strings.Do(), Units.MetersToFeet(HeightAboveRunway()));
         }
         string FormatDescentRate()
         {
-            return string.Format(Strings.DP(), Units.F(owner.FlightModel.b));
+            return string.Format(Strings.DP(), Units.MetersPerSecondToFpm(owner.FlightModel.b));
         }
         string FormatForward()
         {
-            return string.Format(Strings.Dp(), Units.e(owner.FlightModel.C));
+            return string.Format(Strings.Dp(), Units.MetersPerSecondToKnots(owner.FlightModel.C));
         }
         string FormatThrottle()
         {

@@ -77,8 +77,8 @@ namespace Maneuvers
                 SIMCONNECT_DATA_INITPOSITION position;
                 position.Latitude = this.Position.NorthOffset;
                 position.Longitude = this.Position.EastOffset;
-                // Altitude is converted by Units.d before sending, as the simulator expects.
-                position.Altitude = Units.d(altitude);
+                // Altitude is converted by Units.MetersToFeet before sending, as the simulator expects.
+                position.Altitude = Units.MetersToFeet(altitude);
                 position.Pitch = position.Bank = 0;
                 position.Heading = this.Position.Heading;
                 position.OnGround = 0;
@@ -97,7 +97,7 @@ namespace Maneuvers
             SIMCONNECT_DATA_INITPOSITION position;
             position.Latitude = this.Position.NorthOffset;
             position.Longitude = this.Position.EastOffset;
-            position.Altitude = Units.d(this.Position.Altitude);
+            position.Altitude = Units.MetersToFeet(this.Position.Altitude);
             position.Pitch = position.Bank = 0;
             position.Heading = this.Position.Heading;
             position.OnGround = (uint)(this.isOnGround ? 1 : 0);
