@@ -423,7 +423,7 @@ namespace IxveRia
             refreshing = true;
             if (ActiveAircraft != null)
             {
-                SavePlacement(activeRequest.gameContext);
+                SavePlacement(activeRequest.Placement);
                 RemoveActiveAircraft(Strings.Z(), Strings.Z());
             }
 
@@ -941,7 +941,7 @@ namespace IxveRia
         {
             if (ActiveAircraft != null)
             {
-                ActiveAircraft.Request.gameContext.MarkPending();
+                ActiveAircraft.Request.Placement.MarkPending();
             }
         }
 
@@ -1195,7 +1195,7 @@ namespace IxveRia
             {
                 StartAction();
                 Log(Strings.BB(), Strings.a(), false);
-                MarkerPlacement placement = ActiveAircraft.Request.gameContext;
+                MarkerPlacement placement = ActiveAircraft.Request.Placement;
                 ItemCollection source = placement.Source;
                 int index = source.IndexOfItem(placement.Renderer);
                 if (index < source.Items.Count - 1)
@@ -1219,8 +1219,8 @@ namespace IxveRia
         {
             get
             {
-                return ActiveAircraft?.Request?.gameContext?.Source != null &&
-                       ActiveAircraft.Request.gameContext.Source.Items.Count > 1;
+                return ActiveAircraft?.Request?.Placement?.Source != null &&
+                       ActiveAircraft.Request.Placement.Source.Items.Count > 1;
             }
         }
 
@@ -1550,7 +1550,7 @@ namespace IxveRia
             }
             else
             {
-                stateText = ActiveAircraft.Request.gameContext.Origin == ReadyState.File ? Strings.Bg() : Strings.BG();
+                stateText = ActiveAircraft.Request.Placement.Origin == ReadyState.File ? Strings.Bg() : Strings.BG();
             }
 
             aircraftStateLabel.Text = stateText;
@@ -1957,7 +1957,7 @@ namespace IxveRia
                     MarkerPlacement nearest = Placements.OrderBy(DistanceToPlacement).FirstOrDefault();
                     if (nearest != null && nearest.Position.DistanceTo(FlightModel.Position) < 5000d)
                     {
-                        if (ActiveAircraft == null || ActiveAircraft.Request != null && ActiveAircraft.Request.gameContext != nearest)
+                        if (ActiveAircraft == null || ActiveAircraft.Request != null && ActiveAircraft.Request.Placement != nearest)
                         {
                             ActivatePlacement(nearest);
                         }

@@ -43,10 +43,10 @@ namespace Maneuvers
         /// </summary>
         double? distanceCache, cotangentCache, bearingCache, clampedBearingCache, approachAngleCache, lowerLimitCache, upperLimitCache, offsetFactorCache;
         PlanarPosition aimPointCache;
-        public AircraftSession(DataRequest request, Form1 form) : base(request.gameContext.A(), request.gameContext.od.b(), request.gameContext.E(), form)
+        public AircraftSession(DataRequest request, Form1 form) : base(request.Placement.A(), request.Placement.od.b(), request.Placement.E(), form)
         {
             Host = request;
-            request.gameContext.oo = true;
+            request.Placement.oo = true;
             if (form.AutoPlace)
                 Heading = form.HeadingValue;
             SetPhase(Phase.OnGND);
@@ -54,7 +54,7 @@ namespace Maneuvers
         }
         public double IsSpawned()
         {
-            return Host.gameContext.od.B();
+            return Host.Placement.od.B();
         }
         
         /// <summary>
@@ -153,8 +153,8 @@ namespace Maneuvers
                 RemoveGuide();
             if (stop != null)
                 RemoveStop();
-            if (Host.gameContext.op != null && Host.gameContext.op.ou == ToggleState.Marshaller)
-                Host.gameContext.g();
+            if (Host.Placement.op != null && Host.Placement.op.ou == ToggleState.Marshaller)
+                Host.Placement.g();
             base.Resync();
         }
         private void RequestLocationData()
@@ -181,8 +181,8 @@ namespace Maneuvers
                     guide.a();
                 if (stop != null)
                     stop.a();
-                if (Host.gameContext.op != null)
-                    Host.gameContext.op.a();
+                if (Host.Placement.op != null)
+                    Host.Placement.op.a();
             }
         }
         /// <summary>
@@ -670,8 +670,8 @@ namespace Maneuvers
                 {
                     if (Phase.Enroute == CurrentPhase())
                     {
-                        owner.SavePlacement(Host.gameContext);
-                        if (Host.gameContext.oa == ReadyState.Spawned)
+                        owner.SavePlacement(Host.Placement);
+                        if (Host.Placement.oa == ReadyState.Spawned)
                             owner.SavePlacement(owner.DefaultPlacement);
                     }
                 }
@@ -696,8 +696,8 @@ namespace Maneuvers
                             guide.A(IsSpawned());
                         if (stop != null)
                             stop.A(IsSpawned());
-                        if (Host.gameContext.op != null)
-                            Host.gameContext.op.A(IsSpawned());
+                        if (Host.Placement.op != null)
+                            Host.Placement.op.A(IsSpawned());
                     }
                     if (Host.Position.Altitude() < IsSpawned() - 0.1)
                         Host.UpdatePosition(IsSpawned());
@@ -743,7 +743,7 @@ namespace Maneuvers
                 owner.Log(Strings.Dm() + animationBefore.ToString() + Strings.DN() + CurrentAnimation.ToString() + Strings.aw() + statusDetails + Strings.C(), Strings.a(), false);
             UpdateStop();
             UpdateGuide();
-            Host.gameContext.B(true);
+            Host.Placement.B(true);
             RefreshStatusText();
             if (!hasStarted)
                 hasStarted = true;

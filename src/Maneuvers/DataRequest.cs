@@ -11,7 +11,7 @@ namespace Maneuvers
     /// <summary>
     /// 3D model representation data. (ID, name, position, etc.)
     /// </summary>
-    public MarkerPlacement gameContext;
+    public MarkerPlacement Placement;
 
     /// <summary>
     /// SIMCONNECT_DATA_INITPOSITION Data Structure
@@ -22,7 +22,7 @@ namespace Maneuvers
     {
       // Keep the original model; the base received only a clone of its position, so later position
       // updates do not reach Model3D.
-      this.gameContext = Model3D;
+      this.Placement = Model3D;
       new SimConnectSession(this, AirPortParking);
     }
 
