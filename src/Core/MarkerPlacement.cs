@@ -161,8 +161,8 @@ namespace Core
             // The maneuver kind comes from the host while the active aircraft is linked to this
             // placement, otherwise the current maneuver keeps its kind, otherwise the configured
             // signal is used.
-            AircraftSession aircraft = this.Host.ActiveAircraft?.lt.ef == this ? this.Host.ActiveAircraft : null;
-            string kind = aircraft != null ? this.Host.h() : this.ActiveManeuver != null ? this.ActiveManeuver.Identifier : this.SignalName;
+            AircraftSession aircraft = this.Host.ActiveAircraft?.Host.Placement == this ? this.Host.ActiveAircraft : null;
+            string kind = aircraft != null ? this.Host.SelectedSignal : this.ActiveManeuver != null ? this.ActiveManeuver.Identifier : this.SignalName;
             // Acts only when the wanted kind differs from the running one, so repeated calls with
             // the same kind leave the maneuver running.
             if ((this.ActiveManeuver != null && this.ActiveManeuver.Identifier != kind) || (this.ActiveManeuver == null && Strings.Q() != kind)) {

@@ -13,10 +13,10 @@ namespace Core
     /// </summary>
     private global::Maneuvers.SimObject placedObject; public PositionRequest(string m, global::Maneuvers.AircraftSession n) : base(m, n)
     {
-      // The object is created without a position; a() fills it in before the placement request
+      // The object is created without a position; Update() fills it in before the placement request
       // below is built.
       this.placedObject = new global::Maneuvers.SimObject(StringCatalog.Strings.DC(), null, n.isOnGround, n.owner);
-      this.a();
+      this.Update();
 
       // The constructor registers the new request with the form, so this result needs no
       // reference.
@@ -26,7 +26,7 @@ namespace Core
     /// <summary>
     /// Initialize SimConnect user object and place it on the map.
     /// </summary>
-    public override void A()
+    public override void Stop()
     {
       this.placedObject.Resync();
     }
@@ -35,7 +35,7 @@ namespace Core
     /// Updates the position of the placed object.
     /// </summary>
     /// <param name="m">Update value</param>
-    public override void A(double m)
+    public override void SetAltitude(double m)
     {
       this.placedObject.UpdatePosition(m);
     }
@@ -49,7 +49,7 @@ namespace Core
     private double ReverseHeading()
     {
       // Units.NormalizeDegrees is expected to wrap the heading back into range, so 350 + 180 becomes 170.
-      return Units.NormalizeDegrees(ll.mm + 180);
+      return Units.NormalizeDegrees(Aircraft.Heading + 180);
     }
 
     /// <summary>
@@ -74,15 +74,15 @@ namespace Core
     /// <summary>
     /// Marshal move
     /// </summary>
-    public override void a()
+    public override void Update()
     {
       // Latitude gains distance times sin(angle) converted to degrees, and longitude below uses
       // cos(angle) with its own degrees-per-meter factor, which depends on latitude.
-      this.placedObject.Position.NorthOffset(((LocatedObject)ll.lt).Position.NorthOffset() + MoveDistance() * ((LocatedObject)ll).Position.DegreesPerMeter() * System.Math.Sin(Units.ToRadians(SignalAngle())));
-      this.placedObject.Position.EastOffset(((LocatedObject)ll.lt).Position.EastOffset() + MoveDistance() * ((LocatedObject)ll).Position.DegreesPerLongitudeMeter() * System.Math.Cos(Units.ToRadians(SignalAngle())));
+      this.placedObject.Position.NorthOffset(((LocatedObject)Aircraft.Host).Position.NorthOffset() + MoveDistance() * ((LocatedObject)Aircraft).Position.DegreesPerMeter() * System.Math.Sin(Units.ToRadians(SignalAngle())));
+      this.placedObject.Position.EastOffset(((LocatedObject)Aircraft.Host).Position.EastOffset() + MoveDistance() * ((LocatedObject)Aircraft).Position.DegreesPerLongitudeMeter() * System.Math.Cos(Units.ToRadians(SignalAngle())));
       // The height is taken from the aircraft, not from the reference object, and the figure faces
       // opposite to the aircraft's heading.
-      this.placedObject.Position.Altitude(((LocatedObject)ll).Position.Altitude());
+      this.placedObject.Position.Altitude(((LocatedObject)Aircraft).Position.Altitude());
       this.placedObject.Position.Heading(ReverseHeading());
 
       // The object is re-sent only if it already exists in the sim; otherwise the new position is

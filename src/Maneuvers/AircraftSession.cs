@@ -43,10 +43,10 @@ namespace Maneuvers
         /// </summary>
         double? distanceCache, cotangentCache, bearingCache, clampedBearingCache, approachAngleCache, lowerLimitCache, upperLimitCache, offsetFactorCache;
         PlanarPosition aimPointCache;
-        public AircraftSession(DataRequest request, Form1 form) : base(request.Placement.A(), request.Placement.od.b(), request.Placement.E(), form)
+        public AircraftSession(DataRequest request, Form1 form) : base(request.Placement.Name, request.Placement.Position.Clone(), request.Placement.IsOnGround, form)
         {
             Host = request;
-            request.Placement.oo = true;
+            request.Placement.IsVisible = true;
             if (form.AutoPlace)
                 Heading = form.HeadingValue;
             SetPhase(Phase.OnGND);
@@ -54,7 +54,7 @@ namespace Maneuvers
         }
         public double IsSpawned()
         {
-            return Host.Placement.od.B();
+            return Host.Placement.Position.Altitude;
         }
         
         /// <summary>
@@ -84,14 +84,14 @@ namespace Maneuvers
                 else
                     return;
             }
-            string altitude = owner.g();
-            bool altitudeChosen = Core.PatternBase.A(altitude, owner);
-            if ((guide != null && (guide.lr != altitude || !altitudeChosen)) || (guide == null && Strings.Q() != altitude && altitudeChosen))
+            string altitude = owner.SelectedMarker;
+            bool altitudeChosen = Core.PatternBase.CanStart(altitude, owner);
+            if ((guide != null && (guide.Identifier != altitude || !altitudeChosen)) || (guide == null && Strings.Q() != altitude && altitudeChosen))
             {
                 if (guide != null)
                     RemoveGuide();
                 if (Strings.Q() != altitude && altitudeChosen)
-                    guide = Core.PatternBase.A(altitude, this);
+                    guide = Core.PatternBase.Create(altitude, this);
             }
         }
         public void TouchGuideTimestamp()
@@ -102,7 +102,7 @@ namespace Maneuvers
         {
             if (guide != null)
             {
-                guide.A();
+                guide.Stop();
                 guide = null;
             }
         }
@@ -119,14 +119,14 @@ namespace Maneuvers
                 else
                     return;
             }
-            string altitude = owner.H();
-            bool altitudeChosen = Core.SimplePattern.A(altitude, owner);
-            if ((stop != null && (stop.lm != altitude || !altitudeChosen)) || (stop == null && Strings.Q() != altitude && altitudeChosen))
+            string altitude = owner.SelectedLight;
+            bool altitudeChosen = Core.SimplePattern.CanStart(altitude, owner);
+            if ((stop != null && (stop.Identifier != altitude || !altitudeChosen)) || (stop == null && Strings.Q() != altitude && altitudeChosen))
             {
                 if (stop != null)
                     RemoveStop();
                 if (Strings.Q() != altitude && altitudeChosen)
-                    stop = Core.SimplePattern.A(altitude, this);
+                    stop = Core.SimplePattern.Create(altitude, this);
             }
         }
         public void TouchStopTimestamp()
@@ -137,7 +137,7 @@ namespace Maneuvers
         {
             if (stop != null)
             {
-                stop.A();
+                stop.Stop();
                 stop = null;
             }
         }
@@ -153,8 +153,8 @@ namespace Maneuvers
                 RemoveGuide();
             if (stop != null)
                 RemoveStop();
-            if (Host.Placement.op != null && Host.Placement.op.ou == ToggleState.Marshaller)
-                Host.Placement.g();
+            if (Host.Placement.ActiveManeuver != null && Host.Placement.ActiveManeuver.Kind == ToggleState.Marshaller)
+                Host.Placement.StopManeuver();
             base.Resync();
         }
         private void RequestLocationData()
@@ -178,11 +178,11 @@ namespace Maneuvers
             {
                 UpdatePositionEstimate();
                 if (guide != null)
-                    guide.a();
+                    guide.Update();
                 if (stop != null)
-                    stop.a();
-                if (Host.Placement.op != null)
-                    Host.Placement.op.a();
+                    stop.Update();
+                if (Host.Placement.ActiveManeuver != null)
+                    Host.Placement.ActiveManeuver.Update();
             }
         }
         /// <summary>
@@ -608,7 +608,7 @@ namespace Maneuvers
                         AppendDetails(FormatEngineState());
                         CurrentAnimation = Animation.StartEngine;
                     }
-                    else if (owner.FlightModel.kr > 0.1)
+                    else if (owner.FlightModel.Throttle > 0.1)
                     {
                         AppendDetails(FormatThrottle());
                         CurrentAnimation = Animation.MoveUp;
@@ -642,7 +642,7 @@ namespace Maneuvers
             {
                 if (CurrentPhase() == Phase.OnGND)
                 {
-                    if (owner.FlightModel.kr > 0.1)
+                    if (owner.FlightModel.Throttle > 0.1)
                         CurrentAnimation = Animation.Generic;
                     else
                         CurrentAnimation = Animation.Idle;
@@ -671,7 +671,7 @@ namespace Maneuvers
                     if (Phase.Enroute == CurrentPhase())
                     {
                         owner.SavePlacement(Host.Placement);
-                        if (Host.Placement.oa == ReadyState.Spawned)
+                        if (Host.Placement.Origin == ReadyState.Spawned)
                             owner.SavePlacement(owner.DefaultPlacement);
                     }
                 }
@@ -693,11 +693,11 @@ namespace Maneuvers
                     {
                         base.UpdatePosition(IsSpawned());
                         if (guide != null)
-                            guide.A(IsSpawned());
+                            guide.SetAltitude(IsSpawned());
                         if (stop != null)
-                            stop.A(IsSpawned());
-                        if (Host.Placement.op != null)
-                            Host.Placement.op.A(IsSpawned());
+                            stop.SetAltitude(IsSpawned());
+                        if (Host.Placement.ActiveManeuver != null)
+                            Host.Placement.ActiveManeuver.SetAltitude(IsSpawned());
                     }
                     if (Host.Position.Altitude() < IsSpawned() - 0.1)
                         Host.UpdatePosition(IsSpawned());
@@ -743,7 +743,7 @@ namespace Maneuvers
                 owner.Log(Strings.Dm() + animationBefore.ToString() + Strings.DN() + CurrentAnimation.ToString() + Strings.aw() + statusDetails + Strings.C(), Strings.a(), false);
             UpdateStop();
             UpdateGuide();
-            Host.Placement.B(true);
+            Host.Placement.UpdateManeuver(true);
             RefreshStatusText();
             if (!hasStarted)
                 hasStarted = true;
@@ -923,7 +923,7 @@ namespace Maneuvers
         }
         string FormatThrottle()
         {
-            return string.Format(Strings.DQ(), owner.FlightModel.kr * 100.0);
+            return string.Format(Strings.DQ(), owner.FlightModel.Throttle * 100.0);
         }
         string FormatDistance()
         {

@@ -26,14 +26,14 @@ namespace Maneuvers
         /// <summary>
         /// Aircraft heading turned 90 degrees, normalised by Units.NormalizeDegrees.
         /// </summary>
-        private double SideHeading { get { return Units.NormalizeDegrees(this.Aircraft.mm + 90); } }
+        private double SideHeading { get { return Units.NormalizeDegrees(this.Aircraft.Heading + 90); } }
         private double OffsetBearing { get { return Units.NormalizeDegrees(Units.Reciprocal(Units.ToBearingFromMath(this.SideHeading))); } }
         private double OffsetDistance { get { return 20; } }
         public override void Update() {
             // North uses sine and east uses cosine of the bearing, each scaled from meters to
             // degrees.
-            this.follower.Position.NorthOffset = this.Aircraft.lt.Position.NorthOffset + this.OffsetDistance * this.Aircraft.Position.DegreesPerMeter * Math.Sin(Units.ToRadians(this.OffsetBearing));
-            this.follower.Position.EastOffset = this.Aircraft.lt.Position.EastOffset + this.OffsetDistance * this.Aircraft.Position.DegreesPerLongitudeMeter * Math.Cos(Units.ToRadians(this.OffsetBearing));
+            this.follower.Position.NorthOffset = this.Aircraft.Host.Position.NorthOffset + this.OffsetDistance * this.Aircraft.Position.DegreesPerMeter * Math.Sin(Units.ToRadians(this.OffsetBearing));
+            this.follower.Position.EastOffset = this.Aircraft.Host.Position.EastOffset + this.OffsetDistance * this.Aircraft.Position.DegreesPerLongitudeMeter * Math.Cos(Units.ToRadians(this.OffsetBearing));
             this.follower.Position.Altitude = this.Aircraft.Position.Altitude;
             this.follower.Position.Heading = this.SideHeading;
             // Only moved once spawned; before that the request carries the initial position.
