@@ -52,7 +52,7 @@ namespace Maneuvers
             SetPhase(Phase.OnGND);
             new SimpleRequest(this);
         }
-        public double IsSpawned()
+        public double PlacementAltitude()
         {
             return Host.Placement.Position.Altitude;
         }
@@ -84,14 +84,14 @@ namespace Maneuvers
                 else
                     return;
             }
-            string altitude = owner.SelectedMarker;
-            bool altitudeChosen = Core.PatternBase.CanStart(altitude, owner);
-            if ((guide != null && (guide.Identifier != altitude || !altitudeChosen)) || (guide == null && Strings.Q() != altitude && altitudeChosen))
+            string kind = owner.SelectedMarker;
+            bool canStart = Core.PatternBase.CanStart(kind, owner);
+            if ((guide != null && (guide.Identifier != kind || !canStart)) || (guide == null && Strings.Q() != kind && canStart))
             {
                 if (guide != null)
                     RemoveGuide();
-                if (Strings.Q() != altitude && altitudeChosen)
-                    guide = Core.PatternBase.Create(altitude, this);
+                if (Strings.Q() != kind && canStart)
+                    guide = Core.PatternBase.Create(kind, this);
             }
         }
         public void TouchGuideTimestamp()
@@ -119,14 +119,14 @@ namespace Maneuvers
                 else
                     return;
             }
-            string altitude = owner.SelectedLight;
-            bool altitudeChosen = Core.SimplePattern.CanStart(altitude, owner);
-            if ((stop != null && (stop.Identifier != altitude || !altitudeChosen)) || (stop == null && Strings.Q() != altitude && altitudeChosen))
+            string kind = owner.SelectedLight;
+            bool canStart = Core.SimplePattern.CanStart(kind, owner);
+            if ((stop != null && (stop.Identifier != kind || !canStart)) || (stop == null && Strings.Q() != kind && canStart))
             {
                 if (stop != null)
                     RemoveStop();
-                if (Strings.Q() != altitude && altitudeChosen)
-                    stop = Core.SimplePattern.Create(altitude, this);
+                if (Strings.Q() != kind && canStart)
+                    stop = Core.SimplePattern.Create(kind, this);
             }
         }
         public void TouchStopTimestamp()
@@ -206,7 +206,7 @@ namespace Maneuvers
         }
         /// <summary>
         /// On the ground, altitude is sent as 0 with the OnGround flag set. Airborne objects use
-        /// the value from IsSpawned().
+        /// the value from PlacementAltitude().
         /// </summary>
         public override SIMCONNECT_DATA_INITPOSITION BuildInitPosition()
         {
@@ -214,7 +214,7 @@ namespace Maneuvers
             {
                 Latitude = Position.NorthOffset(),
                 Longitude = Position.EastOffset(),
-                Altitude = (isOnGround ? 0.0 : Units.MetersToFeet(IsSpawned())),
+                Altitude = (isOnGround ? 0.0 : Units.MetersToFeet(PlacementAltitude())),
                 Pitch = 0.0,
                 Bank = 0.0,
                 Heading = Units.NormalizeDegrees(Heading),
@@ -306,7 +306,7 @@ namespace Maneuvers
             if ((IsArriving(CurrentPhase())))
             {
                 FlightModel fl = owner.FlightModel;
-                double deltaHeadingDegrees = Units.MetersPerSecondToFpm(fl.b);
+                double verticalSpeed = Units.MetersPerSecondToFpm(fl.b);
                 double deltaTrackDegrees = Units.MetersPerSecondToKnots(fl.B);
                 double deltaForward = Units.MetersPerSecondToKnots(fl.C);
                 double heightMinusElevation = Units.MetersToFeet(HeightAboveRunway());
@@ -320,12 +320,12 @@ namespace Maneuvers
                     warningText = Strings.DJ() + FormatApproachAngle();
                     hasWarning = true;
                 }
-                else if (deltaHeadingDegrees < -1000.0)
+                else if (verticalSpeed < -1000.0)
                 {
                     warningText = Strings.DI() + FormatDescentRate();
                     hasWarning = true;
                 }
-                else if (deltaForward < 30.0 && deltaHeadingDegrees < -500.0)
+                else if (deltaForward < 30.0 && verticalSpeed < -500.0)
                 {
                     warningText = Strings.DI() + FormatDescentRate() + Strings.Di() + FormatForward();
                     hasWarning = true;
@@ -681,7 +681,7 @@ namespace Maneuvers
         /// <summary>
         /// Fires only on the frame the distance first crosses inward past 500, 400, 300, 250, 200,
         /// 150 or 100. It only raises the marshaller, its attachments and the host, and only when
-        /// they sit more than 0.1 below the value from IsSpawned().
+        /// they sit more than 0.1 below the value from PlacementAltitude().
         /// </summary>
         void AdjustElevation()
         {
@@ -689,18 +689,18 @@ namespace Maneuvers
             {
                 if (lastDistance > 500 && DistanceToTarget() <= 500 || (lastDistance > 400 && DistanceToTarget() <= 400 || (lastDistance > 300 && DistanceToTarget() <= 300 || (lastDistance > 250 && DistanceToTarget() <= 250 || (lastDistance > 200 && DistanceToTarget() <= 200 || (lastDistance > 150 && DistanceToTarget() <= 150 || (lastDistance > 100 && DistanceToTarget() <= 100)))))))
                 {
-                    if (Position.Altitude() < IsSpawned() - 0.1)
+                    if (Position.Altitude() < PlacementAltitude() - 0.1)
                     {
-                        base.UpdatePosition(IsSpawned());
+                        base.UpdatePosition(PlacementAltitude());
                         if (guide != null)
-                            guide.SetAltitude(IsSpawned());
+                            guide.SetAltitude(PlacementAltitude());
                         if (stop != null)
-                            stop.SetAltitude(IsSpawned());
+                            stop.SetAltitude(PlacementAltitude());
                         if (Host.Placement.ActiveManeuver != null)
-                            Host.Placement.ActiveManeuver.SetAltitude(IsSpawned());
+                            Host.Placement.ActiveManeuver.SetAltitude(PlacementAltitude());
                     }
-                    if (Host.Position.Altitude() < IsSpawned() - 0.1)
-                        Host.UpdatePosition(IsSpawned());
+                    if (Host.Position.Altitude() < PlacementAltitude() - 0.1)
+                        Host.UpdatePosition(PlacementAltitude());
                 }
                 // Updated every airborne frame so each threshold fires once per crossing.
                 lastDistance = DistanceToTarget();
@@ -806,7 +806,7 @@ namespace Maneuvers
         /// <summary>
         /// The aim point lies CotangentOfPitch() metres from the host along the offset bearing. It
         /// sits at host ground altitude when the host is on the ground, otherwise at the value from
-        /// IsSpawned().
+        /// PlacementAltitude().
         /// </summary>
         public PlanarPosition GetAimPoint()
         {
@@ -815,7 +815,7 @@ namespace Maneuvers
                 aimPointCache = new PlanarPosition();
                 aimPointCache.NorthOffset(GetTarget().NorthOffset() + CotangentOfPitch() * GetTarget().DegreesPerMeter() * Math.Sin(Units.ToRadians(GetOffsetBearing())));
                 aimPointCache.EastOffset(GetTarget().EastOffset() + CotangentOfPitch() * GetTarget().DegreesPerLongitudeMeter() * Math.Cos(Units.ToRadians(GetOffsetBearing())));
-                aimPointCache.Altitude(Host.isOnGround ? GetTarget().Altitude() : IsSpawned());
+                aimPointCache.Altitude(Host.isOnGround ? GetTarget().Altitude() : PlacementAltitude());
             }
             return aimPointCache;
         }
@@ -828,9 +828,9 @@ namespace Maneuvers
         {
             if (bearingCache == null)
             {
-                double bx = Position.EastMeters(owner.FlightModel.Position);
-                double ar = Units.ToMathFromBearing(Units.NormalizeDegrees(Units.ToDegrees(Math.Atan2(Position.NorthMeters(owner.FlightModel.Position), bx))));
-                bearingCache = Units.Normalize180(ar - Heading);
+                double eastMeters = Position.EastMeters(owner.FlightModel.Position);
+                double bearing = Units.ToMathFromBearing(Units.NormalizeDegrees(Units.ToDegrees(Math.Atan2(Position.NorthMeters(owner.FlightModel.Position), eastMeters))));
+                bearingCache = Units.Normalize180(bearing - Heading);
             }
             return bearingCache.Value;
         }
@@ -851,9 +851,9 @@ namespace Maneuvers
         {
             if (approachAngleCache == null)
             {
-                double bx = owner.FlightModel.Position.DistanceTo(GetAimPoint());
-                double e = Units.ToDegrees(Math.Atan2(HeightAboveRunway(), bx));
-                approachAngleCache = e - owner.MarkerSize;
+                double distance = owner.FlightModel.Position.DistanceTo(GetAimPoint());
+                double elevationAngle = Units.ToDegrees(Math.Atan2(HeightAboveRunway(), distance));
+                approachAngleCache = elevationAngle - owner.MarkerSize;
             }
             return approachAngleCache.Value;
         }
