@@ -14,7 +14,7 @@ namespace Core
         public uint Sequence;    //unique uint to determine priority
         public ReadyState Origin;
         public ItemCollection Source;
-        public SpotEntry Renderer;
+        public SpotEntry Spot;
         public PlanarPosition Position = new PlanarPosition();
         private string name;
         private double radius, approachAngle;
@@ -46,7 +46,7 @@ namespace Core
             this.SignalName = signalName;
             this.Host = host;
             this.Source = source;
-            this.Renderer = null;
+            this.Spot = null;
             nextSequence++;
         }
         /// <summary>

@@ -69,12 +69,12 @@ namespace Core
     /// <summary>
     /// SimConnect user object id successfully placed
     /// </summary>
-    public uint receivedValue;
+    public uint receivedObjectId;
 
     /// <summary>
     /// Request ID used when removing the placed object
     /// </summary>
-    public uint altRequestId;
+    public uint removeRequestId;
 
     /// <summary>
     /// Peser when SimConnect user object is placed
@@ -89,7 +89,7 @@ namespace Core
       // example, request 1000005 gets periodic 2000005 and removal 3000005.
       this.requestId = NextObjectId();
       this.periodicId = this.requestId + FirstObjectId;
-      this.altRequestId = this.requestId + (LastObjectId + 1);
+      this.removeRequestId = this.requestId + (LastObjectId + 1);
       this.state = LaneCode.New;
       this.createdAt = DateTime.Now;
       // Registers the request with the form before any send, so replies can be routed to it.
@@ -121,13 +121,13 @@ namespace Core
     public virtual void Complete(uint m)
     {
       this.form.Log(string.Format(StringCatalog.Strings.A(), m, this.requestId), StringCatalog.Strings.a(), false);
-      this.receivedValue = m;
+      this.receivedObjectId = m;
 
       // Cancelled marks a cancelled request: an object that arrives late is removed right away
       // instead of being handed to its owner.
       if (this.state == LaneCode.Cancelled) {
         this.form.RemoveAiObject(m,
-        (Form1.RequestId)this.altRequestId);
+        (Form1.RequestId)this.removeRequestId);
       } else {
         this.owner.Apply(this);
       }

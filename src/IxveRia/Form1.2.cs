@@ -648,13 +648,13 @@ namespace IxveRia
         /// </summary>
         private SimObject FindSimObject(SIMCONNECT_RECV_SIMOBJECT_DATA data)
         {
-            if (ActiveAircraft != null && data.dwRequestID == ActiveAircraft.Definition &&
+            if (ActiveAircraft != null && data.dwRequestID == ActiveAircraft.DataRequestId &&
                 data.dwObjectID == ActiveAircraft.ObjectId)
             {
                 return ActiveAircraft;
             }
 
-            if (activeRequest != null && data.dwRequestID == activeRequest.Definition &&
+            if (activeRequest != null && data.dwRequestID == activeRequest.DataRequestId &&
                 data.dwObjectID == activeRequest.ObjectId)
             {
                 return activeRequest;
@@ -1197,7 +1197,7 @@ namespace IxveRia
                 Log(Strings.BB(), Strings.a(), false);
                 MarkerPlacement placement = ActiveAircraft.Request.Placement;
                 ItemCollection source = placement.Source;
-                int index = source.IndexOfItem(placement.Renderer);
+                int index = source.IndexOfItem(placement.Spot);
                 if (index < source.Items.Count - 1)
                 {
                     index++;
@@ -1403,7 +1403,7 @@ namespace IxveRia
         private void MoveToSpot(MarkerPlacement placement, SpotEntry spot)
         {
             ItemCollection source = placement.Source;
-            placement.Renderer = spot;
+            placement.Spot = spot;
             placement.Position.NorthOffset = spot.Position.NorthOffset;
             placement.Position.EastOffset = spot.Position.EastOffset;
             placement.Position.Altitude = placement.IsOnGround ? 0d : spot.Position.Altitude;
@@ -1502,12 +1502,12 @@ namespace IxveRia
         }
 
         /// <summary>
-        /// Removes the first request whose received value equals the id. Nothing happens if none
+        /// Removes the first request whose received object id equals the id. Nothing happens if none
         /// matches.
         /// </summary>
         public void RemoveObjectByRequest(uint id)
         {
-            RequestBase request = requests.FirstOrDefault(item => item.receivedValue == id);
+            RequestBase request = requests.FirstOrDefault(item => item.receivedObjectId == id);
             if (request != null)
             {
                 RemoveSimObject(request);

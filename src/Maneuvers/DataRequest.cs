@@ -30,9 +30,9 @@ namespace Maneuvers
     {
       base.Apply(e);
 
-      // Streams the position of this object every visual frame, using the placement definition as
+      // Streams the position of this object every visual frame, using DataRequestId as
       // the request id so replies can be matched back.
-      owner.Connection.RequestDataOnSimObject((IxveRia.Form1.RequestId)this.Definition, IxveRia.Form1.DataDefinitionId.PositionDefinition, this.ObjectId, SIMCONNECT_PERIOD.VISUAL_FRAME, SIMCONNECT_DATA_REQUEST_FLAG.DEFAULT, 0, 0, 0);
+      owner.Connection.RequestDataOnSimObject((IxveRia.Form1.RequestId)this.DataRequestId, IxveRia.Form1.DataDefinitionId.PositionDefinition, this.ObjectId, SIMCONNECT_PERIOD.VISUAL_FRAME, SIMCONNECT_DATA_REQUEST_FLAG.DEFAULT, 0, 0, 0);
     }
 
     public override void OnObjectData(Microsoft.FlightSimulator.SimConnect.SIMCONNECT_RECV_SIMOBJECT_DATA e)

@@ -11,8 +11,8 @@ namespace Maneuvers
     public class SimObject : LocatedObject
     {
         public uint ObjectId;
-        public uint Definition;
-        public uint State;
+        public uint DataRequestId;
+        public uint RemoveRequestId;
         public string label;
         public bool isOnGround = true;
         public Form1 owner;
@@ -30,12 +30,12 @@ namespace Maneuvers
         /// </summary>
         public virtual void Apply(RequestBase request) {
             uint previousId = this.ObjectId;
-            uint previousState = this.State;
-            if (previousId != 0) this.owner.Log(string.Format(Strings.De(), previousId, request.receivedValue), Strings.a(), false);
-            this.ObjectId = request.receivedValue;
-            this.Definition = request.periodicId;
-            this.State = request.altRequestId;
-            if (previousId != 0) this.owner.RemoveAiObject(previousId, (Form1.RequestId)previousState);
+            uint previousRemoveRequestId = this.RemoveRequestId;
+            if (previousId != 0) this.owner.Log(string.Format(Strings.De(), previousId, request.receivedObjectId), Strings.a(), false);
+            this.ObjectId = request.receivedObjectId;
+            this.DataRequestId = request.periodicId;
+            this.RemoveRequestId = request.removeRequestId;
+            if (previousId != 0) this.owner.RemoveAiObject(previousId, (Form1.RequestId)previousRemoveRequestId);
         }
         public bool IsSpawned { get { return this.ObjectId != 0; } }
         /// <summary>
@@ -44,7 +44,7 @@ namespace Maneuvers
         /// </summary>
         public virtual void Resync() {
             if (this.IsSpawned)
-                this.owner.RemoveAiObject(this.ObjectId, (Form1.RequestId)this.State);
+                this.owner.RemoveAiObject(this.ObjectId, (Form1.RequestId)this.RemoveRequestId);
             else {
                 RequestBase request = this.owner.FindObjectByOwner(this);
                 if (request != null) {
