@@ -33,8 +33,8 @@ namespace Core
             this.Sequence = nextSequence;
             this.Origin = origin;
             this.Name = name;
-            this.Position.NorthOffset = latitude;
-            this.Position.EastOffset = longitude;
+            this.Position.Latitude = latitude;
+            this.Position.Longitude = longitude;
             this.Position.Altitude = altitude;
             this.IsOnGround = isOnGround;
             this.Radius = radius;
@@ -130,8 +130,8 @@ namespace Core
             if (this.Host.DetailsVisible) {
                 this.Host.Log(Strings.cW() + this.Sequence.ToString(), Strings.a(), false);
                 this.Host.Log(Strings.cw() + this.Host.FindModelText(this.Name) + Strings.aw() + this.Name + Strings.aX(), Strings.a(), false);
-                this.Host.Log(string.Format(Strings.cX(), this.Position.NorthOffset), Strings.a(), false);
-                this.Host.Log(string.Format(Strings.cx(), this.Position.EastOffset), Strings.a(), false);
+                this.Host.Log(string.Format(Strings.cX(), this.Position.Latitude), Strings.a(), false);
+                this.Host.Log(string.Format(Strings.cx(), this.Position.Longitude), Strings.a(), false);
                 if (!this.IsOnGround) {
                     this.Host.Log(string.Format(Strings.cY(), this.Position.Altitude), Strings.a(), false);
                 }

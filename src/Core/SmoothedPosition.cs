@@ -12,8 +12,8 @@ namespace Core
         /// five samples arrive. Heading is not smoothed.
         /// </summary>
         private RollingAverage north = new RollingAverage(0, SampleCount), east = new RollingAverage(0, SampleCount), altitude = new RollingAverage(0, SampleCount);
-        public override double NorthOffset { get { return this.north.Average; } set { this.north.Add(value); } }
-        public override double EastOffset { get { return this.east.Average; } set { this.east.Add(value); } }
+        public override double Latitude { get { return this.north.Average; } set { this.north.Add(value); } }
+        public override double Longitude { get { return this.east.Average; } set { this.east.Add(value); } }
         public override double Altitude { get { return this.altitude.Average; } set { this.altitude.Add(value); } }
     }
 }

@@ -1246,8 +1246,8 @@ namespace IxveRia
                 foreach (SIMCONNECT_DATA_FACILITY_AIRPORT airport in data.rgData)
                 {
                     PlanarPosition position = new PlanarPosition();
-                    position.NorthOffset = airport.Latitude;
-                    position.EastOffset = airport.Longitude;
+                    position.Latitude = airport.Latitude;
+                    position.Longitude = airport.Longitude;
                     position.Altitude = airport.Altitude;
 
                     if (FlightModel.Position.DistanceTo(position) < 5000d)
@@ -1306,8 +1306,8 @@ namespace IxveRia
                     if (currentAirport != null)
                     {
                         PlanarPosition position = new PlanarPosition();
-                        position.NorthOffset = facilityPosition.Latitude;
-                        position.EastOffset = facilityPosition.Longitude;
+                        position.Latitude = facilityPosition.Latitude;
+                        position.Longitude = facilityPosition.Longitude;
                         position.Altitude = facilityPosition.Altitude;
                         SpotEntry spot = new SpotEntry();
                         spot.Position = position;
@@ -1404,8 +1404,8 @@ namespace IxveRia
         {
             ItemCollection source = placement.Source;
             placement.Spot = spot;
-            placement.Position.NorthOffset = spot.Position.NorthOffset;
-            placement.Position.EastOffset = spot.Position.EastOffset;
+            placement.Position.Latitude = spot.Position.Latitude;
+            placement.Position.Longitude = spot.Position.Longitude;
             placement.Position.Altitude = placement.IsOnGround ? 0d : spot.Position.Altitude;
             string message = string.Format(Strings.Bd(), source.Title, spot.Label, source.IndexOfItem(spot) + 1, source.Items.Count);
             StartPlacement(placement, true, message);
@@ -1415,7 +1415,7 @@ namespace IxveRia
         {
             StartAction();
             MarkerPlacement placement = new MarkerPlacement(ReadyState.Spawned, modelComboBox.SelectedValue.ToString(),
-                FlightModel.Position.NorthOffset, FlightModel.Position.EastOffset,
+                FlightModel.Position.Latitude, FlightModel.Position.Longitude,
                 groundRadioButton.Checked ? 0d : FlightModel.Position.Altitude, groundRadioButton.Checked,
                 (double)radiusUpDown.Value, (double)angleUpDown.Value, AutoPlace, (double)headingUpDown.Value,
                 markerComboBox.SelectedValue.ToString(), lightComboBox.SelectedValue.ToString(),

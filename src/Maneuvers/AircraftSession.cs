@@ -168,8 +168,8 @@ namespace Maneuvers
             // The cast holds only while the LocationDefinition layout matches Form1.PositionData
             // field for field.
             Form1.PositionData positionData = (Form1.PositionData)data.dwData[0];
-            Position.NorthOffset(positionData.Latitude);
-            Position.EastOffset(positionData.Longitude);
+            Position.Latitude(positionData.Latitude);
+            Position.Longitude(positionData.Longitude);
             Position.Altitude(positionData.Altitude);
             Position.Heading(positionData.Heading);
             // Re-places the marshaller only when one of the inputs recorded by
@@ -196,8 +196,8 @@ namespace Maneuvers
             lastHeading = Heading;
             lastHostHeading = Host.Position.Heading();
             lastObjectId = ObjectId;
-            Position.NorthOffset(GetTarget().NorthOffset() + owner.HeightLimit * GetTarget().DegreesPerMeter() * Math.Sin(Units.ToRadians(GetOffsetBearing())));
-            Position.EastOffset(GetTarget().EastOffset() + owner.HeightLimit * GetTarget().DegreesPerLongitudeMeter() * Math.Cos(Units.ToRadians(GetOffsetBearing())));
+            Position.Latitude(GetTarget().Latitude() + owner.HeightLimit * GetTarget().DegreesPerMeter() * Math.Sin(Units.ToRadians(GetOffsetBearing())));
+            Position.Longitude(GetTarget().Longitude() + owner.HeightLimit * GetTarget().DegreesPerLongitudeMeter() * Math.Cos(Units.ToRadians(GetOffsetBearing())));
             Spawn(true);
         }
         public bool IsFarFromTarget()
@@ -212,8 +212,8 @@ namespace Maneuvers
         {
             return new SIMCONNECT_DATA_INITPOSITION()
             {
-                Latitude = Position.NorthOffset(),
-                Longitude = Position.EastOffset(),
+                Latitude = Position.Latitude(),
+                Longitude = Position.Longitude(),
                 Altitude = (isOnGround ? 0.0 : Units.MetersToFeet(PlacementAltitude())),
                 Pitch = 0.0,
                 Bank = 0.0,
@@ -813,8 +813,8 @@ namespace Maneuvers
             if (aimPointCache == null)
             {
                 aimPointCache = new PlanarPosition();
-                aimPointCache.NorthOffset(GetTarget().NorthOffset() + CotangentOfPitch() * GetTarget().DegreesPerMeter() * Math.Sin(Units.ToRadians(GetOffsetBearing())));
-                aimPointCache.EastOffset(GetTarget().EastOffset() + CotangentOfPitch() * GetTarget().DegreesPerLongitudeMeter() * Math.Cos(Units.ToRadians(GetOffsetBearing())));
+                aimPointCache.Latitude(GetTarget().Latitude() + CotangentOfPitch() * GetTarget().DegreesPerMeter() * Math.Sin(Units.ToRadians(GetOffsetBearing())));
+                aimPointCache.Longitude(GetTarget().Longitude() + CotangentOfPitch() * GetTarget().DegreesPerLongitudeMeter() * Math.Cos(Units.ToRadians(GetOffsetBearing())));
                 aimPointCache.Altitude(Host.isOnGround ? GetTarget().Altitude() : PlacementAltitude());
             }
             return aimPointCache;

@@ -41,8 +41,8 @@ namespace Maneuvers
       // Assumes the data arrives as a single LocationData struct registered under
       // PositionDefinition.
       IxveRia.Form1.LocationData Data = (IxveRia.Form1.LocationData)e.dwData[0];
-      this.Position.NorthOffset(Data.Latitude);
-      this.Position.EastOffset(Data.Longitude);
+      this.Position.Latitude(Data.Latitude);
+      this.Position.Longitude(Data.Longitude);
       this.Position.Altitude(Data.Altitude);
       this.Position.Heading(Data.Heading);
 

@@ -32,8 +32,8 @@ namespace Maneuvers
         public override void Update() {
             // North uses sine and east uses cosine of the bearing, each scaled from meters to
             // degrees.
-            this.follower.Position.NorthOffset = this.Aircraft.Host.Position.NorthOffset + this.OffsetDistance * this.Aircraft.Position.DegreesPerMeter * Math.Sin(Units.ToRadians(this.OffsetBearing));
-            this.follower.Position.EastOffset = this.Aircraft.Host.Position.EastOffset + this.OffsetDistance * this.Aircraft.Position.DegreesPerLongitudeMeter * Math.Cos(Units.ToRadians(this.OffsetBearing));
+            this.follower.Position.Latitude = this.Aircraft.Host.Position.Latitude + this.OffsetDistance * this.Aircraft.Position.DegreesPerMeter * Math.Sin(Units.ToRadians(this.OffsetBearing));
+            this.follower.Position.Longitude = this.Aircraft.Host.Position.Longitude + this.OffsetDistance * this.Aircraft.Position.DegreesPerLongitudeMeter * Math.Cos(Units.ToRadians(this.OffsetBearing));
             this.follower.Position.Altitude = this.Aircraft.Position.Altitude;
             this.follower.Position.Heading = this.SideHeading;
             // Only moved once spawned; before that the request carries the initial position.

@@ -75,8 +75,8 @@ namespace Maneuvers
         private void ApplyAltitude(double altitude) {
             if (!this.isOnGround) {
                 SIMCONNECT_DATA_INITPOSITION position;
-                position.Latitude = this.Position.NorthOffset;
-                position.Longitude = this.Position.EastOffset;
+                position.Latitude = this.Position.Latitude;
+                position.Longitude = this.Position.Longitude;
                 // Altitude is converted by Units.MetersToFeet before sending, as the simulator expects.
                 position.Altitude = Units.MetersToFeet(altitude);
                 position.Pitch = position.Bank = 0;
@@ -95,8 +95,8 @@ namespace Maneuvers
         }
         public virtual SIMCONNECT_DATA_INITPOSITION BuildInitPosition() {
             SIMCONNECT_DATA_INITPOSITION position;
-            position.Latitude = this.Position.NorthOffset;
-            position.Longitude = this.Position.EastOffset;
+            position.Latitude = this.Position.Latitude;
+            position.Longitude = this.Position.Longitude;
             position.Altitude = Units.MetersToFeet(this.Position.Altitude);
             position.Pitch = position.Bank = 0;
             position.Heading = this.Position.Heading;
