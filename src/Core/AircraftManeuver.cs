@@ -14,6 +14,6 @@ namespace Core
         /// <summary>
         /// Returns null for any identifier other than the pursuit one.
         /// </summary>
-        public static AircraftManeuver Create(string identifier, AircraftSession aircraft, bool immediate) { return Strings.V() == identifier ? new PursuitManeuver(identifier, aircraft, immediate) : null; }
+        public static AircraftManeuver Create(string identifier, AircraftSession aircraft, bool suppressRetry) { return Strings.V() == identifier ? new PursuitManeuver(identifier, aircraft, suppressRetry) : null; }
     }
 }

@@ -19,12 +19,12 @@ namespace Core
     /// <summary>
     /// Returns the index of the specified entry. If it doesn't exist, its index is -1.
     /// </summary>
-    /// <param name="m">Entry</param>
-    public int IndexOfItem(SpotEntry m)
+    /// <param name="entry">Entry</param>
+    public int IndexOfItem(SpotEntry entry)
     {
       // List.IndexOf compares with Equals, so for a class without an override this finds the same
       // instance, not an equal-looking entry; null searches for a null item.
-      return this.Items.IndexOf(m);
+      return this.Items.IndexOf(entry);
     }
   }
 }

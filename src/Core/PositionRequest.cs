@@ -11,11 +11,11 @@ namespace Core
     /// <summary>
     /// Object placed next to the aircraft.
     /// </summary>
-    private global::Maneuvers.SimObject placedObject; public PositionRequest(string m, global::Maneuvers.AircraftSession n) : base(m, n)
+    private global::Maneuvers.SimObject placedObject; public PositionRequest(string identifier, global::Maneuvers.AircraftSession aircraft) : base(identifier, aircraft)
     {
       // The object is created without a position; Update() fills it in before the placement request
       // below is built.
-      this.placedObject = new global::Maneuvers.SimObject(StringCatalog.Strings.DC(), null, n.isOnGround, n.owner);
+      this.placedObject = new global::Maneuvers.SimObject(StringCatalog.Strings.DC(), null, aircraft.isOnGround, aircraft.owner);
       this.Update();
 
       // The constructor registers the new request with the form, so this result needs no
@@ -34,10 +34,10 @@ namespace Core
     /// <summary>
     /// Updates the position of the placed object.
     /// </summary>
-    /// <param name="m">Update value</param>
-    public override void SetAltitude(double m)
+    /// <param name="altitude">Update value</param>
+    public override void SetAltitude(double altitude)
     {
-      this.placedObject.UpdatePosition(m);
+      this.placedObject.UpdatePosition(altitude);
     }
 
     #region Private Methods

@@ -79,11 +79,11 @@ namespace Core
     /// <summary>
     /// Peser when SimConnect user object is placed
     /// </summary>
-    /// <param name="m">Request Class</param>
-    public RequestBase(global::Maneuvers.SimObject m)
+    /// <param name="simObject">Request Class</param>
+    public RequestBase(global::Maneuvers.SimObject simObject)
     {
-      this.owner = m;
-      this.form = m.owner;
+      this.owner = simObject;
+      this.form = simObject.owner;
       // Ids run from 1000000 to 1999999 and then wrap; the matching periodic id is one million
       // higher and the removal id is two million higher, so the three ranges never overlap. For
       // example, request 1000005 gets periodic 2000005 and removal 3000005.
@@ -117,16 +117,16 @@ namespace Core
     /// <summary>
     /// SimConnect Path successful.
     /// </summary>
-    /// <param name="m">SimConnect user object id successfully placed</param>
-    public virtual void Complete(uint m)
+    /// <param name="objectId">SimConnect user object id successfully placed</param>
+    public virtual void Complete(uint objectId)
     {
-      this.form.Log(string.Format(StringCatalog.Strings.A(), m, this.requestId), StringCatalog.Strings.a(), false);
-      this.receivedObjectId = m;
+      this.form.Log(string.Format(StringCatalog.Strings.A(), objectId, this.requestId), StringCatalog.Strings.a(), false);
+      this.receivedObjectId = objectId;
 
       // Cancelled marks a cancelled request: an object that arrives late is removed right away
       // instead of being handed to its owner.
       if (this.state == LaneCode.Cancelled) {
-        this.form.RemoveAiObject(m,
+        this.form.RemoveAiObject(objectId,
         (Form1.RequestId)this.removeRequestId);
       } else {
         this.owner.Apply(this);
@@ -156,14 +156,14 @@ namespace Core
     /// <summary>
     /// SimConnect Peser when pass fails.
     /// </summary>
-    /// <param name="m">SimConnect Handle</param>
-    /// <param name="n">SimConnect Exception Information</param>
-    public virtual void HandleException(SimConnect m, SIMCONNECT_RECV_EXCEPTION n)
+    /// <param name="sender">SimConnect Handle</param>
+    /// <param name="exception">SimConnect Exception Information</param>
+    public virtual void HandleException(SimConnect sender, SIMCONNECT_RECV_EXCEPTION exception)
     {
       // A cancelled request fails silently, but it is still unregistered.
       if (LaneCode.Cancelled != state)
       {
-        this.ReportError(n);
+        this.ReportError(exception);
       }
       form.RemoveSimObject(this);
     }
@@ -171,41 +171,41 @@ namespace Core
     /// <summary>
     /// Generate SimConnect Temporary Message Description Text.
     /// </summary>
-    /// <param name="m">SimConnect exception information.</param>
+    /// <param name="exception">SimConnect exception information.</param>
     /// <returns>SimConnect Temporary Message Description Text</returns>
-    protected string BuildErrorText(SIMCONNECT_RECV_EXCEPTION m)
+    protected string BuildErrorText(SIMCONNECT_RECV_EXCEPTION exception)
     {
-      return StringCatalog.Strings.B() + owner.label + StringCatalog.Strings.b() + Units.Describe(m) + StringCatalog.Strings.C();
+      return StringCatalog.Strings.B() + owner.label + StringCatalog.Strings.b() + Units.Describe(exception) + StringCatalog.Strings.C();
     }
 
     /// <summary>
     /// SimConnect Deporation temporary message output to main screen.
     /// </summary>
-    /// <param name="m">SimConnect exception information.</param>
-    protected void ShowErrorStatus(SIMCONNECT_RECV_EXCEPTION m)
+    /// <param name="exception">SimConnect exception information.</param>
+    protected void ShowErrorStatus(SIMCONNECT_RECV_EXCEPTION exception)
     {
-      this.form.Log(this.BuildErrorText(m), StringCatalog.Strings.c(), false);
+      this.form.Log(this.BuildErrorText(exception), StringCatalog.Strings.c(), false);
     }
 
     /// <summary>
     /// Activate the SimConnect temporary message window.
     /// </summary>
-    /// <param name="m">SimConnect exception information.</param>
-    protected void ShowErrorDialog(SIMCONNECT_RECV_EXCEPTION m)
+    /// <param name="exception">SimConnect exception information.</param>
+    protected void ShowErrorDialog(SIMCONNECT_RECV_EXCEPTION exception)
     {
       // Shows the dialog without blocking, owned by the main form.
-      new MessageDialog(this.BuildErrorText(m) + StringCatalog.Strings.D()).Show(form);
+      new MessageDialog(this.BuildErrorText(exception) + StringCatalog.Strings.D()).Show(form);
     }
 
     /// <summary>
     /// Displays the SimConnect temporary message window, while outputting the SimConnect temporary message to the main screen.
     /// </summary>
-    /// <param name="m">SimConnect exception information.</param>
-    protected void ReportError(SIMCONNECT_RECV_EXCEPTION m)
+    /// <param name="exception">SimConnect exception information.</param>
+    protected void ReportError(SIMCONNECT_RECV_EXCEPTION exception)
     {
       // The error is written to the status log first and then shown in a dialog.
-      this.ShowErrorStatus(m);
-      this.ShowErrorDialog(m);
+      this.ShowErrorStatus(exception);
+      this.ShowErrorDialog(exception);
     }
   }
 }

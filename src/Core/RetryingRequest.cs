@@ -27,11 +27,11 @@ namespace Core
     /// <summary>
     /// SimConnect user object placement manager.
     /// </summary>
-    /// <param name="m">Request source class.</param>
-    /// <param name="n">Do not retry when placement fails.</param>
-    public RetryingRequest(global::Maneuvers.SimObject m, bool n) : base(m)
+    /// <param name="simObject">Request source class.</param>
+    /// <param name="suppressRetry">Do not retry when placement fails.</param>
+    public RetryingRequest(global::Maneuvers.SimObject simObject, bool suppressRetry) : base(simObject)
     {
-      this.suppressRetry = n;
+      this.suppressRetry = suppressRetry;
     }
 
     /// <summary>
@@ -47,30 +47,30 @@ namespace Core
     /// <summary>
     /// SimConnect Path successful.
     /// </summary>
-    /// <param name="m">SimConnect user object id successfully placed</param>
-    public override void Complete(uint m)
+    /// <param name="objectId">SimConnect user object id successfully placed</param>
+    public override void Complete(uint objectId)
     {
       this.lastRetryTime = null;
-      base.Complete(m);
+      base.Complete(objectId);
     }
 
     /// <summary>
     /// SimConnect pass failed. Do nothing for a certain period of time before the next attempt.
     /// </summary>
-    /// <param name="m">SimConnect Handle</param>
-    /// <param name="n">SimConnect Exception Information</param>
-    public override void HandleException(SimConnect m, SIMCONNECT_RECV_EXCEPTION n)
+    /// <param name="sender">SimConnect Handle</param>
+    /// <param name="exception">SimConnect Exception Information</param>
+    public override void HandleException(SimConnect sender, SIMCONNECT_RECV_EXCEPTION exception)
     {
       // Do not retry if retries are suppressed or the request was cancelled.
       if (!this.suppressRetry && LaneCode.Cancelled != state && 60 > this.retryCount)
       {
         // The attempt number is shown starting from 1.
-        this.form.Log(String.Format(StringCatalog.Strings.Db(), this.BuildErrorText(n), (this.retryCount + 1)), StringCatalog.Strings.c(), false);
+        this.form.Log(String.Format(StringCatalog.Strings.Db(), this.BuildErrorText(exception), (this.retryCount + 1)), StringCatalog.Strings.c(), false);
 
         // The dialog appears once, on the 31st failure; other failures are only logged.
         if (30 == this.retryCount)
         {
-          this.ShowErrorDialog(n);
+          this.ShowErrorDialog(exception);
         }
 
         // After 60 failures the base handler reports the error and unregisters the request.
@@ -81,7 +81,7 @@ namespace Core
       }
       else
       {
-        base.HandleException(m, n);
+        base.HandleException(sender, exception);
       }
     }
   }

@@ -10,20 +10,20 @@ namespace Core
     /// <summary>
     /// Peser when placement of SimConnect user object failed.
     /// </summary>
-    /// <param name="ere">Request Exception Class</param>
-    public SimpleRequest(global::Maneuvers.AircraftSession ere) : base(ere)
+    /// <param name="aircraft">Request Exception Class</param>
+    public SimpleRequest(global::Maneuvers.AircraftSession aircraft) : base(aircraft)
     {
     }
 
     /// <summary>
     /// Completed Process When Locating SimConnect User Objects
     /// </summary>
-    /// <param name="m">Placed Object's ID</param>
-    public override void Complete(uint m)
+    /// <param name="objectId">Placed Object's ID</param>
+    public override void Complete(uint objectId)
     {
       // Once the object has been placed, the cached distance is reset and manual placement mode
       // ends.
-      base.Complete(m);
+      base.Complete(objectId);
       this.form.ResetDistanceCache();
       this.form.ManualPlacement = false;
     }
@@ -31,11 +31,11 @@ namespace Core
     /// <summary>
     /// Completed Process When Locating SimConnect User Objects. Failed.
     /// </summary>
-    /// <param name="m">SimConnect Handle</param>
-    /// <param name="n">Exception Information</param>
-    public override void HandleException(SimConnect m, SIMCONNECT_RECV_EXCEPTION n)
+    /// <param name="sender">SimConnect Handle</param>
+    /// <param name="exception">Exception Information</param>
+    public override void HandleException(SimConnect sender, SIMCONNECT_RECV_EXCEPTION exception)
     {
-      base.HandleException(m, n);
+      base.HandleException(sender, exception);
       // Manual placement mode ends on failure too, so the form is not left waiting for a
       // placement.
       this.form.ManualPlacement = false;

@@ -9,11 +9,11 @@ namespace Maneuvers
     public class OrbitManeuver : ProcedureManeuver
     {
         private SimObject spawnedObject;
-        public OrbitManeuver(string identifier, MarkerPlacement marker, bool immediate) : base(identifier, marker)
+        public OrbitManeuver(string identifier, MarkerPlacement marker, bool suppressRetry) : base(identifier, marker)
         {
             // A clone keeps later changes to the placement from moving the object.
             this.spawnedObject = new SimObject(Strings.Dt(), marker.Position.Clone(), true, marker.Host);
-            new RetryingRequest(this.spawnedObject, immediate);
+            new RetryingRequest(this.spawnedObject, suppressRetry);
         }
         public override void Stop()
         {

@@ -10,12 +10,12 @@ namespace Maneuvers
     public class PursuitManeuver : AircraftManeuver
     {
         private SimObject follower;
-        public PursuitManeuver(string identifier, AircraftSession aircraft, bool immediate) : base(identifier, aircraft) {
+        public PursuitManeuver(string identifier, AircraftSession aircraft, bool suppressRetry) : base(identifier, aircraft) {
             this.follower = new SimObject(Strings.DU(), aircraft.Position.Clone(), aircraft.isOnGround, aircraft.owner);
             // Position is computed before the spawn request so the object appears in place
             // straight away.
             this.Update();
-            new RetryingRequest(this.follower, immediate);
+            new RetryingRequest(this.follower, suppressRetry);
         }
         public override void Stop() {
             this.follower.Resync();

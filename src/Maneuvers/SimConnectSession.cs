@@ -10,7 +10,7 @@ namespace Maneuvers
     /// </summary>
     public class SimConnectSession : Core.RetryingRequest
     {
-        public SimConnectSession(DataRequest request, bool retry) : base(request, retry)
+        public SimConnectSession(DataRequest request, bool suppressRetry) : base(request, suppressRetry)
         {
         }
 
