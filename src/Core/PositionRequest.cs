@@ -78,11 +78,11 @@ namespace Core
     {
       // Latitude gains distance times sin(angle) converted to degrees, and longitude below uses
       // cos(angle) with its own degrees-per-meter factor, which depends on latitude.
-      this.placedObject.Position.Latitude(((LocatedObject)Aircraft.Host).Position.Latitude() + MoveDistance() * ((LocatedObject)Aircraft).Position.DegreesPerMeter() * System.Math.Sin(Units.ToRadians(SignalAngle())));
-      this.placedObject.Position.Longitude(((LocatedObject)Aircraft.Host).Position.Longitude() + MoveDistance() * ((LocatedObject)Aircraft).Position.DegreesPerLongitudeMeter() * System.Math.Cos(Units.ToRadians(SignalAngle())));
+      this.placedObject.Position.Latitude(Aircraft.Host.Position.Latitude() + MoveDistance() * Aircraft.Position.DegreesPerMeter() * System.Math.Sin(Units.ToRadians(SignalAngle())));
+      this.placedObject.Position.Longitude(Aircraft.Host.Position.Longitude() + MoveDistance() * Aircraft.Position.DegreesPerLongitudeMeter() * System.Math.Cos(Units.ToRadians(SignalAngle())));
       // The height is taken from the aircraft, not from the reference object, and the figure faces
       // opposite to the aircraft's heading.
-      this.placedObject.Position.Altitude(((LocatedObject)Aircraft).Position.Altitude());
+      this.placedObject.Position.Altitude(Aircraft.Position.Altitude());
       this.placedObject.Position.Heading(ReverseHeading());
 
       // The object is re-sent only if it already exists in the sim; otherwise the new position is

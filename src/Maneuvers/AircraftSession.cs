@@ -160,7 +160,7 @@ namespace Maneuvers
         private void RequestLocationData()
         {
             // VISUAL_FRAME asks for location data on every rendered frame, not once.
-            owner.Connection.RequestDataOnSimObject((Form1.RequestId)(int)DataRequestId, Form1.DataDefinitionId.LocationDefinition, ObjectId, SIMCONNECT_PERIOD.VISUAL_FRAME, SIMCONNECT_DATA_REQUEST_FLAG.DEFAULT, 0, 0, 0);
+            owner.Connection.RequestDataOnSimObject((Form1.RequestId)DataRequestId, Form1.DataDefinitionId.LocationDefinition, ObjectId, SIMCONNECT_PERIOD.VISUAL_FRAME, SIMCONNECT_DATA_REQUEST_FLAG.DEFAULT, 0, 0, 0);
         }
         public override void OnObjectData(SIMCONNECT_RECV_SIMOBJECT_DATA data)
         {
