@@ -20,9 +20,8 @@ namespace Core
             }
         }
         public void UpdateMarkers() {
-            System.Collections.Generic.List<MarkerPlacement> placements = this.owner.Placements;
             FlightModel model = this.owner.FlightModel;
-            foreach (MarkerPlacement placement in placements) {
+            foreach (MarkerPlacement placement in this.owner.Placements) {
                 // Placements over 10000 meters away have their maneuver stopped; nearer ones are
                 // updated without throttling.
                 if (placement.Position.DistanceTo(model.Position) > 10000) {

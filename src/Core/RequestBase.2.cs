@@ -103,10 +103,7 @@ namespace Core
     /// </summary>
     public virtual void Send()
     {
-      var Title = this.owner.label;
-      var InitData = this.owner.BuildInitPosition();
-
-      form.CreateAiObject(Title, InitData, (Form1.RequestId)this.requestId);
+      form.CreateAiObject(this.owner.label, this.owner.BuildInitPosition(), (Form1.RequestId)this.requestId);
 
       // Stores the packet id so a later SimConnect exception, which names the failing packet, can
       // be traced back to this request.

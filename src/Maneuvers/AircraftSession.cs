@@ -78,8 +78,7 @@ namespace Maneuvers
         {
             if (guideTouchedAt != null)
             {
-                double elapsedCheckTime = (DateTime.Now - guideTouchedAt.Value).TotalSeconds;
-                if (elapsedCheckTime > .2)
+                if ((DateTime.Now - guideTouchedAt.Value).TotalSeconds > .2)
                     guideTouchedAt = null;
                 else
                     return;
@@ -113,8 +112,7 @@ namespace Maneuvers
         {
             if (stopTouchedAt != null)
             {
-                double elapsedCheckTime = (DateTime.Now - stopTouchedAt.Value).TotalSeconds;
-                if (elapsedCheckTime > .2)
+                if ((DateTime.Now - stopTouchedAt.Value).TotalSeconds > .2)
                     stopTouchedAt = null;
                 else
                     return;
@@ -240,8 +238,7 @@ namespace Maneuvers
         {
             if (statusTouchedAt != null)
             {
-                double elapsedCheckTime = (DateTime.Now - statusTouchedAt.Value).TotalSeconds;
-                if (elapsedCheckTime > .2)
+                if ((DateTime.Now - statusTouchedAt.Value).TotalSeconds > .2)
                     statusTouchedAt = null;
                 else
                 {
