@@ -93,7 +93,7 @@ namespace Core
       this.state = LaneCode.New;
       this.createdAt = DateTime.Now;
       // Registers the request with the form before any send, so replies can be routed to it.
-      this.form.AddSimObject(this);
+      this.form.AddRequest(this);
       // Counter wraps to 1, not 0, on overflow; the same applies to TotalCount.
       RequestBase.CreatedCount = RequestBase.CreatedCount < uint.MaxValue ? CreatedCount + 1 : 1;
     }
@@ -133,7 +133,7 @@ namespace Core
       // once.
       RequestBase.TotalCount = RequestBase.TotalCount < uint.MaxValue ? TotalCount + 1 : 1;
       // The request is unregistered after completion, so each request handles at most one result.
-      form.RemoveSimObject(this);
+      form.RemoveRequest(this);
     }
 
     /// <summary>
@@ -162,7 +162,7 @@ namespace Core
       {
         this.ReportError(exception);
       }
-      form.RemoveSimObject(this);
+      form.RemoveRequest(this);
     }
 
     /// <summary>

@@ -28,7 +28,7 @@ namespace IxveRia
             PositionDefinition = 2,
             LocationDefinition = 3,
             FacilityDefinition = 4,
-            TitleDefinition = 5,
+            InitPositionDefinition = 5,
             DistanceDefinition = 6
         }
 
@@ -81,12 +81,12 @@ namespace IxveRia
         {
             public double Latitude;
             public double Longitude;
-            public double Altitude;
-            public double Pitch;
+            public double Animation;
+            public double AnimationOffset;
             public double Bank;
-            public double Heading;
-            public double Velocity;
-            public double Throttle;
+            public double StepSize;
+            public double DetailsVisible;
+            public double LateralOffset;
         }
 
         [StructLayout(LayoutKind.Sequential, Pack = 1)]
@@ -142,7 +142,7 @@ namespace IxveRia
         public AircraftSession ActiveAircraft;
         public FlightModel FlightModel;
         public MarkerTracker Sequencer;
-        public bool AutoPlace;
+        public bool HeadingLocked;
         public Phase LastPhase;
         public bool Processing;
         private uint skippedFrames;
@@ -255,7 +255,7 @@ namespace IxveRia
             radiusUpDown.MouseWheel += new MouseEventHandler(RadiusUpDown_MouseWheel);
             angleUpDown.MouseWheel += new MouseEventHandler(AngleUpDown_MouseWheel);
             // These ranges replace those set in InitializeComponent: radius becomes 6 to 30 and
-            // heading 0 to 359. HeightScale assumes the 6 to 30 radius range.
+            // heading 0 to 359. RadiusScale assumes the 6 to 30 radius range.
             headingUpDown.Minimum = decimal.Zero;
             headingUpDown.Maximum = new decimal(359);
             angleUpDown.Minimum = new decimal(10);
@@ -563,7 +563,7 @@ namespace IxveRia
                     Strings.aC(), SIMCONNECT_DATATYPE.FLOAT64, 0f, SimConnect.SIMCONNECT_UNUSED);
                 Connection.RegisterDataDefineStruct<PositionData>(DataDefinitionId.LocationDefinition);
 
-                Connection.AddToDataDefinition(DataDefinitionId.TitleDefinition, Strings.aQ(),
+                Connection.AddToDataDefinition(DataDefinitionId.InitPositionDefinition, Strings.aQ(),
                     null, SIMCONNECT_DATATYPE.INITPOSITION, 0f, SimConnect.SIMCONNECT_UNUSED);
 
                 Connection.AddToDataDefinition(DataDefinitionId.DistanceDefinition, Strings.aq(),
@@ -969,7 +969,7 @@ namespace IxveRia
             get { return 1 == FlightModel.FlightState; }
         }
 
-        public double MarkerSize
+        public double ApproachAngle
         {
             get { return (double)angleUpDown.Value; }
         }
@@ -1003,7 +1003,7 @@ namespace IxveRia
             }
         }
 
-        public long HeightLimit
+        public long Radius
         {
             get { return (long)radiusUpDown.Value; }
         }
@@ -1012,11 +1012,11 @@ namespace IxveRia
         /// Maps the radius setting linearly onto a scale. Radius 6 gives 5.5 and radius 30 gives
         /// about 10.83. For example, radius 8 gives 5.5 + 5.333 × 2/24 ≈ 5.94.
         /// </summary>
-        public double HeightScale
+        public double RadiusScale
         {
             get
             {
-                double fraction = (HeightLimit - 6d) / 24d;
+                double fraction = (Radius - 6d) / 24d;
                 return 5.5 + 5.333333333333333 * fraction;
             }
         }
@@ -1040,7 +1040,7 @@ namespace IxveRia
 
         private void LockHeadingButton_Click(object sender, EventArgs e)
         {
-            AutoPlace = !AutoPlace;
+            HeadingLocked = !HeadingLocked;
         }
 
         public double HeadingValue
@@ -1381,7 +1381,7 @@ namespace IxveRia
                 SpotEntry spot = airport.Items[0];
                 MarkerPlacement placement = new MarkerPlacement(ReadyState.Spawned, modelComboBox.SelectedValue.ToString(),
                     0d, 0d, 0d, groundRadioButton.Checked, (double)radiusUpDown.Value, (double)angleUpDown.Value,
-                    AutoPlace, (double)headingUpDown.Value, markerComboBox.SelectedValue.ToString(),
+                    HeadingLocked, (double)headingUpDown.Value, markerComboBox.SelectedValue.ToString(),
                     lightComboBox.SelectedValue.ToString(), signalComboBox.SelectedValue.ToString(), this, airport);
                 MoveToSpot(placement, spot);
             }
@@ -1417,7 +1417,7 @@ namespace IxveRia
             MarkerPlacement placement = new MarkerPlacement(ReadyState.Spawned, modelComboBox.SelectedValue.ToString(),
                 FlightModel.Position.Latitude, FlightModel.Position.Longitude,
                 groundRadioButton.Checked ? 0d : FlightModel.Position.Altitude, groundRadioButton.Checked,
-                (double)radiusUpDown.Value, (double)angleUpDown.Value, AutoPlace, (double)headingUpDown.Value,
+                (double)radiusUpDown.Value, (double)angleUpDown.Value, HeadingLocked, (double)headingUpDown.Value,
                 markerComboBox.SelectedValue.ToString(), lightComboBox.SelectedValue.ToString(),
                 signalComboBox.SelectedValue.ToString(), this, null);
             string message = Strings.BE();
@@ -1505,21 +1505,21 @@ namespace IxveRia
         /// Removes the first request whose received object id equals the id. Nothing happens if none
         /// matches.
         /// </summary>
-        public void RemoveObjectByRequest(uint id)
+        public void RemoveRequestByReceivedId(uint id)
         {
             RequestBase request = requests.FirstOrDefault(item => item.receivedObjectId == id);
             if (request != null)
             {
-                RemoveSimObject(request);
+                RemoveRequest(request);
             }
         }
 
-        public void RemoveSimObject(RequestBase request)
+        public void RemoveRequest(RequestBase request)
         {
             requests.Remove(request);
         }
 
-        public void AddSimObject(RequestBase request)
+        public void AddRequest(RequestBase request)
         {
             requests.Add(request);
         }
@@ -1596,10 +1596,10 @@ namespace IxveRia
             SetLabelEnabled(radiusUnitLabel, radiusEnabled);
 
             bool headingEnabled = connected && Validated && ActiveAircraft != null;
-            headingUpDown.Enabled = headingEnabled && AutoPlace;
+            headingUpDown.Enabled = headingEnabled && HeadingLocked;
             SetLabelEnabled(headingValueLabel, headingEnabled);
             SetLabelEnabled(headingValueUnitLabel, headingEnabled);
-            lockHeadingButton.Text = AutoPlace ? Strings.Bi() : Strings.BI();
+            lockHeadingButton.Text = HeadingLocked ? Strings.Bi() : Strings.BI();
             lockHeadingButton.Enabled = headingEnabled;
 
             bool markerEnabled = connected && Validated;
@@ -1983,7 +1983,7 @@ namespace IxveRia
             modelComboBox.SelectedValue = placement.Name;
             radiusUpDown.Value = (decimal)placement.Radius;
             angleUpDown.Value = (decimal)placement.ApproachAngle;
-            AutoPlace = placement.HasLockedHeading;
+            HeadingLocked = placement.HasLockedHeading;
             if (placement.HasLockedHeading)
             {
                 headingUpDown.Value = (decimal)placement.LockedHeading;
@@ -2004,8 +2004,8 @@ namespace IxveRia
             placement.Name = modelComboBox.SelectedValue.ToString();
             placement.Radius = (double)radiusUpDown.Value;
             placement.ApproachAngle = (double)angleUpDown.Value;
-            placement.HasLockedHeading = AutoPlace;
-            if (AutoPlace)
+            placement.HasLockedHeading = HeadingLocked;
+            if (HeadingLocked)
             {
                 placement.LockedHeading = (double)headingUpDown.Value;
             }

@@ -17,7 +17,7 @@ namespace Maneuvers
         public DataRequest Host;
         bool hasStarted;
         public Animation CurrentAnimation = Animation.Idle;
-        private double lastHeightLimit;
+        private double lastRadius;
         private double lastHeading;
         private double lastHostHeading;
         private uint lastObjectId;
@@ -47,7 +47,7 @@ namespace Maneuvers
         {
             Host = request;
             request.Placement.IsVisible = true;
-            if (form.AutoPlace)
+            if (form.HeadingLocked)
                 Heading = form.HeadingValue;
             SetPhase(Phase.OnGND);
             new SimpleRequest(this);
@@ -172,7 +172,7 @@ namespace Maneuvers
             Position.Heading(positionData.Heading);
             // Re-places the marshaller only when one of the inputs recorded by
             // UpdatePositionEstimate has changed, so it is not respawned every frame.
-            if (owner.HeightLimit != lastHeightLimit || Heading != lastHeading || Host.Position.Heading() != lastHostHeading || ObjectId != lastObjectId)
+            if (owner.Radius != lastRadius || Heading != lastHeading || Host.Position.Heading() != lastHostHeading || ObjectId != lastObjectId)
             {
                 UpdatePositionEstimate();
                 if (guide != null)
@@ -184,18 +184,18 @@ namespace Maneuvers
             }
         }
         /// <summary>
-        /// Records the inputs compared in OnObjectData first, then puts the marshaller HeightLimit
+        /// Records the inputs compared in OnObjectData first, then puts the marshaller Radius
         /// metres from the host along the offset bearing. North uses the sine and east the cosine,
         /// so the bearing is measured from east toward north.
         /// </summary>
         public void UpdatePositionEstimate()
         {
-            lastHeightLimit = owner.HeightLimit;
+            lastRadius = owner.Radius;
             lastHeading = Heading;
             lastHostHeading = Host.Position.Heading();
             lastObjectId = ObjectId;
-            Position.Latitude(GetTarget().Latitude() + owner.HeightLimit * GetTarget().DegreesPerMeter() * Math.Sin(Units.ToRadians(GetOffsetBearing())));
-            Position.Longitude(GetTarget().Longitude() + owner.HeightLimit * GetTarget().DegreesPerLongitudeMeter() * Math.Cos(Units.ToRadians(GetOffsetBearing())));
+            Position.Latitude(GetTarget().Latitude() + owner.Radius * GetTarget().DegreesPerMeter() * Math.Sin(Units.ToRadians(GetOffsetBearing())));
+            Position.Longitude(GetTarget().Longitude() + owner.Radius * GetTarget().DegreesPerLongitudeMeter() * Math.Cos(Units.ToRadians(GetOffsetBearing())));
             Spawn(true);
         }
         public bool IsFarFromTarget()
@@ -384,7 +384,7 @@ namespace Maneuvers
         /// </summary>
         void UpdateHeading()
         {
-            if (owner.AutoPlace)
+            if (owner.HeadingLocked)
             {
                 Heading = owner.HeadingValue;
                 return;
@@ -585,7 +585,7 @@ namespace Maneuvers
                     AppendDetails(FormatBearing());
                     // Within landing, the checks run in this order: backing away, touchdown, too
                     // low, lateral drift beyond ±9, and finally the default descend signal.
-                    if (DistanceToTarget() > 1.5 && ClearanceOffset() < owner.HeightLimit)
+                    if (DistanceToTarget() > 1.5 && ClearanceOffset() < owner.Radius)
                         CurrentAnimation = Animation.MoveBack;
                     else if (HeightAboveRunway() < 1.5 && DistanceToTarget() < 2.0)
                         CurrentAnimation = Animation.Land;
@@ -750,9 +750,9 @@ namespace Maneuvers
             LateralOffset = Units.ScaleBetweenRanges(DistanceToTarget(), -500, 0, 0, 500) * 0.5;
         }
         /// <summary>
-        /// The placement struct fields are reused as a channel: Altitude carries the animation id,
-        /// Pitch the animation offset, Heading the step size, Velocity the details flag and
-        /// Throttle the lateral offset. Latitude is fixed at 1.0.
+        /// The placement struct fields are reused as a channel: Animation carries the animation id,
+        /// AnimationOffset the animation offset, StepSize the step size, DetailsVisible the details flag and
+        /// LateralOffset the lateral offset. Latitude is fixed at 1.0.
         /// </summary>
         void SendAnimationData()
         {
@@ -760,11 +760,11 @@ namespace Maneuvers
             data.Latitude = 1.0;
             data.Bank = 0.0;
             data.Longitude = 0.0;
-            data.Altitude = (uint)CurrentAnimation;
-            data.Pitch = GetAnimationOffset();
-            data.Heading = owner.StepSize;
-            data.Velocity = owner.DetailsVisible ? 1 : 0;
-            data.Throttle = LateralOffset;
+            data.Animation = (uint)CurrentAnimation;
+            data.AnimationOffset = GetAnimationOffset();
+            data.StepSize = owner.StepSize;
+            data.DetailsVisible = owner.DetailsVisible ? 1 : 0;
+            data.LateralOffset = LateralOffset;
             owner.Connection.SetDataOnSimObject(Form1.DataDefinitionId.PlacementDefinition, SimConnect.SIMCONNECT_OBJECT_ID_USER, SIMCONNECT_DATA_SET_FLAG.DEFAULT, data);
         }
         void ClearCaches()
@@ -792,7 +792,7 @@ namespace Maneuvers
         public double CotangentOfPitch()
         {
             if (cotangentCache == null)
-                cotangentCache = 1.0 / Math.Tan(Units.ToRadians(owner.MarkerSize));
+                cotangentCache = 1.0 / Math.Tan(Units.ToRadians(owner.ApproachAngle));
             return cotangentCache.Value;
         }        
         PlanarPosition GetTarget()
@@ -840,8 +840,8 @@ namespace Maneuvers
         }
         
         /// <summary>
-        /// The elevation angle of the aircraft above the aim point, minus MarkerSize. Zero means on
-        /// the marked angle and negative means below it. With MarkerSize 3 and an actual angle of
+        /// The elevation angle of the aircraft above the aim point, minus ApproachAngle. Zero means on
+        /// the marked angle and negative means below it. With ApproachAngle 3 and an actual angle of
         /// 2, the result is -1.
         /// </summary>
         public double GetApproachAngle()
@@ -850,7 +850,7 @@ namespace Maneuvers
             {
                 double distance = owner.FlightModel.Position.DistanceTo(GetAimPoint());
                 double elevationAngle = Units.ToDegrees(Math.Atan2(HeightAboveRunway(), distance));
-                approachAngleCache = elevationAngle - owner.MarkerSize;
+                approachAngleCache = elevationAngle - owner.ApproachAngle;
             }
             return approachAngleCache.Value;
         }
@@ -861,22 +861,22 @@ namespace Maneuvers
             {
                 lowerLimitCache = -5.0;
                 double f = 5;
-                if (owner.MarkerSize - -lowerLimitCache.Value < f)
-                    lowerLimitCache = -(owner.MarkerSize - f);
+                if (owner.ApproachAngle - -lowerLimitCache.Value < f)
+                    lowerLimitCache = -(owner.ApproachAngle - f);
             }
             return lowerLimitCache.Value;
         }
         
         /// <summary>
-        /// Starts 5 below the lower limit before the MarkerSize adjustment.
+        /// Starts 5 below the lower limit before the ApproachAngle adjustment.
         /// </summary>
         public double GetUpperLimit()
         {
             if (upperLimitCache == null)
             {
                 upperLimitCache = GetLowerLimit() - 5.0;
-                if (owner.MarkerSize - -upperLimitCache.Value < 4)
-                    upperLimitCache = -(owner.MarkerSize - 4);
+                if (owner.ApproachAngle - -upperLimitCache.Value < 4)
+                    upperLimitCache = -(owner.ApproachAngle - 4);
             }
             return upperLimitCache.Value;
         }

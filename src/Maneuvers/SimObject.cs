@@ -83,7 +83,7 @@ namespace Maneuvers
                 position.Heading = this.Position.Heading;
                 position.OnGround = 0;
                 position.Airspeed = 0;
-                this.owner.Connection.SetDataOnSimObject(Form1.DataDefinitionId.TitleDefinition, this.ObjectId, SIMCONNECT_DATA_SET_FLAG.DEFAULT, position);
+                this.owner.Connection.SetDataOnSimObject(Form1.DataDefinitionId.InitPositionDefinition, this.ObjectId, SIMCONNECT_DATA_SET_FLAG.DEFAULT, position);
                 Form1.DistanceValue distance = new Form1.DistanceValue();
                 distance.Distance = 0;
                 // The distance value is reset to zero after every altitude change.
@@ -110,7 +110,7 @@ namespace Maneuvers
         /// </summary>
         protected void SendPosition(SIMCONNECT_DATA_INITPOSITION position, bool resetDistance) {
             if (this.IsSpawned) {
-                this.owner.Connection.SetDataOnSimObject(Form1.DataDefinitionId.TitleDefinition, this.ObjectId, SIMCONNECT_DATA_SET_FLAG.DEFAULT, position);
+                this.owner.Connection.SetDataOnSimObject(Form1.DataDefinitionId.InitPositionDefinition, this.ObjectId, SIMCONNECT_DATA_SET_FLAG.DEFAULT, position);
                 if (resetDistance) {
                     Form1.DistanceValue distance = new Form1.DistanceValue();
                     distance.Distance = 0;
