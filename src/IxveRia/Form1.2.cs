@@ -688,12 +688,10 @@ namespace IxveRia
 
         private void Sim_OnRecvAssignedObjectId(SimConnect sender, SIMCONNECT_RECV_ASSIGNED_OBJECT_ID data)
         {
-            uint requestId = data.dwRequestID;
-            uint objectId = data.dwObjectID;
-            RequestBase request = FindByRequestId(requestId);
+            RequestBase request = FindByRequestId(data.dwRequestID);
             if (request != null)
             {
-                request.Complete(objectId);
+                request.Complete(data.dwObjectID);
             }
         }
 
@@ -1420,8 +1418,7 @@ namespace IxveRia
                 (double)radiusUpDown.Value, (double)angleUpDown.Value, HeadingLocked, (double)headingUpDown.Value,
                 markerComboBox.SelectedValue.ToString(), lightComboBox.SelectedValue.ToString(),
                 signalComboBox.SelectedValue.ToString(), this, null);
-            string message = Strings.BE();
-            StartPlacement(placement, true, message);
+            StartPlacement(placement, true, Strings.BE());
         }
 
         /// <summary>
