@@ -14,7 +14,7 @@ namespace Core
         public uint Sequence;    //unique uint to determine priority
         public ReadyState Origin;
         public ItemCollection Source;
-        public SpotEntry Renderer;
+        public SpotEntry Spot;
         public PlanarPosition Position = new PlanarPosition();
         private string name;
         private double radius, approachAngle;
@@ -33,8 +33,8 @@ namespace Core
             this.Sequence = nextSequence;
             this.Origin = origin;
             this.Name = name;
-            this.Position.NorthOffset = latitude;
-            this.Position.EastOffset = longitude;
+            this.Position.Latitude = latitude;
+            this.Position.Longitude = longitude;
             this.Position.Altitude = altitude;
             this.IsOnGround = isOnGround;
             this.Radius = radius;
@@ -46,7 +46,7 @@ namespace Core
             this.SignalName = signalName;
             this.Host = host;
             this.Source = source;
-            this.Renderer = null;
+            this.Spot = null;
             nextSequence++;
         }
         /// <summary>
@@ -75,13 +75,13 @@ namespace Core
             double radius;
             if (host.Validated && entry.Radius.HasValue) {
                 // Radius is limited to the range 6 to 30, with 8 used when absent.
-                radius = Units.A(entry.Radius.Value, 6, 30);
+                radius = Units.Clamp(entry.Radius.Value, 6, 30);
             }
             else {radius = 8;}
             double approachAngle;
             if (host.Validated && entry.ApproachAngle.HasValue) {
                 // Approach angle is limited to 10 to 40, with 12 used when absent.
-                approachAngle = Units.A(entry.ApproachAngle.Value, 10, 40);
+                approachAngle = Units.Clamp(entry.ApproachAngle.Value, 10, 40);
             }
             else {approachAngle = 12;}
             bool hasLockedHeading;
@@ -90,7 +90,7 @@ namespace Core
                 hasLockedHeading = true;
                 // Locked heading is limited to 0 to 359; its presence, not its value, sets
                 // HasLockedHeading.
-                lockedHeading = Units.A(entry.LockedHeading.Value, 0, 359);
+                lockedHeading = Units.Clamp(entry.LockedHeading.Value, 0, 359);
             }
             else {
                 hasLockedHeading = false;
@@ -113,7 +113,7 @@ namespace Core
                 host.Log(host.CurrentFile + Strings.cv() + entry.Signal + Strings.cU(), Strings.c(), true);
                 signal = Strings.Q();
             }
-            return new MarkerPlacement(ReadyState.Inactive, model, entry.Lat, entry.Lon, altitude, onGround, radius, approachAngle, hasLockedHeading, lockedHeading, marker, light, signal, host, null);
+            return new MarkerPlacement(ReadyState.File, model, entry.Lat, entry.Lon, altitude, onGround, radius, approachAngle, hasLockedHeading, lockedHeading, marker, light, signal, host, null);
         }
         
         public string Name { get { return this.name; } set { this.name = value; } }
@@ -130,8 +130,8 @@ namespace Core
             if (this.Host.DetailsVisible) {
                 this.Host.Log(Strings.cW() + this.Sequence.ToString(), Strings.a(), false);
                 this.Host.Log(Strings.cw() + this.Host.FindModelText(this.Name) + Strings.aw() + this.Name + Strings.aX(), Strings.a(), false);
-                this.Host.Log(string.Format(Strings.cX(), this.Position.NorthOffset), Strings.a(), false);
-                this.Host.Log(string.Format(Strings.cx(), this.Position.EastOffset), Strings.a(), false);
+                this.Host.Log(string.Format(Strings.cX(), this.Position.Latitude), Strings.a(), false);
+                this.Host.Log(string.Format(Strings.cx(), this.Position.Longitude), Strings.a(), false);
                 if (!this.IsOnGround) {
                     this.Host.Log(string.Format(Strings.cY(), this.Position.Altitude), Strings.a(), false);
                 }
@@ -161,8 +161,8 @@ namespace Core
             // The maneuver kind comes from the host while the active aircraft is linked to this
             // placement, otherwise the current maneuver keeps its kind, otherwise the configured
             // signal is used.
-            AircraftSession aircraft = this.Host.ActiveAircraft?.lt.ef == this ? this.Host.ActiveAircraft : null;
-            string kind = aircraft != null ? this.Host.h() : this.ActiveManeuver != null ? this.ActiveManeuver.Identifier : this.SignalName;
+            AircraftSession aircraft = this.Host.ActiveAircraft?.Host.Placement == this ? this.Host.ActiveAircraft : null;
+            string kind = aircraft != null ? this.Host.SelectedSignal : this.ActiveManeuver != null ? this.ActiveManeuver.Identifier : this.SignalName;
             // Acts only when the wanted kind differs from the running one, so repeated calls with
             // the same kind leave the maneuver running.
             if ((this.ActiveManeuver != null && this.ActiveManeuver.Identifier != kind) || (this.ActiveManeuver == null && Strings.Q() != kind)) {
@@ -170,9 +170,9 @@ namespace Core
                     this.StopManeuver();
                 }
                 if (Strings.Q() != kind) {
-                    // Off kinds need an aircraft; without one the old maneuver is stopped and none
+                    // Marshaller kinds need an aircraft; without one the old maneuver is stopped and none
                     // replaces it.
-                    if (Maneuver.ResolveKind(kind) == ToggleState.Off) {
+                    if (Maneuver.ResolveKind(kind) == ToggleState.Marshaller) {
                         if (aircraft != null) {
                             this.ActiveManeuver = AircraftManeuver.Create(kind, aircraft, true);
                         }

@@ -6,17 +6,17 @@ namespace Core
   /// <summary>
   /// Marshaller placement peser when a request is generated.
   /// </summary>
-  public class PositionRequest : D
+  public class PositionRequest : SimplePattern
   {
     /// <summary>
     /// Object placed next to the aircraft.
     /// </summary>
-    private global::Maneuvers.SimObject placedObject; public PositionRequest(string m, global::Maneuvers.AircraftSession n) : base(m, n)
+    private global::Maneuvers.SimObject placedObject; public PositionRequest(string identifier, global::Maneuvers.AircraftSession aircraft) : base(identifier, aircraft)
     {
-      // The object is created without a position; a() fills it in before the placement request
+      // The object is created without a position; Update() fills it in before the placement request
       // below is built.
-      this.placedObject = new global::Maneuvers.SimObject(StringCatalog.Strings.DC(), null, n.isOnGround, n.owner);
-      this.a();
+      this.placedObject = new global::Maneuvers.SimObject(StringCatalog.Strings.DC(), null, aircraft.isOnGround, aircraft.owner);
+      this.Update();
 
       // The constructor registers the new request with the form, so this result needs no
       // reference.
@@ -26,7 +26,7 @@ namespace Core
     /// <summary>
     /// Initialize SimConnect user object and place it on the map.
     /// </summary>
-    public override void A()
+    public override void Stop()
     {
       this.placedObject.Resync();
     }
@@ -34,10 +34,10 @@ namespace Core
     /// <summary>
     /// Updates the position of the placed object.
     /// </summary>
-    /// <param name="m">Update value</param>
-    public override void A(double m)
+    /// <param name="altitude">Update value</param>
+    public override void SetAltitude(double altitude)
     {
-      this.placedObject.UpdatePosition(m);
+      this.placedObject.UpdatePosition(altitude);
     }
 
     #region Private Methods
@@ -48,8 +48,8 @@ namespace Core
     /// <returns>Azimuth rotated by 180 degrees.</returns>
     private double ReverseHeading()
     {
-      // Units.B is expected to wrap the heading back into range, so 350 + 180 becomes 170.
-      return Units.B(ll.mm + 180);
+      // Units.NormalizeDegrees is expected to wrap the heading back into range, so 350 + 180 becomes 170.
+      return Units.NormalizeDegrees(Aircraft.Heading + 180);
     }
 
     /// <summary>
@@ -58,7 +58,7 @@ namespace Core
     /// <returns>Signal Angle</returns>
     private double SignalAngle()
     {
-      return Units.B(Units.D(Units.C(this.ReverseHeading())));
+      return Units.NormalizeDegrees(Units.Reciprocal(Units.ToBearingFromMath(this.ReverseHeading())));
     }
 
     /// <summary>
@@ -74,15 +74,15 @@ namespace Core
     /// <summary>
     /// Marshal move
     /// </summary>
-    public override void a()
+    public override void Update()
     {
       // Latitude gains distance times sin(angle) converted to degrees, and longitude below uses
       // cos(angle) with its own degrees-per-meter factor, which depends on latitude.
-      this.placedObject.Position.NorthOffset(((LocatedObject)ll.lt).Position.NorthOffset() + MoveDistance() * ((LocatedObject)ll).Position.DegreesPerMeter() * System.Math.Sin(Units.A(SignalAngle())));
-      this.placedObject.Position.EastOffset(((LocatedObject)ll.lt).Position.EastOffset() + MoveDistance() * ((LocatedObject)ll).Position.DegreesPerLongitudeMeter() * System.Math.Cos(Units.A(SignalAngle())));
+      this.placedObject.Position.Latitude(Aircraft.Host.Position.Latitude() + MoveDistance() * Aircraft.Position.DegreesPerMeter() * System.Math.Sin(Units.ToRadians(SignalAngle())));
+      this.placedObject.Position.Longitude(Aircraft.Host.Position.Longitude() + MoveDistance() * Aircraft.Position.DegreesPerLongitudeMeter() * System.Math.Cos(Units.ToRadians(SignalAngle())));
       // The height is taken from the aircraft, not from the reference object, and the figure faces
       // opposite to the aircraft's heading.
-      this.placedObject.Position.Altitude(((LocatedObject)ll).Position.Altitude());
+      this.placedObject.Position.Altitude(Aircraft.Position.Altitude());
       this.placedObject.Position.Heading(ReverseHeading());
 
       // The object is re-sent only if it already exists in the sim; otherwise the new position is

@@ -28,7 +28,7 @@ namespace IxveRia
             PositionDefinition = 2,
             LocationDefinition = 3,
             FacilityDefinition = 4,
-            TitleDefinition = 5,
+            InitPositionDefinition = 5,
             DistanceDefinition = 6
         }
 
@@ -81,12 +81,12 @@ namespace IxveRia
         {
             public double Latitude;
             public double Longitude;
-            public double Altitude;
-            public double Pitch;
+            public double Animation;
+            public double AnimationOffset;
             public double Bank;
-            public double Heading;
-            public double Velocity;
-            public double Throttle;
+            public double StepSize;
+            public double DetailsVisible;
+            public double LateralOffset;
         }
 
         [StructLayout(LayoutKind.Sequential, Pack = 1)]
@@ -142,7 +142,7 @@ namespace IxveRia
         public AircraftSession ActiveAircraft;
         public FlightModel FlightModel;
         public MarkerTracker Sequencer;
-        public bool AutoPlace;
+        public bool HeadingLocked;
         public Phase LastPhase;
         public bool Processing;
         private uint skippedFrames;
@@ -255,7 +255,7 @@ namespace IxveRia
             radiusUpDown.MouseWheel += new MouseEventHandler(RadiusUpDown_MouseWheel);
             angleUpDown.MouseWheel += new MouseEventHandler(AngleUpDown_MouseWheel);
             // These ranges replace those set in InitializeComponent: radius becomes 6 to 30 and
-            // heading 0 to 359. HeightScale assumes the 6 to 30 radius range.
+            // heading 0 to 359. RadiusScale assumes the 6 to 30 radius range.
             headingUpDown.Minimum = decimal.Zero;
             headingUpDown.Maximum = new decimal(359);
             angleUpDown.Minimum = new decimal(10);
@@ -423,7 +423,7 @@ namespace IxveRia
             refreshing = true;
             if (ActiveAircraft != null)
             {
-                SavePlacement(activeRequest.gameContext);
+                SavePlacement(activeRequest.Placement);
                 RemoveActiveAircraft(Strings.Z(), Strings.Z());
             }
 
@@ -563,7 +563,7 @@ namespace IxveRia
                     Strings.aC(), SIMCONNECT_DATATYPE.FLOAT64, 0f, SimConnect.SIMCONNECT_UNUSED);
                 Connection.RegisterDataDefineStruct<PositionData>(DataDefinitionId.LocationDefinition);
 
-                Connection.AddToDataDefinition(DataDefinitionId.TitleDefinition, Strings.aQ(),
+                Connection.AddToDataDefinition(DataDefinitionId.InitPositionDefinition, Strings.aQ(),
                     null, SIMCONNECT_DATATYPE.INITPOSITION, 0f, SimConnect.SIMCONNECT_UNUSED);
 
                 Connection.AddToDataDefinition(DataDefinitionId.DistanceDefinition, Strings.aq(),
@@ -648,13 +648,13 @@ namespace IxveRia
         /// </summary>
         private SimObject FindSimObject(SIMCONNECT_RECV_SIMOBJECT_DATA data)
         {
-            if (ActiveAircraft != null && data.dwRequestID == ActiveAircraft.Definition &&
+            if (ActiveAircraft != null && data.dwRequestID == ActiveAircraft.DataRequestId &&
                 data.dwObjectID == ActiveAircraft.ObjectId)
             {
                 return ActiveAircraft;
             }
 
-            if (activeRequest != null && data.dwRequestID == activeRequest.Definition &&
+            if (activeRequest != null && data.dwRequestID == activeRequest.DataRequestId &&
                 data.dwObjectID == activeRequest.ObjectId)
             {
                 return activeRequest;
@@ -688,12 +688,10 @@ namespace IxveRia
 
         private void Sim_OnRecvAssignedObjectId(SimConnect sender, SIMCONNECT_RECV_ASSIGNED_OBJECT_ID data)
         {
-            uint requestId = data.dwRequestID;
-            uint objectId = data.dwObjectID;
-            RequestBase request = FindByRequestId(requestId);
+            RequestBase request = FindByRequestId(data.dwRequestID);
             if (request != null)
             {
-                request.Complete(objectId);
+                request.Complete(data.dwObjectID);
             }
         }
 
@@ -837,14 +835,14 @@ namespace IxveRia
         }
 
         /// <summary>
-        /// At most one request is sent per frame. The oldest Primary request always goes first.
-        /// Otherwise the Secondary retry with the oldest last attempt is sent, but only if that
+        /// At most one request is sent per frame. The oldest New request always goes first.
+        /// Otherwise the RetryWaiting retry with the oldest last attempt is sent, but only if that
         /// attempt was more than 1 second ago.
         /// </summary>
         private void ProcessRequests()
         {
             RequestBase pending = requests
-                .Where(request => request.state == LaneCode.Primary)
+                .Where(request => request.state == LaneCode.New)
                 .OrderBy(request => request.createdAt)
                 .FirstOrDefault();
             if (pending != null)
@@ -853,10 +851,10 @@ namespace IxveRia
                 return;
             }
 
-            // Every Secondary request is assumed to be a RetryingRequest with lastRetryTime set; a
+            // Every RetryWaiting request is assumed to be a RetryingRequest with lastRetryTime set; a
             // null value would throw from .Value here.
             RetryingRequest retry = requests.OfType<RetryingRequest>()
-                .Where(request => LaneCode.Secondary == request.state)
+                .Where(request => LaneCode.RetryWaiting == request.state)
                 .OrderBy(request => request.lastRetryTime.Value)
                 .FirstOrDefault(request => (DateTime.Now - request.lastRetryTime.Value).TotalSeconds > 1d);
             if (retry != null)
@@ -941,7 +939,7 @@ namespace IxveRia
         {
             if (ActiveAircraft != null)
             {
-                ActiveAircraft.Request.gameContext.MarkPending();
+                ActiveAircraft.Request.Placement.MarkPending();
             }
         }
 
@@ -969,7 +967,7 @@ namespace IxveRia
             get { return 1 == FlightModel.FlightState; }
         }
 
-        public double MarkerSize
+        public double ApproachAngle
         {
             get { return (double)angleUpDown.Value; }
         }
@@ -1003,7 +1001,7 @@ namespace IxveRia
             }
         }
 
-        public long HeightLimit
+        public long Radius
         {
             get { return (long)radiusUpDown.Value; }
         }
@@ -1012,11 +1010,11 @@ namespace IxveRia
         /// Maps the radius setting linearly onto a scale. Radius 6 gives 5.5 and radius 30 gives
         /// about 10.83. For example, radius 8 gives 5.5 + 5.333 × 2/24 ≈ 5.94.
         /// </summary>
-        public double HeightScale
+        public double RadiusScale
         {
             get
             {
-                double fraction = (HeightLimit - 6d) / 24d;
+                double fraction = (Radius - 6d) / 24d;
                 return 5.5 + 5.333333333333333 * fraction;
             }
         }
@@ -1040,7 +1038,7 @@ namespace IxveRia
 
         private void LockHeadingButton_Click(object sender, EventArgs e)
         {
-            AutoPlace = !AutoPlace;
+            HeadingLocked = !HeadingLocked;
         }
 
         public double HeadingValue
@@ -1195,9 +1193,9 @@ namespace IxveRia
             {
                 StartAction();
                 Log(Strings.BB(), Strings.a(), false);
-                MarkerPlacement placement = ActiveAircraft.Request.gameContext;
+                MarkerPlacement placement = ActiveAircraft.Request.Placement;
                 ItemCollection source = placement.Source;
-                int index = source.IndexOfItem(placement.Renderer);
+                int index = source.IndexOfItem(placement.Spot);
                 if (index < source.Items.Count - 1)
                 {
                     index++;
@@ -1219,8 +1217,8 @@ namespace IxveRia
         {
             get
             {
-                return ActiveAircraft?.Request?.gameContext?.Source != null &&
-                       ActiveAircraft.Request.gameContext.Source.Items.Count > 1;
+                return ActiveAircraft?.Request?.Placement?.Source != null &&
+                       ActiveAircraft.Request.Placement.Source.Items.Count > 1;
             }
         }
 
@@ -1246,8 +1244,8 @@ namespace IxveRia
                 foreach (SIMCONNECT_DATA_FACILITY_AIRPORT airport in data.rgData)
                 {
                     PlanarPosition position = new PlanarPosition();
-                    position.NorthOffset = airport.Latitude;
-                    position.EastOffset = airport.Longitude;
+                    position.Latitude = airport.Latitude;
+                    position.Longitude = airport.Longitude;
                     position.Altitude = airport.Altitude;
 
                     if (FlightModel.Position.DistanceTo(position) < 5000d)
@@ -1306,8 +1304,8 @@ namespace IxveRia
                     if (currentAirport != null)
                     {
                         PlanarPosition position = new PlanarPosition();
-                        position.NorthOffset = facilityPosition.Latitude;
-                        position.EastOffset = facilityPosition.Longitude;
+                        position.Latitude = facilityPosition.Latitude;
+                        position.Longitude = facilityPosition.Longitude;
                         position.Altitude = facilityPosition.Altitude;
                         SpotEntry spot = new SpotEntry();
                         spot.Position = position;
@@ -1379,9 +1377,9 @@ namespace IxveRia
                 // then steps outward from it.
                 airport.Items = airport.Items.OrderBy(DistanceToSpot).ToList();
                 SpotEntry spot = airport.Items[0];
-                MarkerPlacement placement = new MarkerPlacement(ReadyState.Active, modelComboBox.SelectedValue.ToString(),
+                MarkerPlacement placement = new MarkerPlacement(ReadyState.Spawned, modelComboBox.SelectedValue.ToString(),
                     0d, 0d, 0d, groundRadioButton.Checked, (double)radiusUpDown.Value, (double)angleUpDown.Value,
-                    AutoPlace, (double)headingUpDown.Value, markerComboBox.SelectedValue.ToString(),
+                    HeadingLocked, (double)headingUpDown.Value, markerComboBox.SelectedValue.ToString(),
                     lightComboBox.SelectedValue.ToString(), signalComboBox.SelectedValue.ToString(), this, airport);
                 MoveToSpot(placement, spot);
             }
@@ -1403,9 +1401,9 @@ namespace IxveRia
         private void MoveToSpot(MarkerPlacement placement, SpotEntry spot)
         {
             ItemCollection source = placement.Source;
-            placement.Renderer = spot;
-            placement.Position.NorthOffset = spot.Position.NorthOffset;
-            placement.Position.EastOffset = spot.Position.EastOffset;
+            placement.Spot = spot;
+            placement.Position.Latitude = spot.Position.Latitude;
+            placement.Position.Longitude = spot.Position.Longitude;
             placement.Position.Altitude = placement.IsOnGround ? 0d : spot.Position.Altitude;
             string message = string.Format(Strings.Bd(), source.Title, spot.Label, source.IndexOfItem(spot) + 1, source.Items.Count);
             StartPlacement(placement, true, message);
@@ -1414,14 +1412,13 @@ namespace IxveRia
         private void PlaceAtAircraft()
         {
             StartAction();
-            MarkerPlacement placement = new MarkerPlacement(ReadyState.Active, modelComboBox.SelectedValue.ToString(),
-                FlightModel.Position.NorthOffset, FlightModel.Position.EastOffset,
+            MarkerPlacement placement = new MarkerPlacement(ReadyState.Spawned, modelComboBox.SelectedValue.ToString(),
+                FlightModel.Position.Latitude, FlightModel.Position.Longitude,
                 groundRadioButton.Checked ? 0d : FlightModel.Position.Altitude, groundRadioButton.Checked,
-                (double)radiusUpDown.Value, (double)angleUpDown.Value, AutoPlace, (double)headingUpDown.Value,
+                (double)radiusUpDown.Value, (double)angleUpDown.Value, HeadingLocked, (double)headingUpDown.Value,
                 markerComboBox.SelectedValue.ToString(), lightComboBox.SelectedValue.ToString(),
                 signalComboBox.SelectedValue.ToString(), this, null);
-            string message = Strings.BE();
-            StartPlacement(placement, true, message);
+            StartPlacement(placement, true, Strings.BE());
         }
 
         /// <summary>
@@ -1502,24 +1499,24 @@ namespace IxveRia
         }
 
         /// <summary>
-        /// Removes the first request whose received value equals the id. Nothing happens if none
+        /// Removes the first request whose received object id equals the id. Nothing happens if none
         /// matches.
         /// </summary>
-        public void RemoveObjectByRequest(uint id)
+        public void RemoveRequestByReceivedId(uint id)
         {
-            RequestBase request = requests.FirstOrDefault(item => item.receivedValue == id);
+            RequestBase request = requests.FirstOrDefault(item => item.receivedObjectId == id);
             if (request != null)
             {
-                RemoveSimObject(request);
+                RemoveRequest(request);
             }
         }
 
-        public void RemoveSimObject(RequestBase request)
+        public void RemoveRequest(RequestBase request)
         {
             requests.Remove(request);
         }
 
-        public void AddSimObject(RequestBase request)
+        public void AddRequest(RequestBase request)
         {
             requests.Add(request);
         }
@@ -1550,7 +1547,7 @@ namespace IxveRia
             }
             else
             {
-                stateText = ActiveAircraft.Request.gameContext.Origin == ReadyState.Inactive ? Strings.Bg() : Strings.BG();
+                stateText = ActiveAircraft.Request.Placement.Origin == ReadyState.File ? Strings.Bg() : Strings.BG();
             }
 
             aircraftStateLabel.Text = stateText;
@@ -1596,10 +1593,10 @@ namespace IxveRia
             SetLabelEnabled(radiusUnitLabel, radiusEnabled);
 
             bool headingEnabled = connected && Validated && ActiveAircraft != null;
-            headingUpDown.Enabled = headingEnabled && AutoPlace;
+            headingUpDown.Enabled = headingEnabled && HeadingLocked;
             SetLabelEnabled(headingValueLabel, headingEnabled);
             SetLabelEnabled(headingValueUnitLabel, headingEnabled);
-            lockHeadingButton.Text = AutoPlace ? Strings.Bi() : Strings.BI();
+            lockHeadingButton.Text = HeadingLocked ? Strings.Bi() : Strings.BI();
             lockHeadingButton.Enabled = headingEnabled;
 
             bool markerEnabled = connected && Validated;
@@ -1660,13 +1657,13 @@ namespace IxveRia
             {
                 bankTextBox.Text = string.Format(Strings.Bj(), FlightModel.BankAngle);
                 placementsTextBox.Text = string.Format(Strings.BK(),
-                    Placements.FindAll(placement => placement.Origin == ReadyState.Inactive).Count,
-                    Placements.FindAll(placement => placement.Origin == ReadyState.Active).Count);
+                    Placements.FindAll(placement => placement.Origin == ReadyState.File).Count,
+                    Placements.FindAll(placement => placement.Origin == ReadyState.Spawned).Count);
                 requestsTextBox.Text = string.Format(Strings.Bk(), RequestBase.CreatedCount)
-                    + string.Format(Strings.BL(), requests.Where(request => request.state == LaneCode.Primary).Count())
-                    + string.Format(Strings.Bl(), requests.Where(request => LaneCode.Confirmed == request.state).Count())
-                    + string.Format(Strings.BM(), requests.Where(request => LaneCode.Secondary == request.state).Count())
-                    + string.Format(Strings.Bm(), requests.Where(request => LaneCode.Tertiary == request.state).Count())
+                    + string.Format(Strings.BL(), requests.Where(request => request.state == LaneCode.New).Count())
+                    + string.Format(Strings.Bl(), requests.Where(request => LaneCode.Sent == request.state).Count())
+                    + string.Format(Strings.BM(), requests.Where(request => LaneCode.RetryWaiting == request.state).Count())
+                    + string.Format(Strings.Bm(), requests.Where(request => LaneCode.Cancelled == request.state).Count())
                     + string.Format(Strings.BN(), skippedFrames)
                     + string.Format(Strings.Bn(), Sequencer.ActiveCount);
             }
@@ -1957,7 +1954,7 @@ namespace IxveRia
                     MarkerPlacement nearest = Placements.OrderBy(DistanceToPlacement).FirstOrDefault();
                     if (nearest != null && nearest.Position.DistanceTo(FlightModel.Position) < 5000d)
                     {
-                        if (ActiveAircraft == null || ActiveAircraft.Request != null && ActiveAircraft.Request.gameContext != nearest)
+                        if (ActiveAircraft == null || ActiveAircraft.Request != null && ActiveAircraft.Request.Placement != nearest)
                         {
                             ActivatePlacement(nearest);
                         }
@@ -1983,7 +1980,7 @@ namespace IxveRia
             modelComboBox.SelectedValue = placement.Name;
             radiusUpDown.Value = (decimal)placement.Radius;
             angleUpDown.Value = (decimal)placement.ApproachAngle;
-            AutoPlace = placement.HasLockedHeading;
+            HeadingLocked = placement.HasLockedHeading;
             if (placement.HasLockedHeading)
             {
                 headingUpDown.Value = (decimal)placement.LockedHeading;
@@ -2004,8 +2001,8 @@ namespace IxveRia
             placement.Name = modelComboBox.SelectedValue.ToString();
             placement.Radius = (double)radiusUpDown.Value;
             placement.ApproachAngle = (double)angleUpDown.Value;
-            placement.HasLockedHeading = AutoPlace;
-            if (AutoPlace)
+            placement.HasLockedHeading = HeadingLocked;
+            if (HeadingLocked)
             {
                 placement.LockedHeading = (double)headingUpDown.Value;
             }
@@ -2020,7 +2017,7 @@ namespace IxveRia
         }
 
         /// <summary>
-        /// Drops Inactive placements, stopping their manoeuvres first, and keeps Active ones. Every
+        /// Drops File placements, stopping their manoeuvres first, and keeps Spawned ones. Every
         /// file in the folder is then reloaded, in case-insensitive name order, so the load order
         /// is repeatable.
         /// </summary>
@@ -2030,7 +2027,7 @@ namespace IxveRia
             {
                 Placements.RemoveAll(placement =>
                 {
-                    if (placement.Origin == ReadyState.Inactive)
+                    if (placement.Origin == ReadyState.File)
                     {
                         placement.StopManeuver();
                         return true;

@@ -17,7 +17,7 @@ namespace Maneuvers
         public DataRequest Host;
         bool hasStarted;
         public Animation CurrentAnimation = Animation.Idle;
-        private double lastHeightLimit;
+        private double lastRadius;
         private double lastHeading;
         private double lastHostHeading;
         private uint lastObjectId;
@@ -43,18 +43,18 @@ namespace Maneuvers
         /// </summary>
         double? distanceCache, cotangentCache, bearingCache, clampedBearingCache, approachAngleCache, lowerLimitCache, upperLimitCache, offsetFactorCache;
         PlanarPosition aimPointCache;
-        public AircraftSession(DataRequest request, Form1 form) : base(request.gameContext.A(), request.gameContext.od.b(), request.gameContext.E(), form)
+        public AircraftSession(DataRequest request, Form1 form) : base(request.Placement.Name, request.Placement.Position.Clone(), request.Placement.IsOnGround, form)
         {
             Host = request;
-            request.gameContext.oo = true;
-            if (form.AutoPlace)
+            request.Placement.IsVisible = true;
+            if (form.HeadingLocked)
                 Heading = form.HeadingValue;
             SetPhase(Phase.OnGND);
             new SimpleRequest(this);
         }
-        public double IsSpawned()
+        public double PlacementAltitude()
         {
-            return Host.gameContext.od.B();
+            return Host.Placement.Position.Altitude;
         }
         
         /// <summary>
@@ -68,7 +68,7 @@ namespace Maneuvers
             RequestLocationData();
         }
 
-        Core.E guide;
+        Core.PatternBase guide;
         /// <summary>
         /// After TouchGuideTimestamp, checks are skipped for 0.2 s. After that, a guide whose value
         /// no longer matches, or is no longer chosen, is removed and replaced only if the new value
@@ -78,20 +78,19 @@ namespace Maneuvers
         {
             if (guideTouchedAt != null)
             {
-                double elapsedCheckTime = (DateTime.Now - guideTouchedAt.Value).TotalSeconds;
-                if (elapsedCheckTime > .2)
+                if ((DateTime.Now - guideTouchedAt.Value).TotalSeconds > .2)
                     guideTouchedAt = null;
                 else
                     return;
             }
-            string altitude = owner.g();
-            bool altitudeChosen = Core.E.A(altitude, owner);
-            if ((guide != null && (guide.lr != altitude || !altitudeChosen)) || (guide == null && Strings.Q() != altitude && altitudeChosen))
+            string kind = owner.SelectedMarker;
+            bool canStart = Core.PatternBase.CanStart(kind, owner);
+            if ((guide != null && (guide.Identifier != kind || !canStart)) || (guide == null && Strings.Q() != kind && canStart))
             {
                 if (guide != null)
                     RemoveGuide();
-                if (Strings.Q() != altitude && altitudeChosen)
-                    guide = Core.E.A(altitude, this);
+                if (Strings.Q() != kind && canStart)
+                    guide = Core.PatternBase.Create(kind, this);
             }
         }
         public void TouchGuideTimestamp()
@@ -102,7 +101,7 @@ namespace Maneuvers
         {
             if (guide != null)
             {
-                guide.A();
+                guide.Stop();
                 guide = null;
             }
         }
@@ -113,20 +112,19 @@ namespace Maneuvers
         {
             if (stopTouchedAt != null)
             {
-                double elapsedCheckTime = (DateTime.Now - stopTouchedAt.Value).TotalSeconds;
-                if (elapsedCheckTime > .2)
+                if ((DateTime.Now - stopTouchedAt.Value).TotalSeconds > .2)
                     stopTouchedAt = null;
                 else
                     return;
             }
-            string altitude = owner.H();
-            bool altitudeChosen = Core.D.A(altitude, owner);
-            if ((stop != null && (stop.lm != altitude || !altitudeChosen)) || (stop == null && Strings.Q() != altitude && altitudeChosen))
+            string kind = owner.SelectedLight;
+            bool canStart = Core.SimplePattern.CanStart(kind, owner);
+            if ((stop != null && (stop.Identifier != kind || !canStart)) || (stop == null && Strings.Q() != kind && canStart))
             {
                 if (stop != null)
                     RemoveStop();
-                if (Strings.Q() != altitude && altitudeChosen)
-                    stop = Core.D.A(altitude, this);
+                if (Strings.Q() != kind && canStart)
+                    stop = Core.SimplePattern.Create(kind, this);
             }
         }
         public void TouchStopTimestamp()
@@ -137,11 +135,11 @@ namespace Maneuvers
         {
             if (stop != null)
             {
-                stop.A();
+                stop.Stop();
                 stop = null;
             }
         }
-        Core.D stop;
+        Core.SimplePattern stop;
         /// <summary>
         /// Guide and stop are removed before the base resync. UpdateGuide and UpdateStop recreate
         /// them on later frames, because a null field counts as needing creation.
@@ -153,14 +151,14 @@ namespace Maneuvers
                 RemoveGuide();
             if (stop != null)
                 RemoveStop();
-            if (Host.gameContext.op != null && Host.gameContext.op.ou == Signal.Datalink)
-                Host.gameContext.g();
+            if (Host.Placement.ActiveManeuver != null && Host.Placement.ActiveManeuver.Kind == ToggleState.Marshaller)
+                Host.Placement.StopManeuver();
             base.Resync();
         }
         private void RequestLocationData()
         {
             // VISUAL_FRAME asks for location data on every rendered frame, not once.
-            owner.Connection.RequestDataOnSimObject((Form1.RequestId)(int)Definition, Form1.DataDefinitionId.LocationDefinition, ObjectId, SIMCONNECT_PERIOD.VISUAL_FRAME, SIMCONNECT_DATA_REQUEST_FLAG.DEFAULT, 0, 0, 0);
+            owner.Connection.RequestDataOnSimObject((Form1.RequestId)DataRequestId, Form1.DataDefinitionId.LocationDefinition, ObjectId, SIMCONNECT_PERIOD.VISUAL_FRAME, SIMCONNECT_DATA_REQUEST_FLAG.DEFAULT, 0, 0, 0);
         }
         public override void OnObjectData(SIMCONNECT_RECV_SIMOBJECT_DATA data)
         {
@@ -168,36 +166,36 @@ namespace Maneuvers
             // The cast holds only while the LocationDefinition layout matches Form1.PositionData
             // field for field.
             Form1.PositionData positionData = (Form1.PositionData)data.dwData[0];
-            Position.NorthOffset(positionData.Latitude);
-            Position.EastOffset(positionData.Longitude);
+            Position.Latitude(positionData.Latitude);
+            Position.Longitude(positionData.Longitude);
             Position.Altitude(positionData.Altitude);
             Position.Heading(positionData.Heading);
             // Re-places the marshaller only when one of the inputs recorded by
             // UpdatePositionEstimate has changed, so it is not respawned every frame.
-            if (owner.HeightLimit != lastHeightLimit || Heading != lastHeading || Host.Position.Heading() != lastHostHeading || ObjectId != lastObjectId)
+            if (owner.Radius != lastRadius || Heading != lastHeading || Host.Position.Heading() != lastHostHeading || ObjectId != lastObjectId)
             {
                 UpdatePositionEstimate();
                 if (guide != null)
-                    guide.a();
+                    guide.Update();
                 if (stop != null)
-                    stop.a();
-                if (Host.gameContext.op != null)
-                    Host.gameContext.op.a();
+                    stop.Update();
+                if (Host.Placement.ActiveManeuver != null)
+                    Host.Placement.ActiveManeuver.Update();
             }
         }
         /// <summary>
-        /// Records the inputs compared in OnObjectData first, then puts the marshaller HeightLimit
+        /// Records the inputs compared in OnObjectData first, then puts the marshaller Radius
         /// metres from the host along the offset bearing. North uses the sine and east the cosine,
         /// so the bearing is measured from east toward north.
         /// </summary>
         public void UpdatePositionEstimate()
         {
-            lastHeightLimit = owner.HeightLimit;
+            lastRadius = owner.Radius;
             lastHeading = Heading;
             lastHostHeading = Host.Position.Heading();
             lastObjectId = ObjectId;
-            Position.NorthOffset(GetTarget().NorthOffset() + owner.HeightLimit * GetTarget().DegreesPerMeter() * Math.Sin(Units.A(GetOffsetBearing())));
-            Position.EastOffset(GetTarget().EastOffset() + owner.HeightLimit * GetTarget().DegreesPerLongitudeMeter() * Math.Cos(Units.A(GetOffsetBearing())));
+            Position.Latitude(GetTarget().Latitude() + owner.Radius * GetTarget().DegreesPerMeter() * Math.Sin(Units.ToRadians(GetOffsetBearing())));
+            Position.Longitude(GetTarget().Longitude() + owner.Radius * GetTarget().DegreesPerLongitudeMeter() * Math.Cos(Units.ToRadians(GetOffsetBearing())));
             Spawn(true);
         }
         public bool IsFarFromTarget()
@@ -206,18 +204,18 @@ namespace Maneuvers
         }
         /// <summary>
         /// On the ground, altitude is sent as 0 with the OnGround flag set. Airborne objects use
-        /// the value from IsSpawned().
+        /// the value from PlacementAltitude().
         /// </summary>
         public override SIMCONNECT_DATA_INITPOSITION BuildInitPosition()
         {
             return new SIMCONNECT_DATA_INITPOSITION()
             {
-                Latitude = Position.NorthOffset(),
-                Longitude = Position.EastOffset(),
-                Altitude = (isOnGround ? 0.0 : Units.d(IsSpawned())),
+                Latitude = Position.Latitude(),
+                Longitude = Position.Longitude(),
+                Altitude = (isOnGround ? 0.0 : Units.MetersToFeet(PlacementAltitude())),
                 Pitch = 0.0,
                 Bank = 0.0,
-                Heading = Units.B(Heading),
+                Heading = Units.NormalizeDegrees(Heading),
                 OnGround = (uint)(isOnGround ? 1 : 0),
                 Airspeed = 0
             };
@@ -240,8 +238,7 @@ namespace Maneuvers
         {
             if (statusTouchedAt != null)
             {
-                double elapsedCheckTime = (DateTime.Now - statusTouchedAt.Value).TotalSeconds;
-                if (elapsedCheckTime > .2)
+                if ((DateTime.Now - statusTouchedAt.Value).TotalSeconds > .2)
                     statusTouchedAt = null;
                 else
                 {
@@ -257,12 +254,12 @@ namespace Maneuvers
         
         private double GetHeadingAngle()
         {
-            return Units.C(Heading);
+            return Units.ToBearingFromMath(Heading);
         }
         
         private double GetOffsetBearing()
         {
-            return Units.D(GetHeadingAngle());
+            return Units.Reciprocal(GetHeadingAngle());
         }
         
         public double HeightAboveRunway()
@@ -306,10 +303,10 @@ namespace Maneuvers
             if ((IsArriving(CurrentPhase())))
             {
                 FlightModel fl = owner.FlightModel;
-                double deltaHeadingDegrees = Units.F(fl.b);
-                double deltaTrackDegrees = Units.e(fl.B);
-                double deltaForward = Units.e(fl.C);
-                double heightMinusElevation = Units.d(HeightAboveRunway());
+                double verticalSpeed = Units.MetersPerSecondToFpm(fl.b);
+                double deltaTrackDegrees = Units.MetersPerSecondToKnots(fl.B);
+                double deltaForward = Units.MetersPerSecondToKnots(fl.C);
+                double heightMinusElevation = Units.MetersToFeet(HeightAboveRunway());
                 if (deltaTrackDegrees > heightMinusElevation / 10.0 + 15.0)
                 {
                     warningText = Strings.DI() + FormatTrack() + Strings.Di() + FormatHeight();
@@ -320,12 +317,12 @@ namespace Maneuvers
                     warningText = Strings.DJ() + FormatApproachAngle();
                     hasWarning = true;
                 }
-                else if (deltaHeadingDegrees < -1000.0)
+                else if (verticalSpeed < -1000.0)
                 {
                     warningText = Strings.DI() + FormatDescentRate();
                     hasWarning = true;
                 }
-                else if (deltaForward < 30.0 && deltaHeadingDegrees < -500.0)
+                else if (deltaForward < 30.0 && verticalSpeed < -500.0)
                 {
                     warningText = Strings.DI() + FormatDescentRate() + Strings.Di() + FormatForward();
                     hasWarning = true;
@@ -387,7 +384,7 @@ namespace Maneuvers
         /// </summary>
         void UpdateHeading()
         {
-            if (owner.AutoPlace)
+            if (owner.HeadingLocked)
             {
                 Heading = owner.HeadingValue;
                 return;
@@ -396,10 +393,10 @@ namespace Maneuvers
             if (CurrentPhase() == Phase.OnGND)
             {
                 if (owner.FlightModel.a(0.0))
-                    targetHeading = Units.B(fl.Position.Heading() + 180.0);
+                    targetHeading = Units.NormalizeDegrees(fl.Position.Heading() + 180.0);
             }
             else
-                targetHeading = Units.B(fl.ks + 180.0);
+                targetHeading = Units.NormalizeDegrees(fl.ks + 180.0);
             DateTime timeNow = DateTime.Now;
             if (headingInitialized == false)
             {
@@ -417,7 +414,7 @@ namespace Maneuvers
                 {
                     double elapsedTime = (timeNow - lastHeadingUpdate.Value).TotalSeconds;                    
                     lastHeadingUpdate = timeNow;
-                    double deltaAngle = Units.lb(targetHeading - Heading);
+                    double deltaAngle = Units.Normalize180(targetHeading - Heading);
                     double deltaMul = deltaAngle * 0.2;
                     if (Math.Abs(deltaMul) < 10.0)
                         deltaMul = 10.0 * Math.Sign(deltaMul);
@@ -429,7 +426,7 @@ namespace Maneuvers
                         Heading = targetHeading;
                         return;
                     }
-                    Heading = Units.B(Heading + deltaToApply);
+                    Heading = Units.NormalizeDegrees(Heading + deltaToApply);
                 }
             }
             else
@@ -588,7 +585,7 @@ namespace Maneuvers
                     AppendDetails(FormatBearing());
                     // Within landing, the checks run in this order: backing away, touchdown, too
                     // low, lateral drift beyond ±9, and finally the default descend signal.
-                    if (DistanceToTarget() > 1.5 && ClearanceOffset() < owner.HeightLimit)
+                    if (DistanceToTarget() > 1.5 && ClearanceOffset() < owner.Radius)
                         CurrentAnimation = Animation.MoveBack;
                     else if (HeightAboveRunway() < 1.5 && DistanceToTarget() < 2.0)
                         CurrentAnimation = Animation.Land;
@@ -608,7 +605,7 @@ namespace Maneuvers
                         AppendDetails(FormatEngineState());
                         CurrentAnimation = Animation.StartEngine;
                     }
-                    else if (owner.FlightModel.kr > 0.1)
+                    else if (owner.FlightModel.Throttle > 0.1)
                     {
                         AppendDetails(FormatThrottle());
                         CurrentAnimation = Animation.MoveUp;
@@ -642,7 +639,7 @@ namespace Maneuvers
             {
                 if (CurrentPhase() == Phase.OnGND)
                 {
-                    if (owner.FlightModel.kr > 0.1)
+                    if (owner.FlightModel.Throttle > 0.1)
                         CurrentAnimation = Animation.Generic;
                     else
                         CurrentAnimation = Animation.Idle;
@@ -670,8 +667,8 @@ namespace Maneuvers
                 {
                     if (Phase.Enroute == CurrentPhase())
                     {
-                        owner.SavePlacement(Host.gameContext);
-                        if (Host.gameContext.oa == ReadyState.Active)
+                        owner.SavePlacement(Host.Placement);
+                        if (Host.Placement.Origin == ReadyState.Spawned)
                             owner.SavePlacement(owner.DefaultPlacement);
                     }
                 }
@@ -681,7 +678,7 @@ namespace Maneuvers
         /// <summary>
         /// Fires only on the frame the distance first crosses inward past 500, 400, 300, 250, 200,
         /// 150 or 100. It only raises the marshaller, its attachments and the host, and only when
-        /// they sit more than 0.1 below the value from IsSpawned().
+        /// they sit more than 0.1 below the value from PlacementAltitude().
         /// </summary>
         void AdjustElevation()
         {
@@ -689,18 +686,18 @@ namespace Maneuvers
             {
                 if (lastDistance > 500 && DistanceToTarget() <= 500 || (lastDistance > 400 && DistanceToTarget() <= 400 || (lastDistance > 300 && DistanceToTarget() <= 300 || (lastDistance > 250 && DistanceToTarget() <= 250 || (lastDistance > 200 && DistanceToTarget() <= 200 || (lastDistance > 150 && DistanceToTarget() <= 150 || (lastDistance > 100 && DistanceToTarget() <= 100)))))))
                 {
-                    if (Position.Altitude() < IsSpawned() - 0.1)
+                    if (Position.Altitude() < PlacementAltitude() - 0.1)
                     {
-                        base.UpdatePosition(IsSpawned());
+                        base.UpdatePosition(PlacementAltitude());
                         if (guide != null)
-                            guide.A(IsSpawned());
+                            guide.SetAltitude(PlacementAltitude());
                         if (stop != null)
-                            stop.A(IsSpawned());
-                        if (Host.gameContext.op != null)
-                            Host.gameContext.op.A(IsSpawned());
+                            stop.SetAltitude(PlacementAltitude());
+                        if (Host.Placement.ActiveManeuver != null)
+                            Host.Placement.ActiveManeuver.SetAltitude(PlacementAltitude());
                     }
-                    if (Host.Position.Altitude() < IsSpawned() - 0.1)
-                        Host.UpdatePosition(IsSpawned());
+                    if (Host.Position.Altitude() < PlacementAltitude() - 0.1)
+                        Host.UpdatePosition(PlacementAltitude());
                 }
                 // Updated every airborne frame so each threshold fires once per crossing.
                 lastDistance = DistanceToTarget();
@@ -743,19 +740,19 @@ namespace Maneuvers
                 owner.Log(Strings.Dm() + animationBefore.ToString() + Strings.DN() + CurrentAnimation.ToString() + Strings.aw() + statusDetails + Strings.C(), Strings.a(), false);
             UpdateStop();
             UpdateGuide();
-            Host.gameContext.B(true);
+            Host.Placement.UpdateManeuver(true);
             RefreshStatusText();
             if (!hasStarted)
                 hasStarted = true;
         }
         private void UpdateLateralOffset()
         {
-            LateralOffset = Units.A(DistanceToTarget(), -500, 0, 0, 500) * 0.5;
+            LateralOffset = Units.ScaleBetweenRanges(DistanceToTarget(), -500, 0, 0, 500) * 0.5;
         }
         /// <summary>
-        /// The placement struct fields are reused as a channel: Altitude carries the animation id,
-        /// Pitch the animation offset, Heading the step size, Velocity the details flag and
-        /// Throttle the lateral offset. Latitude is fixed at 1.0.
+        /// The placement struct fields are reused as a channel: Animation carries the animation id,
+        /// AnimationOffset the animation offset, StepSize the step size, DetailsVisible the details flag and
+        /// LateralOffset the lateral offset. Latitude is fixed at 1.0.
         /// </summary>
         void SendAnimationData()
         {
@@ -763,11 +760,11 @@ namespace Maneuvers
             data.Latitude = 1.0;
             data.Bank = 0.0;
             data.Longitude = 0.0;
-            data.Altitude = (uint)CurrentAnimation;
-            data.Pitch = GetAnimationOffset();
-            data.Heading = owner.StepSize;
-            data.Velocity = owner.DetailsVisible ? 1 : 0;
-            data.Throttle = LateralOffset;
+            data.Animation = (uint)CurrentAnimation;
+            data.AnimationOffset = GetAnimationOffset();
+            data.StepSize = owner.StepSize;
+            data.DetailsVisible = owner.DetailsVisible ? 1 : 0;
+            data.LateralOffset = LateralOffset;
             owner.Connection.SetDataOnSimObject(Form1.DataDefinitionId.PlacementDefinition, SimConnect.SIMCONNECT_OBJECT_ID_USER, SIMCONNECT_DATA_SET_FLAG.DEFAULT, data);
         }
         void ClearCaches()
@@ -795,7 +792,7 @@ namespace Maneuvers
         public double CotangentOfPitch()
         {
             if (cotangentCache == null)
-                cotangentCache = 1.0 / Math.Tan(Units.A(owner.MarkerSize));
+                cotangentCache = 1.0 / Math.Tan(Units.ToRadians(owner.ApproachAngle));
             return cotangentCache.Value;
         }        
         PlanarPosition GetTarget()
@@ -806,16 +803,16 @@ namespace Maneuvers
         /// <summary>
         /// The aim point lies CotangentOfPitch() metres from the host along the offset bearing. It
         /// sits at host ground altitude when the host is on the ground, otherwise at the value from
-        /// IsSpawned().
+        /// PlacementAltitude().
         /// </summary>
         public PlanarPosition GetAimPoint()
         {
             if (aimPointCache == null)
             {
                 aimPointCache = new PlanarPosition();
-                aimPointCache.NorthOffset(GetTarget().NorthOffset() + CotangentOfPitch() * GetTarget().DegreesPerMeter() * Math.Sin(Units.A(GetOffsetBearing())));
-                aimPointCache.EastOffset(GetTarget().EastOffset() + CotangentOfPitch() * GetTarget().DegreesPerLongitudeMeter() * Math.Cos(Units.A(GetOffsetBearing())));
-                aimPointCache.Altitude(Host.isOnGround ? GetTarget().Altitude() : IsSpawned());
+                aimPointCache.Latitude(GetTarget().Latitude() + CotangentOfPitch() * GetTarget().DegreesPerMeter() * Math.Sin(Units.ToRadians(GetOffsetBearing())));
+                aimPointCache.Longitude(GetTarget().Longitude() + CotangentOfPitch() * GetTarget().DegreesPerLongitudeMeter() * Math.Cos(Units.ToRadians(GetOffsetBearing())));
+                aimPointCache.Altitude(Host.isOnGround ? GetTarget().Altitude() : PlacementAltitude());
             }
             return aimPointCache;
         }
@@ -828,9 +825,9 @@ namespace Maneuvers
         {
             if (bearingCache == null)
             {
-                double bx = Position.EastMeters(owner.FlightModel.Position);
-                double ar = Units.c(Units.B(Units.a(Math.Atan2(Position.NorthMeters(owner.FlightModel.Position), bx))));
-                bearingCache = Units.lb(ar - Heading);
+                double eastMeters = Position.EastMeters(owner.FlightModel.Position);
+                double bearing = Units.ToMathFromBearing(Units.NormalizeDegrees(Units.ToDegrees(Math.Atan2(Position.NorthMeters(owner.FlightModel.Position), eastMeters))));
+                bearingCache = Units.Normalize180(bearing - Heading);
             }
             return bearingCache.Value;
         }
@@ -838,22 +835,22 @@ namespace Maneuvers
         public double GetClampedBearing()
         {
             if (clampedBearingCache == null)
-                clampedBearingCache = Units.A(GetRelativeBearing(), -20.0, -9.0, 9.0, 20.0);
+                clampedBearingCache = Units.ScaleBetweenRanges(GetRelativeBearing(), -20.0, -9.0, 9.0, 20.0);
             return clampedBearingCache.Value;
         }
         
         /// <summary>
-        /// The elevation angle of the aircraft above the aim point, minus MarkerSize. Zero means on
-        /// the marked angle and negative means below it. With MarkerSize 3 and an actual angle of
+        /// The elevation angle of the aircraft above the aim point, minus ApproachAngle. Zero means on
+        /// the marked angle and negative means below it. With ApproachAngle 3 and an actual angle of
         /// 2, the result is -1.
         /// </summary>
         public double GetApproachAngle()
         {
             if (approachAngleCache == null)
             {
-                double bx = owner.FlightModel.Position.DistanceTo(GetAimPoint());
-                double e = Units.a(Math.Atan2(HeightAboveRunway(), bx));
-                approachAngleCache = e - owner.MarkerSize;
+                double distance = owner.FlightModel.Position.DistanceTo(GetAimPoint());
+                double elevationAngle = Units.ToDegrees(Math.Atan2(HeightAboveRunway(), distance));
+                approachAngleCache = elevationAngle - owner.ApproachAngle;
             }
             return approachAngleCache.Value;
         }
@@ -864,22 +861,22 @@ namespace Maneuvers
             {
                 lowerLimitCache = -5.0;
                 double f = 5;
-                if (owner.MarkerSize - -lowerLimitCache.Value < f)
-                    lowerLimitCache = -(owner.MarkerSize - f);
+                if (owner.ApproachAngle - -lowerLimitCache.Value < f)
+                    lowerLimitCache = -(owner.ApproachAngle - f);
             }
             return lowerLimitCache.Value;
         }
         
         /// <summary>
-        /// Starts 5 below the lower limit before the MarkerSize adjustment.
+        /// Starts 5 below the lower limit before the ApproachAngle adjustment.
         /// </summary>
         public double GetUpperLimit()
         {
             if (upperLimitCache == null)
             {
                 upperLimitCache = GetLowerLimit() - 5.0;
-                if (owner.MarkerSize - -upperLimitCache.Value < 4)
-                    upperLimitCache = -(owner.MarkerSize - 4);
+                if (owner.ApproachAngle - -upperLimitCache.Value < 4)
+                    upperLimitCache = -(owner.ApproachAngle - 4);
             }
             return upperLimitCache.Value;
         }
@@ -887,7 +884,7 @@ namespace Maneuvers
         public double GetOffsetFactor()
         {
             if (offsetFactorCache == null)
-                offsetFactorCache = Units.A(GetApproachAngle(), GetLowerLimit(), 0.0, 0.0, 5.0);
+                offsetFactorCache = Units.ScaleBetweenRanges(GetApproachAngle(), GetLowerLimit(), 0.0, 0.0, 5.0);
             return offsetFactorCache.Value;
         }
         
@@ -907,23 +904,23 @@ namespace Maneuvers
         }
         string FormatTrack()
         {
-            return string.Format(Strings.DO(), Units.e(owner.FlightModel.B));
+            return string.Format(Strings.DO(), Units.MetersPerSecondToKnots(owner.FlightModel.B));
         }
         string FormatHeight()
         {
-            return string.Format(Strings.Do(), Units.d(HeightAboveRunway()));
+            return string.Format(Strings.Do(), Units.MetersToFeet(HeightAboveRunway()));
         }
         string FormatDescentRate()
         {
-            return string.Format(Strings.DP(), Units.F(owner.FlightModel.b));
+            return string.Format(Strings.DP(), Units.MetersPerSecondToFpm(owner.FlightModel.b));
         }
         string FormatForward()
         {
-            return string.Format(Strings.Dp(), Units.e(owner.FlightModel.C));
+            return string.Format(Strings.Dp(), Units.MetersPerSecondToKnots(owner.FlightModel.C));
         }
         string FormatThrottle()
         {
-            return string.Format(Strings.DQ(), owner.FlightModel.kr * 100.0);
+            return string.Format(Strings.DQ(), owner.FlightModel.Throttle * 100.0);
         }
         string FormatDistance()
         {

@@ -9,13 +9,13 @@ namespace Maneuvers
         /// <summary>
         /// Counts against the host's sequencer, the same counter that StopManeuver decrements.
         /// </summary>
-        public ProcedureManeuver(string identifier, MarkerPlacement marker) : base(identifier, ToggleState.On, marker.Host.Sequencer) {
+        public ProcedureManeuver(string identifier, MarkerPlacement marker) : base(identifier, ToggleState.Track, marker.Host.Sequencer) {
             this.Marker = marker;
         }
-        public static ProcedureManeuver Create(string identifier, MarkerPlacement marker, bool immediate) {
+        public static ProcedureManeuver Create(string identifier, MarkerPlacement marker, bool suppressRetry) {
             // Returns null for any identifier other than the orbit one, so callers can get no
             // maneuver back.
-            return Strings.u() == identifier ? new OrbitManeuver(identifier, marker, immediate) : null;
+            return Strings.u() == identifier ? new OrbitManeuver(identifier, marker, suppressRetry) : null;
         }
         public override void Update() { }
         public override void SetAltitude(double altitude) { }

@@ -11,8 +11,8 @@ namespace Maneuvers
     public class SimObject : LocatedObject
     {
         public uint ObjectId;
-        public uint Definition;
-        public uint State;
+        public uint DataRequestId;
+        public uint RemoveRequestId;
         public string label;
         public bool isOnGround = true;
         public Form1 owner;
@@ -30,12 +30,12 @@ namespace Maneuvers
         /// </summary>
         public virtual void Apply(RequestBase request) {
             uint previousId = this.ObjectId;
-            uint previousState = this.State;
-            if (previousId != 0) this.owner.Log(string.Format(Strings.De(), previousId, request.receivedValue), Strings.a(), false);
-            this.ObjectId = request.receivedValue;
-            this.Definition = request.periodicId;
-            this.State = request.altRequestId;
-            if (previousId != 0) this.owner.RemoveAiObject(previousId, (Form1.RequestId)previousState);
+            uint previousRemoveRequestId = this.RemoveRequestId;
+            if (previousId != 0) this.owner.Log(string.Format(Strings.De(), previousId, request.receivedObjectId), Strings.a(), false);
+            this.ObjectId = request.receivedObjectId;
+            this.DataRequestId = request.periodicId;
+            this.RemoveRequestId = request.removeRequestId;
+            if (previousId != 0) this.owner.RemoveAiObject(previousId, (Form1.RequestId)previousRemoveRequestId);
         }
         public bool IsSpawned { get { return this.ObjectId != 0; } }
         /// <summary>
@@ -44,11 +44,11 @@ namespace Maneuvers
         /// </summary>
         public virtual void Resync() {
             if (this.IsSpawned)
-                this.owner.RemoveAiObject(this.ObjectId, (Form1.RequestId)this.State);
+                this.owner.RemoveAiObject(this.ObjectId, (Form1.RequestId)this.RemoveRequestId);
             else {
                 RequestBase request = this.owner.FindObjectByOwner(this);
                 if (request != null) {
-                    request.state = LaneCode.Tertiary;
+                    request.state = LaneCode.Cancelled;
                 }
             }
         }
@@ -75,15 +75,15 @@ namespace Maneuvers
         private void ApplyAltitude(double altitude) {
             if (!this.isOnGround) {
                 SIMCONNECT_DATA_INITPOSITION position;
-                position.Latitude = this.Position.NorthOffset;
-                position.Longitude = this.Position.EastOffset;
-                // Altitude is converted by Units.d before sending, as the simulator expects.
-                position.Altitude = Units.d(altitude);
+                position.Latitude = this.Position.Latitude;
+                position.Longitude = this.Position.Longitude;
+                // Altitude is converted by Units.MetersToFeet before sending, as the simulator expects.
+                position.Altitude = Units.MetersToFeet(altitude);
                 position.Pitch = position.Bank = 0;
                 position.Heading = this.Position.Heading;
                 position.OnGround = 0;
                 position.Airspeed = 0;
-                this.owner.Connection.SetDataOnSimObject(Form1.DataDefinitionId.TitleDefinition, this.ObjectId, SIMCONNECT_DATA_SET_FLAG.DEFAULT, position);
+                this.owner.Connection.SetDataOnSimObject(Form1.DataDefinitionId.InitPositionDefinition, this.ObjectId, SIMCONNECT_DATA_SET_FLAG.DEFAULT, position);
                 Form1.DistanceValue distance = new Form1.DistanceValue();
                 distance.Distance = 0;
                 // The distance value is reset to zero after every altitude change.
@@ -95,9 +95,9 @@ namespace Maneuvers
         }
         public virtual SIMCONNECT_DATA_INITPOSITION BuildInitPosition() {
             SIMCONNECT_DATA_INITPOSITION position;
-            position.Latitude = this.Position.NorthOffset;
-            position.Longitude = this.Position.EastOffset;
-            position.Altitude = Units.d(this.Position.Altitude);
+            position.Latitude = this.Position.Latitude;
+            position.Longitude = this.Position.Longitude;
+            position.Altitude = Units.MetersToFeet(this.Position.Altitude);
             position.Pitch = position.Bank = 0;
             position.Heading = this.Position.Heading;
             position.OnGround = (uint)(this.isOnGround ? 1 : 0);
@@ -110,7 +110,7 @@ namespace Maneuvers
         /// </summary>
         protected void SendPosition(SIMCONNECT_DATA_INITPOSITION position, bool resetDistance) {
             if (this.IsSpawned) {
-                this.owner.Connection.SetDataOnSimObject(Form1.DataDefinitionId.TitleDefinition, this.ObjectId, SIMCONNECT_DATA_SET_FLAG.DEFAULT, position);
+                this.owner.Connection.SetDataOnSimObject(Form1.DataDefinitionId.InitPositionDefinition, this.ObjectId, SIMCONNECT_DATA_SET_FLAG.DEFAULT, position);
                 if (resetDistance) {
                     Form1.DistanceValue distance = new Form1.DistanceValue();
                     distance.Distance = 0;
