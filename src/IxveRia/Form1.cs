@@ -111,8 +111,8 @@ namespace IxveRia
         private Label distanceLabel;
         private Label heightLabel;
         private TextBox heightTextBox;
-        private TextBox bankTextBox;
-        private Label bankLabel;
+        private TextBox windDirectionTextBox;
+        private Label windDirectionLabel;
         private TextBox speedTextBox;
         private Label speedLabel;
         private TextBox headingTextBox;
@@ -132,7 +132,7 @@ namespace IxveRia
         private Label extraUnitLabel;
         private Label speedUnitLabel;
         private Label animationOffsetUnitLabel;
-        private Label bankUnitLabel;
+        private Label windDirectionUnitLabel;
         private Label headingUnitLabel;
         private Label bearingUnitLabel;
         private Label approachErrorUnitLabel;
@@ -1869,7 +1869,7 @@ namespace IxveRia
         {
             if (this.isConnected)
             {
-                this.bankTextBox.Text = String.Format(
+                this.windDirectionTextBox.Text = String.Format(
                     Phrases.Strings.cK(),
                     this.OwnAircraft.WindDirection);
 
@@ -1897,7 +1897,7 @@ namespace IxveRia
             }
             else
             {
-                this.bankTextBox.Text = Phrases.Strings.co();
+                this.windDirectionTextBox.Text = Phrases.Strings.co();
                 this.placementsTextBox.Text = Phrases.Strings.co();
                 this.tasksTextBox.Text = Phrases.Strings.co();
             }
@@ -2447,8 +2447,8 @@ namespace IxveRia
             this.distanceLabel = new System.Windows.Forms.Label();
             this.heightLabel = new System.Windows.Forms.Label();
             this.heightTextBox = new System.Windows.Forms.TextBox();
-            this.bankTextBox = new System.Windows.Forms.TextBox();
-            this.bankLabel = new System.Windows.Forms.Label();
+            this.windDirectionTextBox = new System.Windows.Forms.TextBox();
+            this.windDirectionLabel = new System.Windows.Forms.Label();
             this.speedTextBox = new System.Windows.Forms.TextBox();
             this.speedLabel = new System.Windows.Forms.Label();
             this.headingTextBox = new System.Windows.Forms.TextBox();
@@ -2468,7 +2468,7 @@ namespace IxveRia
             this.extraUnitLabel = new System.Windows.Forms.Label();
             this.speedUnitLabel = new System.Windows.Forms.Label();
             this.animationOffsetUnitLabel = new System.Windows.Forms.Label();
-            this.bankUnitLabel = new System.Windows.Forms.Label();
+            this.windDirectionUnitLabel = new System.Windows.Forms.Label();
             this.headingUnitLabel = new System.Windows.Forms.Label();
             this.bearingUnitLabel = new System.Windows.Forms.Label();
             this.approachErrorUnitLabel = new System.Windows.Forms.Label();
@@ -2572,24 +2572,24 @@ namespace IxveRia
             this.heightTextBox.Text = Phrases.Strings.co();
             this.heightTextBox.TextAlign = System.Windows.Forms.HorizontalAlignment.Right;
 
-            this.bankTextBox.Enabled = false;
-            this.bankTextBox.Font = new System.Drawing.Font(Phrases.Strings.Dg(), 10.2F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, 0);
-            this.bankTextBox.Location = new System.Drawing.Point(240, 5);
-            this.bankTextBox.Margin = new System.Windows.Forms.Padding(3, 2, 3, 2);
-            this.bankTextBox.Name = Phrases.Strings.Dk();
-            this.bankTextBox.Size = new System.Drawing.Size(256, 24);
-            this.bankTextBox.TabIndex = 10;
-            this.bankTextBox.Text = Phrases.Strings.co();
-            this.bankTextBox.TextAlign = System.Windows.Forms.HorizontalAlignment.Right;
+            this.windDirectionTextBox.Enabled = false;
+            this.windDirectionTextBox.Font = new System.Drawing.Font(Phrases.Strings.Dg(), 10.2F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, 0);
+            this.windDirectionTextBox.Location = new System.Drawing.Point(240, 5);
+            this.windDirectionTextBox.Margin = new System.Windows.Forms.Padding(3, 2, 3, 2);
+            this.windDirectionTextBox.Name = Phrases.Strings.Dk();
+            this.windDirectionTextBox.Size = new System.Drawing.Size(256, 24);
+            this.windDirectionTextBox.TabIndex = 10;
+            this.windDirectionTextBox.Text = Phrases.Strings.co();
+            this.windDirectionTextBox.TextAlign = System.Windows.Forms.HorizontalAlignment.Right;
 
-            this.bankLabel.AutoSize = true;
-            this.bankLabel.Font = new System.Drawing.Font(Phrases.Strings.Dh(), 10.2F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, 0);
-            this.bankLabel.Location = new System.Drawing.Point(25, 6);
-            this.bankLabel.Name = Phrases.Strings.DL();
-            this.bankLabel.Size = new System.Drawing.Size(48, 19);
-            this.bankLabel.TabIndex = 11;
-            this.bankLabel.Text = Phrases.Strings.Dl();
-            this.bankLabel.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
+            this.windDirectionLabel.AutoSize = true;
+            this.windDirectionLabel.Font = new System.Drawing.Font(Phrases.Strings.Dh(), 10.2F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, 0);
+            this.windDirectionLabel.Location = new System.Drawing.Point(25, 6);
+            this.windDirectionLabel.Name = Phrases.Strings.DL();
+            this.windDirectionLabel.Size = new System.Drawing.Size(48, 19);
+            this.windDirectionLabel.TabIndex = 11;
+            this.windDirectionLabel.Text = Phrases.Strings.Dl();
+            this.windDirectionLabel.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
 
             this.speedTextBox.Enabled = false;
             this.speedTextBox.Font = new System.Drawing.Font(Phrases.Strings.Dg(), 10.2F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, 0);
@@ -2769,14 +2769,14 @@ namespace IxveRia
             this.animationOffsetUnitLabel.Text = Phrases.Strings.Dy();
             this.animationOffsetUnitLabel.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
 
-            this.bankUnitLabel.AutoSize = true;
-            this.bankUnitLabel.Font = new System.Drawing.Font(Phrases.Strings.Dg(), 10.2F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, 0);
-            this.bankUnitLabel.Location = new System.Drawing.Point(501, 5);
-            this.bankUnitLabel.Name = Phrases.Strings.dA();
-            this.bankUnitLabel.Size = new System.Drawing.Size(18, 17);
-            this.bankUnitLabel.TabIndex = 31;
-            this.bankUnitLabel.Text = Phrases.Strings.da();
-            this.bankUnitLabel.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
+            this.windDirectionUnitLabel.AutoSize = true;
+            this.windDirectionUnitLabel.Font = new System.Drawing.Font(Phrases.Strings.Dg(), 10.2F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, 0);
+            this.windDirectionUnitLabel.Location = new System.Drawing.Point(501, 5);
+            this.windDirectionUnitLabel.Name = Phrases.Strings.dA();
+            this.windDirectionUnitLabel.Size = new System.Drawing.Size(18, 17);
+            this.windDirectionUnitLabel.TabIndex = 31;
+            this.windDirectionUnitLabel.Text = Phrases.Strings.da();
+            this.windDirectionUnitLabel.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
 
             this.headingUnitLabel.AutoSize = true;
             this.headingUnitLabel.Font = new System.Drawing.Font(Phrases.Strings.Dg(), 10.2F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, 0);
@@ -2841,14 +2841,14 @@ namespace IxveRia
             this.detailsPanel.Controls.Add(this.bearingUnitLabel);
             this.detailsPanel.Controls.Add(this.headingUnitLabel);
             this.detailsPanel.Controls.Add(this.heightLabel);
-            this.detailsPanel.Controls.Add(this.bankUnitLabel);
+            this.detailsPanel.Controls.Add(this.windDirectionUnitLabel);
             this.detailsPanel.Controls.Add(this.heightTextBox);
             this.detailsPanel.Controls.Add(this.animationOffsetUnitLabel);
             this.detailsPanel.Controls.Add(this.speedUnitLabel);
             this.detailsPanel.Controls.Add(this.extraUnitLabel);
-            this.detailsPanel.Controls.Add(this.bankTextBox);
+            this.detailsPanel.Controls.Add(this.windDirectionTextBox);
             this.detailsPanel.Controls.Add(this.animationLabel);
-            this.detailsPanel.Controls.Add(this.bankLabel);
+            this.detailsPanel.Controls.Add(this.windDirectionLabel);
             this.detailsPanel.Controls.Add(this.animationTextBox);
             this.detailsPanel.Controls.Add(this.speedTextBox);
             this.detailsPanel.Controls.Add(this.animationOffsetLabel);
